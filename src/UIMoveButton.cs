@@ -1,0 +1,83 @@
+using BattleLib.Core;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIMoveButton : MonoBehaviour
+{
+    public Text UIName;
+    public Text UIPP;
+    public Transform[] UITypes;
+
+    public void SetMove(Move move)
+    {
+        MoveDescriptor moveDescriptor = new MoveDescriptor();
+        // An empty slot shows "Slot vuoto" and "--" for PP, and has no types, so every type panel
+        // is hidden. Only its name, PP and types are displayed here.
+        if (move == null)
+        {
+            moveDescriptor.DisplayName = "Slot vuoto";
+            moveDescriptor.PP = 0;
+            moveDescriptor.PPMax = 0;
+            moveDescriptor.Power = 40;
+            moveDescriptor.Types = new MoveDescriptor.TypeDescriptor[0];
+            this.UIName.text = moveDescriptor.DisplayName;
+            moveDescriptor.Category = Move.CategoryEnum.Physical;
+            Text uipp = this.UIPP;
+            uipp.text = "--";
+        }
+        else
+        {
+            moveDescriptor.DisplayName = move.Name;
+            moveDescriptor.PP = move.Pp;
+            moveDescriptor.PPMax = move.MaxPP;
+            // A move always has exactly one type, its element.
+            moveDescriptor.Types = new MoveDescriptor.TypeDescriptor[]
+            {
+                new MoveDescriptor.TypeDescriptor
+                {
+                    Name = move.Element.Name,
+                    Color = move.Element.ColorHex
+                }
+            };
+            this.UIName.text = moveDescriptor.DisplayName;
+            moveDescriptor.Category = move.Category;
+            moveDescriptor.Power = move.Power;
+            Text uipp2 = this.UIPP;
+            // Shows "PP 12/15" for 12 remaining out of 15.
+            uipp2.text = string.Concat(new object[]
+            {
+                "PP ",
+                moveDescriptor.PP,
+                "/",
+                moveDescriptor.PPMax
+            });
+        }
+        // Type panels past the type count are hidden, and null panel slots are skipped.
+        for (int i = 0; i < this.UITypes.Length; i++)
+        {
+            Transform transform = this.UITypes[i];
+            if (!(transform == null))
+            {
+                if (i < moveDescriptor.Types.Length)
+                {
+                    transform.GetComponentInChildren<Text>().text = moveDescriptor.Types[i].Name;
+                    if (!string.IsNullOrEmpty(moveDescriptor.Types[i].Color))
+                    {
+                        Color color;
+                        ColorUtility.TryParseHtmlString(moveDescriptor.Types[i].Color, out color);
+                        transform.GetComponent<Image>().color = color;
+                    }
+                    else
+                    {
+                        transform.GetComponent<Image>().color = Color.white;
+                    }
+                    transform.gameObject.SetActive(true);
+                }
+                else
+                {
+                    transform.gameObject.SetActive(false);
+                }
+            }
+        }
+    }
+}

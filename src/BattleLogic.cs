@@ -1,7 +1,6 @@
 using BattleLib;
 using BattleLib.Remote;
-using BattleLib.Remote.Client;
-using BattleLib.Remote.RTEClient;
+using static BattleLib.Remote.RTEClient;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -10,7 +9,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static BattleSystem;
+using BattleSystem;
 using static BattleSystem.BattleAction;
 
 public class BattleLogic : MonoBehaviour

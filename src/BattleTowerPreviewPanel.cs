@@ -1,9 +1,6 @@
 using BattleClient.Remote;
 using BattleLib.Core;
-using BattleLib.Protocol.MapSystem;
 using BattleLib.Protocol.RPC;
-using BattleLib.Protocol.SpawnSystem;
-using BattleLib.Protocol.TowerSystem;
 using System;
 using UnityEngine;
 

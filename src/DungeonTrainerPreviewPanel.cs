@@ -1,5 +1,4 @@
 using BattleClient.Remote;
-using BattleClient.Server;
 using BattleLib.Protocol.Game;
 using System.Collections;
 using UnityEngine;

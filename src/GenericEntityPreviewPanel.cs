@@ -1,5 +1,4 @@
 using BattleClient.Remote;
-using BattleClient.Server;
 using BattleLib.Core;
 using BattleLib.Protocol;
 using BattleLib.Protocol.RPC;

@@ -2,7 +2,6 @@ using BattleLib.Core;
 using BattleLib.Protocol;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

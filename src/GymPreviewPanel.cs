@@ -1,5 +1,3 @@
-using BattleClient.Models;
-using BattleClient.Server;
 using BattleLib.Core;
 using BattleLib.Protocol.RPC;
 using System;

@@ -1,10 +1,10 @@
 using System.Collections;
-using BattleLib.Core.Monster;
+using static BattleLib.Core.Monster;
 using BattleLib.Protocol.Game;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
-using BattleLib.Protocol.Game.HallOfFameResponse;
+using static BattleLib.Protocol.Game.HallOfFameResponse;
 public class HallOfFameTrainerPreviewController : BasicController {
 	public Text UIName;
 	public Text UILevel;

@@ -7,17 +7,8 @@ using BattleLib.Core;
 using UnityEngine;
 using UnityEngine.UI;
 using BattleLib.Protocol.Invite;
-using BattleLib.Core.Texts;
-using BattleLib.Core.Abilities;
-using BattleLib.Core.Interactions;
-using BattleLib.Core.Items;
-using BattleLib.Core.Maps.Objects;
-using BattleLib.Utils;
-using MapGeneratorScripts;
 using Newtonsoft.Json;
 using Mapbox.Unity.Utilities;
-using ICities;
-using BattleClient.Remote.RTM;
 
 /// <summary>
 /// Screen answering a request to rename a creature. It works from an InviteGroup passed directly

@@ -1,14 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using BattleClient.Remote;
-using BattleClient.UI;
 using BattleLib.Core;
-using BattleLib.Core.Misc;
 using BattleLib.Protocol.Actions;
 using BattleLib.Protocol.Game;
 using BattleLib.Protocol.UserIdentity;
 using Newtonsoft.Json;
-using ServerScript;
+using static ServerScript;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -38,7 +36,7 @@ public class MenuBagController : BasicController {
         LoadingPanel.SetVisible(true);
         var response = new ServerResponseHolder<BagStateResponse>();
 
-        yield return Server.GetBag(Identity.Id, response);
+        yield return ServerScript.Server.GetBag(Identity.Id, response);
 
         LastServerResponse = response;
     }

@@ -2,16 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BattleLib.Network;
 using BattleLib.Protocol.Game;
-using BattleLib.Protocol.Game.Poco;
-using BattleLib.Protocol.Lib;
 using BattleClient.Remote;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using ServerScript;
+using static ServerScript;
 
 public class MenuBattleTowerController : BasicController
 {
@@ -68,7 +65,7 @@ public class MenuBattleTowerController : BasicController
         {
             Action = BattleTowerRequest.ActionEnum.Exit
         };
-        yield return Server.EntityRPC<BattleTowerResponse>(EntityType, EntityId, request, response);
+        yield return ServerScript.Server.EntityRPC<BattleTowerResponse>(EntityType, EntityId, request, response);
 
         IsExiting = false;
 
@@ -131,7 +128,7 @@ public class MenuBattleTowerController : BasicController
             Action = BattleTowerRequest.ActionEnum.Inspect
         };
 
-        yield return Server.EntityRPC<BattleTowerResponse>(EntityType, EntityId, request, response);
+        yield return ServerScript.Server.EntityRPC<BattleTowerResponse>(EntityType, EntityId, request, response);
         // The response is only stored here; drawing it is left to UpdateUI.
         LastServerResponse = response;
 	}
@@ -416,7 +413,7 @@ public class MenuBattleTowerController : BasicController
             EnableRealTrainers = true,
         };
 
-        yield return Server.EntityRPC<BattleTowerResponse>(EntityType, EntityId, request, response);
+        yield return ServerScript.Server.EntityRPC<BattleTowerResponse>(EntityType, EntityId, request, response);
 
         // Every action replaces the stored response and redraws, so a failing poll sends the menu
         // to the error path in UpdateUI.

@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using BattleClient.Remote;
-using BattleClient.UI;
 using BattleLib.Core;
 using BattleLib.Protocol.UserIdentity;
 using Newtonsoft.Json;
-using ServerScript;
 using UnityEngine;
 using UnityEngine.UI;
 

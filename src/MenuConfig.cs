@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using BattleLib.Lib;
-using ServerScript;
+using static ServerScript;
 
 public class MenuConfig : BasicController
 {

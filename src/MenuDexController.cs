@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using BattleClient.Remote;
 using Newtonsoft.Json;
-using ServerScript;
+using static ServerScript;
 using UnityEngine;
 using UnityEngine.UI;
 using BattleLib.Protocol.Game;
@@ -32,7 +32,7 @@ public class MenuDexController : BasicController
     protected override IEnumerator UpdateData()
     {
         LoadingPanel.SetVisible(true);
-        yield return Server.GetMyDex(Identity.Id, LastServerResponse);
+        yield return ServerScript.Server.GetMyDex(Identity.Id, LastServerResponse);
     }
 
     public void OnSelectItem(DexRequestResponse.DexEntry Item)

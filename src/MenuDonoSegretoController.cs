@@ -2,7 +2,7 @@ using System.Collections;
 using BattleClient.Remote;
 using BattleLib.Protocol.Friends;
 using Newtonsoft.Json;
-using ServerScript;
+using static ServerScript;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -28,7 +28,7 @@ public class MenuDonoSegretoController : BasicController {
     protected override IEnumerator UpdateData()
     {
         LoadingPanel.SetVisible(true);
-        yield return Server.GetDonoSegreto(LastServerResponse);
+        yield return ServerScript.Server.GetDonoSegreto(LastServerResponse);
     }
 
     protected override IEnumerator UpdateUI()
@@ -123,7 +123,7 @@ public class MenuDonoSegretoController : BasicController {
 
     IEnumerator MakeRequestCoroutine(DonoSegretoRequest request)
     {
-        yield return Server.PostDonoSegreto(request, LastServerResponse); 
+        yield return ServerScript.Server.PostDonoSegreto(request, LastServerResponse); 
         // ClearUI runs before UpdateUI, so the code shows "NON DISPONIBILE" until the response
         // text is applied.
         ClearUI();

@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using BattleClient.Remote;
-using BattleClient.Remote.ServerMessage;
 using BattleLib.Protocol;
 using BattleLib.Protocol.Game;
-using BattleLib.Protocol.Game.Event;
 using Newtonsoft.Json;
-using ServerScript;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;

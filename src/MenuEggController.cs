@@ -1,12 +1,11 @@
 using System;
 using System.Collections;
 using BattleClient.Remote;
-using BattleClient.UI;
 using BattleLib.Core;
 using BattleLib.Core.Entities;
 using BattleLib.Protocol.Game;
 using Newtonsoft.Json;
-using ServerScript;
+using static ServerScript;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -72,7 +71,7 @@ public class MenuEggController : BasicController {
             LoadingPanel.SetVisible(true);
             ServerResponseHolder<EggProtocolResponse> response = new ServerResponseHolder<EggProtocolResponse>();
 
-            yield return Server.EggOperation(new EggProtocolRequest
+            yield return ServerScript.Server.EggOperation(new EggProtocolRequest
             {
                 Action = EggProtocolRequest.ActionEnum.INSPECT,
                 ID = this.EggId
@@ -96,7 +95,7 @@ public class MenuEggController : BasicController {
 
         ServerResponseHolder<EggProtocolResponse> serverResponse = new ServerResponseHolder<EggProtocolResponse>();
 
-        yield return Server.EggOperation(new EggProtocolRequest
+        yield return ServerScript.Server.EggOperation(new EggProtocolRequest
         {
             ID = this.EggId,
             Action = EggProtocolRequest.ActionEnum.REQUEST_HATCH

@@ -1,12 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using BattleClient.Remote;
-using BattleClient.UI;
 using BattleLib.Core;
 using BattleLib.Core.Entities;
 using BattleLib.Protocol.Game;
 using Newtonsoft.Json;
-using ServerScript;
+using static ServerScript;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,7 +30,7 @@ public class MenuEggsBagController : BasicController {
         LoadingPanel.SetVisible(true);
         ServerResponseHolder<List<Egg>> response = new ServerResponseHolder<List<Egg>>();
 
-        yield return Server.GetEggBag(Identity.Id, response);
+        yield return ServerScript.Server.GetEggBag(Identity.Id, response);
 
         LastServerResponse = response;
     }

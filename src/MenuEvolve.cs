@@ -4,7 +4,7 @@ using BattleClient.Remote;
 using BattleLib.Protocol;
 using BattleLib.Protocol.Game;
 using Newtonsoft.Json;
-using ServerScript;
+using static ServerScript;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -49,7 +49,7 @@ public class MenuEvolve : BasicController
 			LoadingPanel.SetVisible(true);
 			SetMessage("Qualcuno può evolversi, resta in attesa per non perdere questa occasione!");
 			this.LastServerResponse = new  ServerResponseHolder<EvolutionStateResponse>();
-			yield return Server.GetEvolveState(new EvolutionStateRequest { Id = MonsterId }, this.LastServerResponse);
+			yield return ServerScript.Server.GetEvolveState(new EvolutionStateRequest { Id = MonsterId }, this.LastServerResponse);
 		} else {
 			this.LastServerResponse = new  ServerResponseHolder<EvolutionStateResponse>();
 			this.LastServerResponse.Error = string.Empty;
@@ -120,7 +120,7 @@ public class MenuEvolve : BasicController
 		
 		// The chosen evolution is identified to the server by its sprite value turned into a
 		// string.
-		yield return Server.RequestEvolution(this.MonsterId, LastServerResponse.Data.Nexts[NextIndex].Sprite.ToString(), serverResponse);
+		yield return ServerScript.Server.RequestEvolution(this.MonsterId, LastServerResponse.Data.Nexts[NextIndex].Sprite.ToString(), serverResponse);
 
 		if(serverResponse == null || serverResponse.IsError())
 		{

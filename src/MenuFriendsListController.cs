@@ -1,4 +1,3 @@
-using ServerScript;
 using BattleLib.Protocol.Friends;
 using BattleClient.Remote;
 using System.Collections;

@@ -1,7 +1,6 @@
 using BattleClient.Remote;
 using BattleLib.Core.Events;
 using Newtonsoft.Json;
-using ServerScript;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,11 +1,10 @@
 using System;
 using System.Collections;
 using BattleClient.Remote;
-using BattleClient.Remote.ServerMessage;
 using BattleLib.Protocol;
 using BattleLib.Protocol.Game;
 using Newtonsoft.Json;
-using ServerScript;
+using static ServerScript;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -57,7 +56,7 @@ public class MenuGymController : BasicController
             Level = this.RequestLevel
 		};
 
-        yield return Server.EntityRPC("Gym", this.EntityId, request, response);
+        yield return ServerScript.Server.EntityRPC("Gym", this.EntityId, request, response);
 
         LastServerResponse = response;
 	}
@@ -88,7 +87,7 @@ public class MenuGymController : BasicController
             Level = this.RequestLevel
         };
 
-        yield return Server.EntityRPC("Gym", this.EntityId, request, response);
+        yield return ServerScript.Server.EntityRPC("Gym", this.EntityId, request, response);
 
         // IsExiting is cleared before the error path waits, so a new exit can start during that
         // 4-second wait.

@@ -6,8 +6,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using Newtonsoft.Json;
 using BattleClient.Remote;
-using ServerScript;
-using BattleLib.Utility;
+using static ServerScript;
 using BattleLib.Protocol.RPC;
 using BattleLib.Protocol.Game;
 using System;
@@ -64,7 +63,7 @@ public class MenuMultiRoomDungeon : BasicController
             Code = InstanceCode + string.Empty
         };
 
-        yield return Server.EntityRPC<MultiRoomDungeonProtocolResponse>(EntityType, EntityId, request, response);
+        yield return ServerScript.Server.EntityRPC<MultiRoomDungeonProtocolResponse>(EntityType, EntityId, request, response);
         // The flag is cleared as soon as the server answers, so a new exit can start while the
         // four-second wait below is still running.
         IsExiting = false;
@@ -112,7 +111,7 @@ public class MenuMultiRoomDungeon : BasicController
             DoorId = DoorId
         };
 
-        yield return Server.EntityRPC<MultiRoomDungeonProtocolResponse>(EntityType, EntityId, request, response);
+        yield return ServerScript.Server.EntityRPC<MultiRoomDungeonProtocolResponse>(EntityType, EntityId, request, response);
         isOpeningDoor = false;
 
         if (response.IsError())
@@ -235,7 +234,7 @@ public class MenuMultiRoomDungeon : BasicController
             Code = string.Empty + InstanceCode
         };
 
-        yield return Server.EntityRPC<MultiRoomDungeonProtocolResponse>(EntityType, EntityId, request, response);
+        yield return ServerScript.Server.EntityRPC<MultiRoomDungeonProtocolResponse>(EntityType, EntityId, request, response);
         // UpdateUI depends on this holder, including when it contains an error.
         LastServerResponse = response;
     }
@@ -456,7 +455,7 @@ public class MenuMultiRoomDungeon : BasicController
             };
 
             ServerResponseHolder<MultiRoomDungeonProtocolResponse> response = new ServerResponseHolder<MultiRoomDungeonProtocolResponse>();
-            yield return Server.EntityRPC<MultiRoomDungeonProtocolResponse>(UseThisEntityType, UseThisEntityId, request, response);
+            yield return ServerScript.Server.EntityRPC<MultiRoomDungeonProtocolResponse>(UseThisEntityType, UseThisEntityId, request, response);
 
             holder.Error = response.Error;
             holder.ErrorCode = response.ErrorCode;

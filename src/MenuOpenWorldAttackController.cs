@@ -4,8 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;
 using BattleClient.Remote;
-using ServerScript;
-using BattleLib.Utility;
+using static ServerScript;
 using BattleLib.Protocol.RPC;
 
 /// <summary>
@@ -34,7 +33,7 @@ public class MenuOpenWorldAttackController : BasicController
         ServerResponseHolder<OpenWorldAttackResponse> response = new ServerResponseHolder<OpenWorldAttackResponse>();
         OpenWorldAttackRequest request = new OpenWorldAttackRequest();
 
-        yield return Server.EntityRPC<OpenWorldAttackResponse>(EntityType, EntityId, request, response);
+        yield return ServerScript.Server.EntityRPC<OpenWorldAttackResponse>(EntityType, EntityId, request, response);
 
         LastServerResponse = response;
     }

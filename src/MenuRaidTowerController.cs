@@ -1,21 +1,15 @@
 using System.Collections;
 using UnityEngine;
 using BattleLib.Core;
-using BattleLib.Logic.Pve;
 using BattleLib.Protocol.Game;
 using System;
-using BattleLib.Core.Match;
 using BattleClient.Remote;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using BattleLib.Protocol.UserIdentity;
-using BattleLib.Protocol.Game.RTE;
-using BattleServer.Core.Manager;
 using System.Linq;
-using BattleServer.Core.Network;
-using ServerScript;
-using ServerScript.Hubs;
+using static ServerScript;
 using BattleServer.Core.RTE;
 using BattleServer.Core.RTE.Commands;
 
@@ -107,7 +101,7 @@ public class MenuRaidTowerController : BasicController
 		SetMessage("Sto uscendo, ci vorra solo un attimo ... ");
 
 		var response = new ServerResponseHolder<BattleTowerResponse>();
-		yield return Server.EntityRPC<BattleTowerResponse>(EntityType, EntityId, new BattleTowerRequest()
+		yield return ServerScript.Server.EntityRPC<BattleTowerResponse>(EntityType, EntityId, new BattleTowerRequest()
 		{
 			Action = BattleTowerRequest.ActionEnum.Exit
 		}, response);
@@ -169,7 +163,7 @@ public class MenuRaidTowerController : BasicController
 			{
 				this.pollingTick = 0;
 				UpdateIcon.gameObject.SetActive(true);
-				yield return Server.EntityRPC<RaidTowerResponse>(EntityType, EntityId, new RaidTowerRequest()
+				yield return ServerScript.Server.EntityRPC<RaidTowerResponse>(EntityType, EntityId, new RaidTowerRequest()
 				{
 					Action = RaidTowerRequest.ActionEnum.Inspect
 				}, LastServerResponse);
@@ -192,7 +186,7 @@ public class MenuRaidTowerController : BasicController
 	protected override IEnumerator UpdateData()
 	{
 		LoadingPanel.SetVisible(true);
-		yield return Server.EntityRPC<RaidTowerResponse>(EntityType, EntityId, new RaidTowerRequest()
+		yield return ServerScript.Server.EntityRPC<RaidTowerResponse>(EntityType, EntityId, new RaidTowerRequest()
 		{
 			Action = RaidTowerRequest.ActionEnum.Inspect
 		}, LastServerResponse);
@@ -401,7 +395,7 @@ public class MenuRaidTowerController : BasicController
 			Action = action,
 			Data = data
 		};
-		yield return Server.EntityRPC<RaidTowerResponse>(EntityType, EntityId, request, this.LastServerResponse);
+		yield return ServerScript.Server.EntityRPC<RaidTowerResponse>(EntityType, EntityId, request, this.LastServerResponse);
 
 		ClearUI();
 		yield return UpdateUI();

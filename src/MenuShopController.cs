@@ -3,7 +3,6 @@ using BattleLib.Core;
 using BattleLib.Protocol.Game;
 using BattleLib.Protocol.RPC;
 using Newtonsoft.Json;
-using RPGCore;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,7 @@ using BattleClient.Remote;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;
-using ServerScript;
+using static ServerScript;
 
 /// <summary>
 /// Lets the player pick how often wild creatures appear: one of "min", "mid" or "max".
@@ -29,7 +29,7 @@ public class MenuSpawnController : BasicController
 		LoadingPanel.SetVisible(true);
 		// A fresh holder per load so an earlier error does not persist into the new request.
 		LastServerResponse = new ServerResponseHolder<Dictionary<string, string>>();
-		yield return Server.GetSpawnConfig(Identity.Id, LastServerResponse);
+		yield return ServerScript.Server.GetSpawnConfig(Identity.Id, LastServerResponse);
 	}
 
 	protected override IEnumerator UpdateUI()
@@ -84,7 +84,7 @@ public class MenuSpawnController : BasicController
 		var response = new ServerResponseHolder<Dictionary<string, string>>();
 		// On success the returned config replaces the stored one and buttons are restyled without
 		// a second fetch.
-		yield return Server.SetSpawnConfig("me", level, response);
+		yield return ServerScript.Server.SetSpawnConfig("me", level, response);
 
 		if (response.IsError())
         {

@@ -1,8 +1,6 @@
 using BattleClient.Remote;
 using BattleLib.Core;
-using BattleLib.Libs.RPGame;
 using Newtonsoft.Json;
-using RPGCore;
 using System;
 using System.Collections;
 using System.Collections.Generic;

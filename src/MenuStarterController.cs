@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using BattleClient.Remote;
 using UnityEngine.SceneManagement;
 using BattleLib.Protocol.UserIdentity;
-using ServerScript;
+using static ServerScript;
 
 /// <summary>
 /// First-run menu: the new player picks a gender and then a starter; both are needed before the
@@ -102,7 +102,7 @@ public class MenuStarterController : BasicController
 
         var holder = new ServerResponseHolder<Trainer>();
         // Species is sent as a string id together with the chosen gender.
-        yield return Server.SelectStarter(new StarterRequest()
+        yield return ServerScript.Server.SelectStarter(new StarterRequest()
         {
             Id = this.SelectedStarter.Species + string.Empty,
             Sex = this.SelectedSex
@@ -126,7 +126,7 @@ public class MenuStarterController : BasicController
 	protected override IEnumerator UpdateData()
 	{
 		ShowAlert("Attendere\nSto ottenendo gli starter per te ...", "Attenzione");
-		yield return Server.GetStarters(LastServerResponse);
+		yield return ServerScript.Server.GetStarters(LastServerResponse);
     }
 
 

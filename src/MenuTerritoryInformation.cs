@@ -1,7 +1,6 @@
 using BattleClient.Remote;
 using BattleLib.Protocol.Game;
 using Newtonsoft.Json;
-using RPGCore;
 using System.Collections;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using BattleClient.Remote;
 using BattleLib.Protocol.RPC;
 using BattleLib.Protocol.Invite;
 
-using Unity;
 using Newtonsoft.Json;
 using UnityEngine.UI;
 using BattleLib.Core;

@@ -7,7 +7,6 @@ using BattleClient.Remote;
 using BattleLib.Protocol.Invite;
 using BattleLib.Core;
 
-using Unity;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
-using BattleLib.Entity;
 using BattleLib.Protocol.RPC;
-using DG.Tweening;
 using System;
 using BattleClient.Remote;
 

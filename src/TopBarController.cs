@@ -1,5 +1,4 @@
 using BattleLib.Remote;
-using BattleLib.Remote.RPC;
 using Mapbox.Unity.Location;
 using UnityEngine;
 using UnityEngine.UI;

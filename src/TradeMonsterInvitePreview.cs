@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BattleClient.Remote;
 using BattleLib.Core;
-using BattleLib.Core.i18n;
 using BattleLib.Protocol.Invite;
 using UnityEngine;
 using UnityEngine.UI;

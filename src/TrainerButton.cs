@@ -1,5 +1,3 @@
-using BattleClient.Models;
-using BattleClient.Scripts;
 using BattleLib.Protocol.Game;
 using BattleLib.Protocol.RPC;
 using System;

@@ -3,11 +3,9 @@ using BattleClient.Remote;
 using BattleLib.Core;
 using BattleLib.Protocol.Friends;
 using BattleLib.Protocol.Invite;
-using BattleLib.Protocol.Trainer;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Unity;
 using UnityEngine;
 using UnityEngine.UI;
 

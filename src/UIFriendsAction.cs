@@ -1,4 +1,3 @@
-using ServerScript;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

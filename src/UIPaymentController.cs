@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using BattleClient.Remote;
 using BattleLib.Protocol.Game;
-using ServerScript;
+using static ServerScript;
 
 public class UIPaymentController : MonoBehaviour
 {
@@ -85,7 +85,7 @@ public class UIPaymentController : MonoBehaviour
         Alert.SetVisible(true);
         Alert.Set("Sto pagando, solo un momento!", "Attenzione");
         var response = new ServerResponseHolder<PayoutInformationRequest>();
-        yield return Server.MakePaymentToPaymentRequest(PayoutInformation.Id, response);
+        yield return ServerScript.Server.MakePaymentToPaymentRequest(PayoutInformation.Id, response);
         if(response.IsError())
         {
             SystemAudio.Instance.PlayBuzzer();

@@ -1,4 +1,4 @@
-using ServerScript;
+using static ServerScript;
 using System.Collections;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ServerScript;
+using static ServerScript;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

@@ -384,7 +384,7 @@ namespace BattleSystem
                 // CurrentTurn is zeroed while the base step runs and put back afterwards.
                 BattleLogic.Singleton.CurrentTurn = 0;
 
-                Transform[] entities = BattleLogic.Singleton.EntitiesTransform();
+                var entities = BattleLogic.Singleton.EntitiesTransform();
 
 
                 foreach (Transform e in entities)

@@ -1,5 +1,4 @@
 using BattleLib;
-using BattleServer.Data;
 using System;
 
 namespace BattleServer.Remote.Data

@@ -1,5 +1,4 @@
 using BattleLib;
-using BattleServer.Data;
 using System;
 using System.Collections.Generic;
 

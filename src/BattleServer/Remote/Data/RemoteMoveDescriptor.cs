@@ -1,4 +1,3 @@
-using BattleLib.Data;
 using System;
 using static BattleLib.Core.Move;
 

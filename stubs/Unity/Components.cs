@@ -1,0 +1,125 @@
+// Stand-in for the Unity engine: the rendering, audio, animation and physics components. They hold
+// their settings and draw, play and simulate nothing.
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+
+        public int sortingOrder { get; set; }
+
+        public Material material { get; set; }
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+
+        public Color color { get; set; } = Color.white;
+    }
+
+    public sealed class MeshRenderer : Renderer
+    {
+    }
+
+    public sealed class Light : Behaviour
+    {
+        public float intensity { get; set; } = 1f;
+    }
+
+    public sealed class Camera : Behaviour
+    {
+        public float orthographicSize { get; set; } = 5f;
+
+        // The first enabled camera tagged "MainCamera".
+        public static Camera main
+        {
+            get
+            {
+                return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
+            }
+        }
+    }
+
+    // No animations are played: triggers and parameters are kept, no animation event is raised.
+    public sealed class Animator : Behaviour
+    {
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public void SetTrigger(string name)
+        {
+        }
+
+        public void SetBool(string name, bool value)
+        {
+        }
+
+        public void SetInteger(string name, int value)
+        {
+        }
+    }
+
+    public sealed class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+
+        public int particleCount
+        {
+            get { return 0; }
+        }
+
+        public void Play()
+        {
+            isPlaying = true;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+
+        public void Clear()
+        {
+        }
+    }
+
+    public sealed class ParticleSystemRenderer : Renderer
+    {
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+
+        public bool loop { get; set; }
+
+        public float volume { get; set; } = 1f;
+
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = clip != null;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
+    public sealed class Canvas : Behaviour
+    {
+    }
+}

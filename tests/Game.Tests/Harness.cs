@@ -1,0 +1,201 @@
+// Starts the game-server stand-in and the built game as a player starts them, feeds the game the
+// Player's commands and reads what its `screen` shows and what the stand-in received.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    internal static class Built
+    {
+        // The repository root and the configuration these tests were built with.
+        internal static readonly string Root = FindRoot();
+        internal static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+
+        private static string FindRoot()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "Game.csproj")))
+            {
+                dir = dir.Parent;
+            }
+            return dir.FullName;
+        }
+
+        internal static Process Start(string dll, string args, Action<ProcessStartInfo> setup = null)
+        {
+            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args)
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false
+            };
+            setup?.Invoke(info);
+            return Process.Start(info);
+        }
+    }
+
+    internal sealed class StandIn : IDisposable
+    {
+        private static readonly HttpClient Http = new HttpClient();
+        private readonly Process process;
+        internal readonly string Url;
+
+        internal StandIn()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://127.0.0.1:" + port;
+            string dll = Path.Combine(Built.Root, "stubs", "GameServer", "bin", Built.Configuration, "net10.0", "GameServer.dll");
+            process = Built.Start(dll, "--port " + port);
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.Contains("listening"))
+            {
+            }
+            if (line == null)
+            {
+                Assert.Fail("the stand-in did not start: " + process.StandardError.ReadToEnd());
+            }
+            process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+        }
+
+        internal void Reply(string key, string body, int status = 200, string method = null)
+        {
+            string query = "?status=" + status + (method == null ? string.Empty : "&method=" + method);
+            Http.PutAsync(Url + "/standin/reply/" + key + query, new StringContent(body)).Result.EnsureSuccessStatusCode();
+        }
+
+        // What the stand-in received on one route (a path, or an RTE command's name).
+        internal JsonElement[] Requests(string route)
+        {
+            string json = Http.GetStringAsync(Url + "/standin/requests").Result;
+            return JsonDocument.Parse(json).RootElement.EnumerateArray().Where(r => r.GetProperty("Route").GetString() == route).ToArray();
+        }
+
+        internal void Push(string command)
+        {
+            Http.PostAsync(Url + "/standin/push", new StringContent(command)).Result.EnsureSuccessStatusCode();
+        }
+
+        public void Dispose()
+        {
+            process.Kill(true);
+            process.WaitForExit();
+        }
+    }
+
+    internal sealed class GameRun : IDisposable
+    {
+        private readonly Process process;
+        private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        private readonly StringBuilder output = new StringBuilder();
+        internal readonly string DataPath;
+
+        internal GameRun(StandIn standIn, string scene, string dataPath = null, params (string Name, string Value)[] settings)
+        {
+            DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-data").FullName;
+            string dll = Path.Combine(Built.Root, "bin", Built.Configuration, "net10.0", "Game.dll");
+            process = Built.Start(dll, "--scene " + scene + " --server " + standIn.Url + " --timescale 4", info =>
+            {
+                info.Environment["UNITY_DATA_PATH"] = DataPath;
+                foreach (var s in settings)
+                {
+                    info.Environment[s.Name] = s.Value;
+                }
+            });
+            new Thread(() =>
+            {
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null)
+                {
+                    lock (output)
+                    {
+                        output.AppendLine(line);
+                    }
+                    lines.Add(line);
+                }
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+            process.StandardError.BaseStream.CopyToAsync(Stream.Null);
+        }
+
+        internal string Output
+        {
+            get
+            {
+                lock (output)
+                {
+                    return output.ToString();
+                }
+            }
+        }
+
+        internal void Send(string command)
+        {
+            process.StandardInput.WriteLine(command);
+            process.StandardInput.Flush();
+        }
+
+        // What the game shows now: one line an active object (path, then its texts, fields and
+        // buttons), each line between two newlines.
+        internal string Screen()
+        {
+            Send("screen");
+            var screen = new StringBuilder("\n");
+            bool inside = false;
+            foreach (string line in lines.GetConsumingEnumerable())
+            {
+                if (line == "--- screen ---")
+                {
+                    inside = true;
+                    screen.Clear().Append('\n');
+                }
+                else if (line == "--- end ---" && inside)
+                {
+                    return screen.ToString();
+                }
+                else if (inside)
+                {
+                    screen.AppendLine(line);
+                }
+            }
+            return screen.ToString();
+        }
+
+        // Looks at the screen until it shows the text; fails after the given seconds.
+        internal string WaitFor(string text, double seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            string screen;
+            while (!(screen = Screen()).Contains(text))
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "the screen never showed \"" + text + "\":\n" + screen);
+                Thread.Sleep(200);
+            }
+            return screen;
+        }
+
+        public void Dispose()
+        {
+            if (!process.HasExited)
+            {
+                process.Kill(true);
+            }
+            process.WaitForExit();
+        }
+    }
+}

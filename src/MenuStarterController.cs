@@ -168,7 +168,7 @@ public class MenuStarterController : BasicController
 		}
 
         this.SexPanel.Show();
-        this.TalkSystem.Open(OpeningDialog);
+        TalkSystem.Open(OpeningDialog);
     }
 
 	public override void SetDataForUI(string data)

@@ -102,6 +102,34 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal volatile bool done;
+        private Action<AsyncOperation> handlers;
+
+        // A handler added after the end runs at once.
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (done)
+                {
+                    value(this);
+                }
+                else
+                {
+                    handlers += value;
+                }
+            }
+            remove
+            {
+                handlers -= value;
+            }
+        }
+
+        internal void Complete()
+        {
+            done = true;
+            handlers?.Invoke(this);
+            handlers = null;
+        }
 
         public bool isDone
         {

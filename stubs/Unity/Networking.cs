@@ -37,6 +37,23 @@ namespace UnityEngine.Networking
         }
     }
 
+    public sealed class DownloadHandlerBuffer : DownloadHandler
+    {
+    }
+
+    public class UploadHandler
+    {
+        internal byte[] bytes;
+    }
+
+    public sealed class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data)
+        {
+            bytes = data;
+        }
+    }
+
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
         public static Texture2D GetContent(UnityWebRequest www)
@@ -64,6 +81,11 @@ namespace UnityEngine.Networking
         public string method { get; set; }
 
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
+
+        public UploadHandler uploadHandler
+        {
+            set { content = new ByteArrayContent(value.bytes); }
+        }
 
         public long responseCode { get; private set; }
 

@@ -17,10 +17,21 @@ namespace UnityEngine
         private string objectName;
         internal bool destroyed;
 
+        // A component's name is its object's name.
         public string name
         {
-            get { return objectName ?? string.Empty; }
-            set { objectName = value; }
+            get { return this is Component c && c.gameObjectValue != null ? c.gameObjectValue.name : objectName ?? string.Empty; }
+            set
+            {
+                if (this is Component c && c.gameObjectValue != null)
+                {
+                    c.gameObjectValue.name = value;
+                }
+                else
+                {
+                    objectName = value;
+                }
+            }
         }
 
         public int GetInstanceID()
@@ -313,10 +324,12 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
+        // An Animator is not made: with one, a UIToggler waits for animation events that nothing
+        // plays, so a scene adds one only where the code needs it.
         public Component GetComponent(Type type)
         {
             Component c = GetComponentHere(type);
-            if (c == null && sceneMade && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            if (c == null && sceneMade && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Animator))
             {
                 c = AddComponent(type);
                 Player.Wire(c);

@@ -32,6 +32,8 @@ namespace UnityEngine.UI
     {
         private string value = string.Empty;
 
+        public FontStyle fontStyle { get; set; }
+
         public string text
         {
             get { return value; }
@@ -176,6 +178,14 @@ namespace UnityEngine.UI
 
 namespace UnityEngine
 {
+    public enum FontStyle
+    {
+        Normal,
+        Bold,
+        Italic,
+        BoldAndItalic
+    }
+
     public struct UIVertex
     {
         public Color color;

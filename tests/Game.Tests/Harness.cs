@@ -189,6 +189,17 @@ namespace Game.Tests
             return screen;
         }
 
+        // Waits until the game's log shows the text; fails after the given seconds.
+        internal void WaitForLog(string text, double seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!Output.Contains(text))
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "the log never showed \"" + text + "\":\n" + Output);
+                Thread.Sleep(100);
+            }
+        }
+
         public void Dispose()
         {
             if (!process.HasExited)

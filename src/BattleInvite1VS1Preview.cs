@@ -98,7 +98,7 @@ public class BattleInvite1VS1Preview : BasicController
             // above.
             _lastUrl = null;
             yield return new WaitForSeconds(3f);
-            this.StartCoroutine("SetImage", URL);
+            this.StartCoroutine("SetImageCoroutine", URL);
         }
         else
         {

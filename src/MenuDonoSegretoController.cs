@@ -50,7 +50,7 @@ public class MenuDonoSegretoController : BasicController {
         }
         else
         {
-            if (LastServerResponse.Data.Result == DonoSegretoResponse.RedeemEnum.None)
+            if (LastServerResponse.Data.Result == DonoSegretoResponse.RedeemEnum.CodeNotFound)
             {
                 SetMessage("Il codice da te inserito non è valido");
             }

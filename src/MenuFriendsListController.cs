@@ -71,7 +71,7 @@ public class MenuFriendsListController : BasicController {
             yield break;
         }
 
-        if (LastServerResponse.Data.Response != global::BattleLib.Protocol.Chats.ResponseCodeType.OK)
+        if (LastServerResponse.Data.Response != FriendsResponse.ResponseEnum.OK)
         {
             base.SetMessage(LastServerResponse.Data.Message);
             yield return new WaitForSeconds(4f);
@@ -128,7 +128,7 @@ public class MenuFriendsListController : BasicController {
                 continue;
             }
 
-            if (response.Data.Response != global::BattleLib.Protocol.Chats.ResponseCodeType.OK)
+            if (response.Data.Response != FriendsResponse.ResponseEnum.OK)
             {
                 continue;
             }

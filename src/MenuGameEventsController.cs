@@ -37,7 +37,7 @@ public class MenuGameEventsController:BasicController
     }
 
 	/// <summary>
-	/// Ignored unless the event has started and is not finished. Only OpenMenuEntityTarget actions
+	/// Ignored unless the event has started and is not finished. Only OpenEntity actions
 	/// do anything.
 	/// </summary>
 	public void OnSelectItem(Transform obj, GameEvent Item)
@@ -49,7 +49,7 @@ public class MenuGameEventsController:BasicController
 
         if (Item.Action != null)
         {
-            if (Item.Action.Action == global::BattleLib.Core.Events.GameEventActionJson.ActionEnum.OpenMenuEntityTarget)
+            if (Item.Action.Action == GameEvent.ActionDefinition.ActionTypeEnum.OpenEntity)
             {
                 // A MenuEntityPreview directly under this menu is preferred. Otherwise the one
                 // referenced by the main camera's FollowCamera is used.

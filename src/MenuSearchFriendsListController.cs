@@ -89,7 +89,7 @@ public class MenuSearchFriendsListController : BasicController {
 			yield break;
 		}
 
-		if (LastServerResponse.Data.Response != SearchFriendsResponse.ResponseEnum.Ok) {
+		if (LastServerResponse.Data.Response != SearchFriendsResponse.ResponseEnum.OK) {
 			SetMessage(LastServerResponse.Data.Message);
 			yield return new WaitForSeconds(4f);
 			MenuToggler.SetVisible(false);

@@ -15,8 +15,7 @@ public class MonsterEntityMarker : SpriteEntityMarker {
 		if (col != null) {
 			col.enabled = false;
 		}
-		// DontRequireReceiver avoids an error when no component handles OnLeaveMap.
-		SendMessage("OnLeaveMap", null, SendMessageOptions.DontRequireReceiver);
+		RaiseOnLeaveMap();
 		if (Animator.isActiveAndEnabled) {
 			Animator.SetTrigger("Leaving");
 		}

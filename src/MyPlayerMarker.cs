@@ -20,6 +20,8 @@ public class MyPlayerMarker : MonoBehaviour
             UserPlate = FindObjectOfType<UIUserPlate>();
         if (ServerScript.Identity == null && UserPlate != null)
             UserPlate.gameObject.SetActive(false);
+        if (ServerScript.Identity != null && OnPlayerReady != null)
+            OnPlayerReady();
     }
     private void OnEnable()
     {

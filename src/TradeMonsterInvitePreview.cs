@@ -111,7 +111,7 @@ public class TradeMonsterInvitePreview : BasicController
             // download again.
             _lastUrl = null;
             yield return new WaitForSeconds(3);
-            StartCoroutine("SetImage", URL);
+            StartCoroutine("SetImageCoroutine", URL);
         }
         else
         {

@@ -144,7 +144,7 @@ public class TrainerPreviewPanel : GenericEntityPreviewPanel
 
                 LoadingPanel.SetVisible(false);
             }
-            else if (holder.Data.Response == FriendResponseStatus.Refused)
+            else if (holder.Data.Response == FriendsResponse.ResponseEnum.OK)
             {
                 UpdateFriends(false);
                 
@@ -328,8 +328,8 @@ public class TrainerPreviewPanel : GenericEntityPreviewPanel
             // call.
             _lastUrl = null;
             yield return new WaitForSeconds(3);
-            // The retry is started by the method name "SetImage" after a 3-second wait.
-            StartCoroutine("SetImage", URL);
+            // The retry is started by the method name "SetImageCoroutine" after a 3-second wait.
+            StartCoroutine("SetImageCoroutine", URL);
             yield break;
         }
         else

@@ -28,6 +28,10 @@ namespace Host
                 }
             }
             Player.Version = "1.0.0";
+            // The screens a scene's wiring adds start hidden, until the code shows them.
+            Player.StartsHidden = t => typeof(BasicController).IsAssignableFrom(t) || typeof(UIToggler).IsAssignableFrom(t)
+                || t == typeof(UIPaymentController) || t == typeof(WebCamPhotoCamera) || t == typeof(YesNoQuestion)
+                || t == typeof(UIMoveDetailsMenu) || t == typeof(UIDexMenu);
             Player.MapUrl("https://game-assets.example", Scenes.ServerAddress);
             Scenes.Register();
             return Player.Run(scene, timeScale);

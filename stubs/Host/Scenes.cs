@@ -1,6 +1,9 @@
 // The scenes of the game, standing in for the saved Unity scenes that are not here: each builder
 // names a scene's root objects, their components, tags and the values a scene holds. The engine
 // stand-in wires the remaining fields (see README.md).
+using System.Collections.Generic;
+using Mapbox.Unity.Location;
+using Mapbox.Unity.Map;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,6 +19,7 @@ namespace Host
             Player.AddScene("Login", Login);
             Player.AddScene("CreatePlayer", CreatePlayer);
             Player.AddScene("MapScene", MapScene);
+            Player.AddScene("Preload", Preload);
         }
 
         private static T Add<T>(string name, Transform parent = null) where T : Component
@@ -28,12 +32,29 @@ namespace Host
             return go.AddComponent<T>();
         }
 
-        // A menu shows and hides through the UIToggler on its own object.
-        private static T Menu<T>(string name, Transform parent = null) where T : BasicController
+        // A menu shows and hides through the UIToggler on its own object; a menu of the map starts
+        // hidden.
+        private static T Menu<T>(string name, Transform parent = null, bool hidden = false) where T : BasicController
         {
             T menu = Add<T>(name, parent);
             menu.MenuToggler = menu.gameObject.AddComponent<UIToggler>();
+            if (hidden)
+            {
+                Add<Button>("Close", menu.transform).onClick.AddListener(menu.MenuToggler.Hide);
+                menu.gameObject.SetActive(false);
+            }
             return menu;
+        }
+
+        // A prefab whose root holds these components.
+        private static Transform Prefab(string name, params System.Type[] components)
+        {
+            GameObject prefab = Player.Prefab(name);
+            foreach (System.Type c in components)
+            {
+                prefab.AddComponent(c);
+            }
+            return prefab.transform;
         }
 
         // The dialogue box prefab: its text sits two levels under the box, which pages by the
@@ -47,6 +68,12 @@ namespace Host
             talk.UITextParent.SetParent(frame, false);
             talk.UIText = Add<Text>("UIText", talk.UITextParent);
             return talk;
+        }
+
+        // A short stop on the way to the map.
+        private static void Preload()
+        {
+            Add<PreloadScript>("Preload");
         }
 
         // The first scene: it checks the version and downloads the asset bundles, then loads Login.
@@ -75,9 +102,86 @@ namespace Host
             menu.OpeningDialog.Message = "Ciao @Name! Scegli se sei un ragazzo o una ragazza, poi il tuo primo compagno di avventura.";
         }
 
+        // The map: the world around the player, its markers and menus.
         private static void MapScene()
         {
-            new GameObject("RootMapScene");
+            Add<ServerScript>("ServerScript").Host = ServerAddress;
+            Transform root = new GameObject("RootMapScene").transform;
+
+            var map = Add<AbstractMap>("Map", root);
+            map.InitializeOnStart = false;
+            map.gameObject.AddComponent<LocationTileProvider>().UseTransformLocationProvider = true;
+            Add<LocationProviderFactory>("LocationProviderFactory", root);
+            var picker = Add<PositionPicker>("PositionPicker", root);
+            picker.enabled = false;
+            var pickerToggle = Add<Toggle>("PositionPickerToggle", root);
+            pickerToggle.isOn = false;
+            pickerToggle.onValueChanged.AddListener(on => picker.enabled = on);
+
+            var player = new GameObject("Player") { tag = "Player" };
+            player.transform.SetParent(root, false);
+            player.AddComponent<SpriteEntityMarker>();
+            player.AddComponent<MyPlayerMarker>();
+            Add<Light>("PlayerLight", player.transform);
+            Add<Light>("Sun", root).tag = "Sun";
+            Add<UIUserPlate>("UserPlate", root);
+            Add<MapWaiter>("MapWaiter", root);
+            Add<TopBarController>("TopBar", root);
+            Add<UINotifiesBadge>("NotifiesBadge", root).gameObject.SetActive(false);
+            Add<FlashBadgesController>("FlashBadges", root);
+
+            var preview = Menu<MenuEntityPreview>("MenuEntityPreview", root, true);
+            preview.MonsterPanel = Menu<MonsterPreviewPanel>("MonsterPanel", preview.transform, true);
+            preview.HospitalPanel = Menu<HospitalPreviewPanel>("HospitalPanel", preview.transform, true);
+            preview.MarketPanel = Menu<MarketPreviewPanel>("MarketPanel", preview.transform, true);
+            preview.GymPanel = Menu<GymPreviewPanel>("GymPanel", preview.transform, true);
+            preview.LeaguePanel = Menu<LeaguePreviewPanel>("LeaguePanel", preview.transform, true);
+            preview.DungeonPanel = Menu<DungeonPreviewPanel>("DungeonPanel", preview.transform, true);
+            preview.MultiRoomDungeonPanel = Menu<GenericEntityPreviewPanel>("MultiRoomDungeonPanel", preview.transform, true);
+            preview.TrainerPanel = Menu<TrainerPreviewPanel>("TrainerPanel", preview.transform, true);
+            preview.PokestopPanel = Menu<PokestopPreviewPanel>("PokestopPanel", preview.transform, true);
+            preview.BattleTowerPanel = Menu<BattleTowerPreviewPanel>("BattleTowerPanel", preview.transform, true);
+            preview.RaidTowerPanel = Menu<RaidTowerPreviewPanel>("RaidTowerPanel", preview.transform, true);
+
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.transform.SetParent(root, false);
+            camera.AddComponent<Camera>();
+            var follow = camera.AddComponent<FollowCamera>();
+            follow.EntityPreviewMenu = preview;
+            follow.Target = player.transform;
+
+            var updater = Add<GameViewUpdater>("GameViewUpdater", root);
+            Transform marker = Prefab("MarkerPrefab", typeof(SpriteEntityMarker), typeof(Collider));
+            Transform monster = Prefab("MonsterMarkerPrefab", typeof(MonsterEntityMarker), typeof(Collider));
+            updater.MarkerPrefabs = new List<GameViewUpdater.MarkerPrefab>
+            {
+                new GameViewUpdater.MarkerPrefab { BaseType = "Monster", Prefab = monster.GetComponent<EntityMarker>() },
+                new GameViewUpdater.MarkerPrefab { BaseType = string.Empty, Prefab = marker.GetComponent<EntityMarker>() }
+            };
+            updater.NotCovered = Add<Text>("NotCovered", updater.transform).gameObject;
+            updater.NotCovered.GetComponent<Text>().text = "Nessuna copertura in questa zona";
+            updater.NotCovered.SetActive(false);
+            Add<RTEClientComponent>("RTE", root);
+
+            var events = Menu<MenuGameEventsController>("MenuGameEvents", root, true);
+            Add<Button>("ButtonEvents", root).onClick.AddListener(events.Open);
+            Player.Written(events.gameObject);
+            events.ListItemPrefab = Prefab("EventItemPrefab", typeof(UIEventsRow), typeof(Button));
+            events.HeaderItemPrefab = Prefab("HeaderItemPrefab", typeof(Text));
+            var invites = Menu<MenuPendingInvitesController>("MenuPendingInvites", root, true);
+            Add<Button>("ButtonInvites", root).onClick.AddListener(invites.Open);
+            invites.ListItemPrefab = Prefab("InviteItemPrefab", typeof(Button), typeof(Text));
+            Menu<BattleInvite1VS1Preview>("BattleInvite", root, true);
+            Menu<TradeMonsterInvitePreview>("TradeInvite", root, true);
+            Menu<InviteChangeNameController>("ChangeNameInvite", root, true);
+            Menu<MenuTerritoryInformation>("MenuTerritoryInformation", root, true);
+            Menu<MenuOnMapController>("MenuOnMap", root, true).ListItemPrefab = Prefab("OnMapItemPrefab", typeof(UIOnMapRow), typeof(Button));
+
+            var chats = Menu<ChatsMenuController>("MenuChats", root, true);
+            chats.FlashChatPrefab = Prefab("FlashChatPrefab", typeof(FlashChatMessageController));
+            var notifications = Add<ChatNotifications>("ChatNotifications", root);
+            notifications.OnNewChatMessage = new OnChatMessageHandler();
+            notifications.OnNewChatMessage.AddListener(chats.OnNewChatMessage);
         }
     }
 }

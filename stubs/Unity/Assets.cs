@@ -239,6 +239,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        public Texture mainTexture { get; set; }
     }
 
     public sealed class AudioClip : Object

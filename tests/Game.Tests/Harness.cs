@@ -103,6 +103,7 @@ namespace Game.Tests
         private readonly Process process;
         private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
         private readonly StringBuilder output = new StringBuilder();
+        private readonly StringBuilder errors = new StringBuilder();
         internal readonly string DataPath;
 
         internal GameRun(StandIn standIn, string scene, string dataPath = null, params (string Name, string Value)[] settings)
@@ -130,7 +131,34 @@ namespace Game.Tests
                 }
                 lines.CompleteAdding();
             }) { IsBackground = true }.Start();
-            process.StandardError.BaseStream.CopyToAsync(Stream.Null);
+            process.ErrorDataReceived += (sender, e) =>
+            {
+                lock (errors)
+                {
+                    errors.AppendLine(e.Data);
+                }
+            };
+            process.BeginErrorReadLine();
+        }
+
+        // What the game logged as errors.
+        internal string Errors
+        {
+            get
+            {
+                lock (errors)
+                {
+                    return errors.ToString();
+                }
+            }
+        }
+
+        // Signs in with a username and password, as the Login screen's button does.
+        internal void SignIn(string username = "ashketchum", string password = "pikachu1")
+        {
+            Send("type LoginController.txtUsername " + username);
+            Send("type LoginController.txtPassword " + password);
+            Send("call LoginController.StartLogin credentials");
         }
 
         internal string Output
@@ -198,6 +226,13 @@ namespace Game.Tests
                 Assert.True(clock.Elapsed.TotalSeconds < seconds, "the log never showed \"" + text + "\":\n" + Output);
                 Thread.Sleep(100);
             }
+        }
+
+        // Ends the run as the player does, so the settings are written.
+        internal void Quit()
+        {
+            Send("quit");
+            process.WaitForExit(10000);
         }
 
         public void Dispose()

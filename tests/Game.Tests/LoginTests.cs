@@ -12,19 +12,12 @@ namespace Game.Tests
             return JsonDocument.Parse(request.GetProperty("Body").GetString()).RootElement;
         }
 
-        private static void SignIn(GameRun game, string username, string password)
-        {
-            game.Send("type LoginController.txtUsername " + username);
-            game.Send("type LoginController.txtPassword " + password);
-            game.Send("call LoginController.StartLogin credentials");
-        }
-
         [Fact]
         public void SigningInWithUsernameAndPasswordStoresTheTokenAndOpensTheMap()
         {
             using var standIn = new StandIn();
             using var game = new GameRun(standIn, "Login");
-            SignIn(game, "ashketchum", "pikachu1");
+            game.SignIn("ashketchum", "pikachu1");
 
             game.WaitFor("\nRootMapScene\n");
             game.WaitForLog("Benvenuto Ash!");
@@ -32,8 +25,7 @@ namespace Game.Tests
             Assert.Equal(0, login.GetProperty("AccountType").GetInt32());
             Assert.Equal("ashketchum", login.GetProperty("Email").GetString());
             Assert.Equal("pikachu1", login.GetProperty("Password").GetString());
-            game.Send("quit");
-            game.Dispose();
+            game.Quit();
             Assert.Contains("\"login_token\":\"token-ash-2\"", File.ReadAllText(Path.Combine(game.DataPath, "playerprefs.json")));
         }
 
@@ -45,9 +37,9 @@ namespace Game.Tests
             using (var first = new GameRun(standIn, "Login"))
             {
                 dataPath = first.DataPath;
-                SignIn(first, "ashketchum", "pikachu1");
+                first.SignIn("ashketchum", "pikachu1");
                 first.WaitFor("\nRootMapScene\n");
-                first.Send("quit");
+                first.Quit();
             }
 
             using var again = new GameRun(standIn, "Login", dataPath);
@@ -91,7 +83,7 @@ namespace Game.Tests
             game.Send("type LoginController.txtUsername http://127.0.0.1:9");
             game.Send("call ServerConfig.ConfirmFromInput Login/txtUsername");
             game.WaitFor("Login/ServerConfig [Text \"http://127.0.0.1:9\"]");
-            SignIn(game, "ashketchum", "pikachu1");
+            game.SignIn("ashketchum", "pikachu1");
             game.WaitForLog("Si è verificato un errore di connessione.");
             Assert.Empty(standIn.Requests("/api/Login"));
         }
@@ -102,7 +94,7 @@ namespace Game.Tests
             using var standIn = new StandIn();
             standIn.Reply("api/Login", "{\"State\":1,\"IdToken\":\"tok-new\",\"Trainer\":{\"Id\":\"t9\",\"Name\":\"Misty\",\"Squad\":[]}}");
             using var game = new GameRun(standIn, "Login");
-            SignIn(game, "mistywater", "starmie1");
+            game.SignIn("mistywater", "starmie1");
 
             string screen = game.WaitFor("TalkSystem(Clone)/Frame/TextParent/UIText [Text \"Ciao Misty!");
             game.Send("call TalkSystem.NextPage");
@@ -129,11 +121,11 @@ namespace Game.Tests
         {
             using var standIn = new StandIn();
             using var game = new GameRun(standIn, "Login");
-            SignIn(game, "", "pikachu1");
+            game.SignIn("", "pikachu1");
             game.WaitForLog("Il campo username deve essere compilato!");
-            SignIn(game, "ash", "pikachu1");
+            game.SignIn("ash", "pikachu1");
             game.WaitForLog("Il campo username è troppo corto!");
-            SignIn(game, "ashketchum", "pika");
+            game.SignIn("ashketchum", "pika");
             game.WaitForLog("Il campo password è troppo corto!");
             game.Screen();
             Assert.Empty(standIn.Requests("/api/Login"));
@@ -149,7 +141,7 @@ namespace Game.Tests
             foreach (var refusal in refusals)
             {
                 standIn.Reply("api/Login", refusal.Reply, refusal.Status);
-                SignIn(game, "ashketchum", "pikachu1");
+                game.SignIn("ashketchum", "pikachu1");
                 game.WaitForLog(refusal.Message);
                 game.WaitFor("\nLogin\n");
                 game.Send("wait 5");

@@ -133,6 +133,11 @@ namespace BattleClient.Remote
             return Send("UpdateTrainerProfileComplete", request, holder);
         }
 
+        public IEnumerator GetMonsterProfile(string monsterId, ServerResponseHolder<MonsterProfileResponse> holder)
+        {
+            return Send("GetMonsterProfile", new { MonsterId = monsterId }, holder);
+        }
+
         public IEnumerator GetStarters(ServerResponseHolder<List<Monster>> holder)
         {
             return Send("GetStarters", null, holder);
@@ -342,6 +347,11 @@ namespace BattleClient.Remote
         public IEnumerator TryFly(ServerResponseHolder<FlyPlacesResponse> holder)
         {
             return Send("TryFly", null, holder);
+        }
+
+        public IEnumerator GetGameStateView(GameStateViewRequest request, ServerResponseHolder<GameStateViewResponse> holder)
+        {
+            return Send("GetGameStateView", request, holder);
         }
 
         public IEnumerator GetEntityDetails(string entityType, string entityId, ServerResponseHolder<EntityInformationResponse> holder)

@@ -44,7 +44,7 @@ namespace BattleServer.Core.RTE.Commands
                     return;
                 }
 
-                if (string.IsNullOrEmpty(refBattleId))
+                if (!string.IsNullOrEmpty(refBattleId))
                     Globals.SetBattleId(refBattleId);
 
                 viewer.SetTerritory(TileId,tileInformation,true);

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MapTests
+    {
+        private const string Markers = "RootMapScene/GameViewUpdater/Markers/";
+
+        // A real-time command as the server pushes it; every value travels as a string.
+        private static string Command(string name, Dictionary<string, string> parameters)
+        {
+            return JsonSerializer.Serialize(new { Number = 0, Command = name, Params = parameters });
+        }
+
+        private static string Stub(string id, string name, string type)
+        {
+            return JsonSerializer.Serialize(new
+            {
+                Stub = new { Id = id, Name = name, Latitudine = 41.903, Longitude = 12.497, OverworldSprite = "Buildings/x.png", BaseType = type },
+                OnlineTill = "2099-01-01T00:00:00Z"
+            });
+        }
+
+        private static GameRun OnTheMap(StandIn standIn)
+        {
+            var game = new GameRun(standIn, "Login");
+            game.SignIn();
+            game.WaitFor("\n" + Markers + "w1\n");
+            return game;
+        }
+
+        [Fact]
+        public void TheWorldShowsAMarkerPerEntityAndFollowsTheRealTimeUpdates()
+        {
+            using var standIn = new StandIn();
+            using var game = OnTheMap(standIn);
+            string screen = game.WaitFor("\n" + Markers + "g1\n");
+            Assert.Contains("\n" + Markers + "h1\n", screen);
+            Assert.Contains("\n" + Markers + "p1\n", screen);
+            Assert.DoesNotContain("MapWaiter", screen);
+            Assert.Equal("41.9028", JsonDocument.Parse(standIn.Requests("/api/GetGameStateView")[0].GetProperty("Body").GetString())
+                .RootElement.GetProperty("Position").GetProperty("Lat").ToString());
+
+            game.WaitFor("RootMapScene/TopBar/UIRTELine [Text \"\"]");
+            standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "x1", ["stub"] = Stub("x1", "Mercato", "Market") }));
+            standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "leave", ["id"] = "h1" }));
+            screen = game.WaitFor("\n" + Markers + "x1\n");
+            Assert.DoesNotContain(Markers + "h1", screen);
+
+            string list = JsonSerializer.Serialize(new[]
+            {
+                new Dictionary<string, string> { ["state"] = "upd", ["id"] = "y1", ["stub"] = Stub("y1", "Torre", "BattleTower") },
+                new Dictionary<string, string> { ["state"] = "leave", ["id"] = "x1" }
+            });
+            standIn.Push(Command("ZoneUpdateAll", new Dictionary<string, string> { ["data"] = list }));
+            screen = game.WaitFor("\n" + Markers + "y1\n");
+            Assert.DoesNotContain(Markers + "x1", screen);
+
+            standIn.Push(Command("ZoneInformation", new Dictionary<string, string> { ["coverage"] = "false" }));
+            game.WaitFor("RootMapScene/GameViewUpdater/NotCovered [Text \"Nessuna copertura in questa zona\"]");
+            standIn.Push(Command("ZoneInformation", new Dictionary<string, string>
+            {
+                ["coverage"] = "true", ["territory"] = "{\"Name\":\"Colle Oppio\"}", ["magic"] = "8", ["battle"] = "", ["tid"] = "tile-2"
+            }));
+            game.Send("wait 1");
+            Assert.DoesNotContain("NotCovered", game.Screen());
+        }
+
+        [Fact]
+        public void ATouchOnAMarkerOpensItsPlaceAndItClosesWhenTheMarkerLeaves()
+        {
+            using var standIn = new StandIn();
+            using var game = OnTheMap(standIn);
+            game.Send("click " + Markers + "h1");
+            string screen = game.WaitFor("RootMapScene/MenuEntityPreview/HospitalPanel/UIName [Text \"Ospedale del Colle\"]");
+            Assert.Contains("HospitalPanel/UIDescriptions [Text \"Qui la tua squadra torna in forma\"]", screen);
+            Assert.Empty(standIn.Requests("/api/GetEntityDetails"));
+
+            game.Send("click RootMapScene/MenuEntityPreview/Close");
+            game.Send("click " + Markers + "p1");
+            game.WaitFor("PokestopPanel/UIName [Text \"Fontana dei Quattro Venti\"]");
+            Assert.Contains("\"EntityId\":\"p1\"", standIn.Requests("/api/GetEntityDetails")[0].GetProperty("Body").GetString());
+
+            standIn.Reply("api/GetEntityDetails", "{\"Name\":\"\"}");
+            game.Send("click RootMapScene/MenuEntityPreview/Close");
+            game.Send("click " + Markers + "p1");
+            game.WaitForLog("Spiacente, non riesco a trovare quello che cerchi!");
+
+            game.Send("click RootMapScene/MenuEntityPreview/Close");
+            game.Send("click " + Markers + "w1");
+            game.WaitFor("RootMapScene/MenuEntityPreview/MonsterPanel\n");
+            standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "leave", ["id"] = "w1" }));
+            game.Send("wait 1");
+            Assert.DoesNotContain("MenuEntityPreview", game.Screen());
+        }
+
+        [Fact]
+        public void TheMapSignsInOnTheRealTimeChannelAndActsOnItsPushes()
+        {
+            using var standIn = new StandIn();
+            using var game = OnTheMap(standIn);
+            game.WaitFor("RootMapScene/TopBar/UIRTELine [Text \"\"]");
+            Assert.Contains("token-ash-2", standIn.Requests("Auth")[0].GetProperty("Body").GetString());
+
+            standIn.Push(Command("Chat", new Dictionary<string, string>
+            {
+                ["Id"] = "c1", ["Name"] = "Brock", ["Number"] = "1", ["ProfilePic"] = "", ["When"] = DateTime.UtcNow.ToBinary().ToString(),
+                ["SenderId"] = "t2", ["SessionId"] = "room-1", ["Text"] = "Ci vediamo in palestra?"
+            }));
+            string screen = game.WaitFor("FlashChatPrefab(Clone)/UIText [Text \"Ci vediamo in palestra?\"]");
+            Assert.Contains("RootMapScene/FlashBadges/FlashChatPrefab(Clone)/UIName [Text \"Brock\"]", screen);
+
+            standIn.Push(Command("BattleEvent", new Dictionary<string, string> { ["tag"] = "join", ["bid"] = "b-77" }));
+            game.Send("wait 1");
+            Assert.Contains("\nRootMapScene\n", game.Screen());
+            standIn.Push(Command("ZoneInformation", new Dictionary<string, string>
+            {
+                ["coverage"] = "true", ["territory"] = "{\"Name\":\"Colle Oppio\"}", ["magic"] = "8", ["battle"] = ""
+            }));
+            game.WaitForLog("BattleEventCommand join for battle b-77");
+            game.Send("wait 1");
+            Assert.DoesNotContain("\nRootMapScene\n", game.Screen());
+            game.Quit();
+            Assert.Contains("\"BattleId\":\"b-77\"", File.ReadAllText(Path.Combine(game.DataPath, "playerprefs.json")));
+        }
+
+        [Fact]
+        public void ARunningGameEventOpensItsPlace()
+        {
+            using var standIn = new StandIn();
+            DateTime now = DateTime.UtcNow;
+            standIn.Reply("api/GetGameEvents", JsonSerializer.Serialize(new[]
+            {
+                new { Id = "e2", Name = "Torneo del Foro", Description = "Oggi", StartTime = now.AddMinutes(-1), FinishTime = now.AddHours(2),
+                      Action = new { Action = 0, EntityType = "Gym", Id = "g1" } },
+                new { Id = "e1", Name = "Raduno al Colosseo", Description = "Presto", StartTime = now.AddDays(2), FinishTime = now.AddDays(2).AddHours(2),
+                      Action = new { Action = 0, EntityType = "Gym", Id = "g1" } }
+            }));
+            using var game = OnTheMap(standIn);
+            game.Send("click RootMapScene/ButtonEvents");
+            string screen = game.WaitFor("RootMapScene/MenuGameEvents/Container/EventItemPrefab(Clone)#1/UIName [Text \"Raduno al Colosseo\"]");
+            Assert.Contains("RootMapScene/MenuGameEvents/Container/EventItemPrefab(Clone)/UIName [Text \"Torneo del Foro\"]", screen);
+
+            game.Send("click RootMapScene/MenuGameEvents/Container/EventItemPrefab(Clone)#1");
+            game.Send("wait 1");
+            Assert.DoesNotContain("MenuEntityPreview", game.Screen());
+            game.Send("click RootMapScene/MenuGameEvents/Container/EventItemPrefab(Clone)");
+            game.WaitFor("RootMapScene/MenuEntityPreview/GymPanel\n");
+            Assert.Contains("\"EntityId\":\"g1\"", standIn.Requests("/api/GetEntityDetails")[0].GetProperty("Body").GetString());
+        }
+
+        [Fact]
+        public void PendingInvitesAreListedAndOpenTheirScreen()
+        {
+            using var standIn = new StandIn();
+            using var game = OnTheMap(standIn);
+            game.Send("click RootMapScene/ButtonInvites");
+            string screen = game.WaitFor("RootMapScene/MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button] [Text \"Sfida a una lotta\"]");
+            Assert.DoesNotContain("InviteItemPrefab(Clone)#1", screen);
+
+            standIn.Push(Command("InviteUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "inv1" }));
+            game.Send("wait 1");
+            game.Screen();
+            Assert.Equal(2, standIn.Requests("/api/GetPendingInvites").Length);
+
+            game.Send("click RootMapScene/MenuPendingInvites/Container/InviteItemPrefab(Clone)");
+            game.WaitFor("RootMapScene/BattleInvite/UIName [Text \"Brock\"]");
+            Assert.Contains("\"RefId\":\"inv1\"", standIn.Requests("/api/GetInvitesFromRefId")[0].GetProperty("Body").GetString());
+        }
+
+        [Fact]
+        public void PreloadShowsItsStateThenLoadsTheMap()
+        {
+            using var standIn = new StandIn();
+            using var game = new GameRun(standIn, "Preload");
+            game.Send("screen");
+            game.Send("screen");
+            game.Send("screen");
+            game.WaitForLog("\nRootMapScene\n");
+            Assert.Contains("Preload/StateText [Text \"Attendere, ci vorrà solo un secondo!\"]", game.Output);
+            Assert.Contains("Preload/StateText [Text \"Fatto!\"]", game.Output);
+        }
+
+        [Fact]
+        public void WithoutLocationServiceTheMapStandsAtTheTrainerAndThePickerMovesIt()
+        {
+            using var standIn = new StandIn();
+            using var game = OnTheMap(standIn);
+            game.WaitForLog("Mappa centrata su 41.9028, 12.4964");
+            Assert.Contains("RootMapScene/TopBar/UIGPSState [Image #FF0000]", game.Screen());
+
+            game.Send("click RootMapScene/PositionPickerToggle");
+            game.WaitFor("RootMapScene/PositionPickerToggle [Toggle on]");
+            Assert.DoesNotContain("Exception", game.Errors);
+        }
+    }
+}

@@ -1,13 +1,13 @@
-// Stands in for the game server's real-time channel (RTE): TCP 127.0.0.1:6969, frames of the ASCII
-// decimal payload length, ':', then the payload (UTF-8 JSON commands).
+// Stands in for the game server's real-time channel (RTE): TCP 127.0.0.1:6969, frames as the game's
+// WatsonTcp stand-in sends them (stubs/WatsonTcp/Framing.cs) carrying UTF-8 JSON commands.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
+using WatsonTcp;
 
 namespace GameServer
 {
@@ -67,7 +67,7 @@ namespace GameServer
             try
             {
                 byte[] data;
-                while ((data = ReadFrame(stream)) != null)
+                while ((data = Framing.ReadFrame(stream)) != null)
                 {
                     string text = Encoding.UTF8.GetString(data);
                     string command = CommandOf(text);
@@ -111,11 +111,7 @@ namespace GameServer
         {
             try
             {
-                byte[] data = Encoding.UTF8.GetBytes(text);
-                byte[] header = Encoding.ASCII.GetBytes(data.Length + ":");
-                byte[] frame = new byte[header.Length + data.Length];
-                header.CopyTo(frame, 0);
-                data.CopyTo(frame, header.Length);
+                byte[] frame = Framing.Frame(Encoding.UTF8.GetBytes(text));
                 lock (stream)
                 {
                     stream.Write(frame, 0, frame.Length);
@@ -126,34 +122,6 @@ namespace GameServer
             {
                 return false;
             }
-        }
-
-        // Reads one frame; null when the stream ends before a new frame starts.
-        private static byte[] ReadFrame(Stream stream)
-        {
-            int length = 0;
-            int digits = 0;
-            while (true)
-            {
-                int b = stream.ReadByte();
-                if (b < 0 && digits == 0)
-                {
-                    return null;
-                }
-                if (b == ':' && digits > 0)
-                {
-                    break;
-                }
-                if (b < '0' || b > '9' || digits == 9)
-                {
-                    throw new InvalidDataException("Bad frame header");
-                }
-                length = length * 10 + (b - '0');
-                digits++;
-            }
-            byte[] data = new byte[length];
-            stream.ReadExactly(data, 0, length);
-            return data;
         }
     }
 }

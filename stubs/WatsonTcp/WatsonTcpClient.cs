@@ -1,9 +1,7 @@
 // Stands in for the WatsonTcp library's TCP client: only what BattleLib/Remote/Program.cs calls.
-// Frames in both directions are the ASCII decimal payload length, ':', then the payload bytes.
+// Frames: see Framing.cs.
 using System;
-using System.IO;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -63,10 +61,7 @@ namespace WatsonTcp
         {
             try
             {
-                byte[] header = Encoding.ASCII.GetBytes(data.Length + ":");
-                byte[] frame = new byte[header.Length + data.Length];
-                header.CopyTo(frame, 0);
-                data.CopyTo(frame, header.Length);
+                byte[] frame = Framing.Frame(data);
                 lock (SendLock)
                 {
                     Stream.Write(frame, 0, frame.Length);
@@ -84,7 +79,7 @@ namespace WatsonTcp
             try
             {
                 byte[] data;
-                while ((data = ReadFrame(Stream)) != null)
+                while ((data = Framing.ReadFrame(Stream)) != null)
                 {
                     try
                     {
@@ -104,34 +99,6 @@ namespace WatsonTcp
                 Client.Close();
                 ServerDisconnected?.Invoke();
             }
-        }
-
-        // Reads one frame; null when the stream ends before a new frame starts.
-        private static byte[] ReadFrame(Stream stream)
-        {
-            int length = 0;
-            int digits = 0;
-            while (true)
-            {
-                int b = stream.ReadByte();
-                if (b < 0 && digits == 0)
-                {
-                    return null;
-                }
-                if (b == ':' && digits > 0)
-                {
-                    break;
-                }
-                if (b < '0' || b > '9' || digits == 9)
-                {
-                    throw new InvalidDataException("Bad frame header");
-                }
-                length = length * 10 + (b - '0');
-                digits++;
-            }
-            byte[] data = new byte[length];
-            stream.ReadExactly(data, 0, length);
-            return data;
         }
     }
 }

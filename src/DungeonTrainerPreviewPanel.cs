@@ -93,8 +93,8 @@ public class DungeonTrainerPreviewPanel : BasicController, IEntityRPCController
         LoadingPanel.SetVisible(false);
 
         var results = holder.Data;
-        // A missing reply or a NONE result counts as a generic error.
-        if (holder.IsError() || results == null || results.Result == DungeonStateResponse.ResultEnum.NONE)
+        // A missing reply or an Unknow result counts as a generic error.
+        if (holder.IsError() || results == null || results.Result == DungeonStateResponse.ResultEnum.Unknow)
         {
             PlayError();
             ShowAlert("Si è verificato un errore, riprova.", "Attenzione");

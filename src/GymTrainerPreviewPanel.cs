@@ -59,9 +59,9 @@ public class GymTrainerPreviewPanel : BasicController
 
         LoadingPanel.SetVisible(false);
         var results = holder.Data;
-        // A transport error, a missing body and an explicit Error result all get the same generic
+        // A transport error, a missing body and an Unknow result all get the same generic
         // retry alert.
-        if (holder.IsError() || results == null || results.Result == BattleLib.Protocol.Game.GymStateResponse.ResultEnum.Error)
+        if (holder.IsError() || results == null || results.Result == BattleLib.Protocol.Game.GymStateResponse.ResultEnum.Unknow)
         {
             PlayError();
             ShowAlert("Si è verificato un errore, riprova.", "Attenzione");

@@ -60,7 +60,7 @@ public class HallOfFameTrainerPreviewController : BasicController {
 		foreach (Element.SquadElement squadElement in element.Squad) {
 			Transform transform = Instantiate(SquadPrefab, Container);
 			transform.GetComponent<UISquadElement>().SetRaw(GameResources.GetConstSize(squadElement.IsShiny, squadElement.Sex == SexEnum.Female, squadElement.Species), squadElement.Name,
-				squadElement.Level, "", "");
+				squadElement.Level, "", "", 0, 0);
 		}
 	}
 }

@@ -159,9 +159,9 @@ public class MenuDungeonController : BasicController, IEntityRPCController
 		
 		DungeonStateResponse results = response.Data;
 		
-		// A transport error, missing data or an Error result keeps the button. Any other non-OK
+		// A transport error, missing data or an Unknow result keeps the button. Any other non-OK
 		// result means the item is already gone, so its button is removed anyway.
-		if(response.IsError() || results == null || results.Result == DungeonStateResponse.ResultEnum.Error)
+		if(response.IsError() || results == null || results.Result == DungeonStateResponse.ResultEnum.Unknow)
 		{
 			PlayError ();
 			ShowAlert("Si è verificato un errore, riprova.", "Attenzione");

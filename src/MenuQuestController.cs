@@ -213,7 +213,7 @@ public class MenuQuestController : BasicController
             PlayError();
             ShowAlert("Si è verificato un errore, riprova.", "Attenzione");
         }
-        else if (results.Result != QuestInformationResponse.ResultEnum.SUCCESSFULL)
+        else if (results.Result != QuestInformationResponse.ResultEnum.OK)
         {
             PlayError();
             ShowAlert(string.IsNullOrEmpty(results.Message) ? "Si è verificato un errore sconosciuto, riprova" : results.Message, "Attenzione");

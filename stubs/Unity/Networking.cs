@@ -305,6 +305,11 @@ namespace UnityEngine
             get { return Encoding.UTF8.GetString(body); }
         }
 
+        public byte[] bytes
+        {
+            get { return body; }
+        }
+
         public Texture2D texture
         {
             get

@@ -926,7 +926,7 @@ public class BattleLogic : MonoBehaviour
     bool IsBackgrounRunning =false;
     /// <summary>
     /// Keeps the realtime client connected. It waits for a server and an identity, then retries
-    /// Reconnect whenever the client state is None.
+    /// Reconnect whenever the client state is Disconnected.
     /// </summary>
     System.Collections.IEnumerator BackgroundLoop()
     {
@@ -950,12 +950,12 @@ public class BattleLogic : MonoBehaviour
                 continue;
             }
 
-            // Below Ready, this branch is taken whenever syncTick is positive and divisible by 3.
-            // Once Ready, it is taken only after syncTick reaches UpdateInterval.
-            if (syncTick >= UpdateInterval || (RTE.CurrentState < RTEClientComponent.ClientStateEnum.Ready && syncTick > 0 && syncTick % 3 == 0))
+            // Below Authenticated, this branch is taken whenever syncTick is positive and divisible
+            // by 3. Once Authenticated, it is taken only after syncTick reaches UpdateInterval.
+            if (syncTick >= UpdateInterval || (RTE.CurrentState < ConnectionEventEnum.Authenticated && syncTick > 0 && syncTick % 3 == 0))
             {
                 syncTick++;
-                if (RTE.CurrentState == RTEClientComponent.ClientStateEnum.None)
+                if (RTE.CurrentState == ConnectionEventEnum.Disconnected)
                 {
                     RTE.Reconnect();
                 }

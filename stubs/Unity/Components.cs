@@ -59,6 +59,20 @@ namespace UnityEngine
         public void SetInteger(string name, int value)
         {
         }
+
+        public void Update(float deltaTime)
+        {
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo();
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public float normalizedTime { get; set; }
     }
 
     public sealed class ParticleSystem : Component
@@ -94,6 +108,8 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
 
         public bool loop { get; set; }
+
+        public bool playOnAwake { get; set; } = true;
 
         public float volume { get; set; } = 1f;
 

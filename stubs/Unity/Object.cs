@@ -107,6 +107,12 @@ namespace UnityEngine
             }
         }
 
+        [Obsolete("use Object.Destroy instead.")]
+        public static void DestroyObject(Object obj)
+        {
+            Destroy(obj);
+        }
+
         public static void DestroyImmediate(Object obj)
         {
             if (obj)

@@ -726,10 +726,10 @@ namespace BattleSystem
 							StopCommunication ();
 							if (syncRequest.AnyError) {
 								
-								// Redo is requested before the error message, so this action runs
+								// Redo is requested after the error message, so this action runs
 								// again after the touch.
-								Redo ();
 								yield return WaitForTouch ("Si è verificato un errore, riprova.");
+								Redo ();
 								
 							} else {
 
@@ -737,8 +737,8 @@ namespace BattleSystem
 
 								if (ret == null) {
 									
-									Redo ();
 									yield return WaitForTouch ("Si è verificato un errore grave, riprova.");
+									Redo ();
 									
 								}
 

@@ -8,12 +8,11 @@ using UnityEngine;
 /// </summary>
 public class AnimatedSpriteFromTxt : MonoBehaviour
 {
-    public SpriteRenderer SpriteRenderer;
-
     public int SpriteIndex { get; set; }
     public bool IsShiny { get; set; }
     public bool IsFemale { get; set; }
 
+    private SpriteRenderer spriteRenderer;
     private List<Sprite> frames = new List<Sprite>();
     private int currentFrame;
     private float elapsed;
@@ -83,11 +82,11 @@ public class AnimatedSpriteFromTxt : MonoBehaviour
 
     private SpriteRenderer Renderer()
     {
-        if (SpriteRenderer == null)
+        if (spriteRenderer == null)
         {
-            SpriteRenderer = GetComponent<SpriteRenderer>();
+            spriteRenderer = GetComponent<SpriteRenderer>();
         }
-        return SpriteRenderer;
+        return spriteRenderer;
     }
 
     void Update()

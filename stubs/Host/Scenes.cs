@@ -2,6 +2,7 @@
 // names a scene's root objects, their components, tags and the values a scene holds. The engine
 // stand-in wires the remaining fields (see README.md).
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Host
@@ -16,6 +17,9 @@ namespace Host
             Player.AddScene("Login", Login);
             Player.AddScene("CreatePlayer", CreatePlayer);
             Player.AddScene("MapScene", MapScene);
+            Player.AddScene("Playground", Playground);
+            Player.AddScene("PlaygroundPortrait", Battle);
+            Player.AddScene("EvolveScene", EvolveScene);
         }
 
         private static T Add<T>(string name, Transform parent = null) where T : Component
@@ -78,6 +82,219 @@ namespace Host
         private static void MapScene()
         {
             new GameObject("RootMapScene");
+        }
+
+        private static Transform Node(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.transform;
+        }
+
+        private static UIRemoteImage RemoteImage(string name, Transform parent)
+        {
+            UIRemoteImage image = Add<UIRemoteImage>(name, parent);
+            image.Destination = image.gameObject.AddComponent<RawImage>();
+            return image;
+        }
+
+        private static GameObject Hidden(Component c)
+        {
+            c.gameObject.SetActive(false);
+            return c.gameObject;
+        }
+
+        private static Button Button(string name, Transform parent, UnityAction onClick)
+        {
+            Button button = Add<Button>(name, parent);
+            button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        // The battle launched by another app with a battle id; off a phone it takes the desktop
+        // values of SetupFromOtherApp, which starts before the battle reads them.
+        private static void Playground()
+        {
+            SetupFromOtherApp setup = Add<SetupFromOtherApp>("SetupFromOtherApp");
+            setup.DesktopBattleId = "b1";
+            setup.DesktopTrainerId = "t1";
+            setup.DesktopServer = ServerAddress;
+            Add<Text>("Info", setup.transform);
+            Add<GameConfig>("GameConfig");
+            Battle();
+        }
+
+        // The battle (PlaygroundPortrait, loaded over the map): one fighter a side, the turn's
+        // menus and messages, the chat and the result view, all under one Canvas.
+        private static void Battle()
+        {
+            Camera camera = Add<Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            camera.gameObject.AddComponent<FloatingCamera>();
+            Add<SystemAudio>("SystemAudio");
+            Add<RTEClientComponent>("RTE");
+
+            BattleLogic battle = Add<BattleLogic>("Battle");
+            battle.ChatNotifications = battle.gameObject.AddComponent<ChatNotifications>();
+            battle.GendersIcon = new[] { new Sprite(), new Sprite(), new Sprite() };
+            battle.AnimationDatabase = Animations(battle.transform);
+            battle.EnemyEntities = new[] { Fighter("Enemy1", Node("Enemies", battle.transform)) };
+            battle.PlayerEntities = new[] { Fighter("Player1", Node("Players", battle.transform)) };
+
+            Transform ui = Add<Canvas>("Canvas", battle.transform).transform;
+            battle.ActionText = Add<Text>("ActionText", ui);
+            battle.UITurnEndsAt = Add<Text>("UITurnEndsAt", ui);
+            battle.CommIcon = Hidden(Add<Image>("CommIcon", ui)).transform;
+            battle.MovingFastTransform = Hidden(Add<Image>("MovingFast", ui)).transform;
+            battle.LoadingPanel = Node("LoadingPanel", ui).gameObject;
+            battle.LeaveButton = Hidden(Button("LeaveButton", ui, battle.CloseBattle)).transform;
+            ImageBlink wait = Add<ImageBlink>("WaitButton", ui);
+            wait.gameObject.AddComponent<Image>();
+            battle.WaitButton = Hidden(wait);
+
+            battle.MenuMosse = Node("MenuMosse", ui);
+            for (int i = 1; i <= 4; i++)
+            {
+                int index = i;
+                Button("MoveButton" + i, battle.MenuMosse, () => battle.SetBattleChoiceAsMove(index));
+            }
+            Button("MoveButtonScontro", battle.MenuMosse, () => battle.SetBattleChoiceAsMove(0));
+            battle.MenuCambi = PartyMenu("MenuCambi", ui, battle.SetBattleChoiceAsChange);
+            battle.MenuCambiScelta = PartyMenu("MenuCambiScelta", ui, battle.SceltaDaSquadra);
+            battle.MenuInventario = Node("MenuInventario", ui);
+            ScrollViewList list = Add<ScrollViewList>("Scroll View", battle.MenuInventario);
+            GameObject item = Player.Prefab("ItemButton");
+            ButtonItem buttonItem = item.AddComponent<ButtonItem>();
+            buttonItem.ButtonReference = item.AddComponent<Button>();
+            buttonItem.Text = Add<Text>("Text", item.transform);
+            list.PrefabInstance = item.transform;
+            battle.DialogFuga = Node("DialogFuga", ui);
+            Button("ButtonSi", battle.DialogFuga, () => battle.SetBattleChoiceAsEscape(0));
+            Button("ButtonNo", battle.DialogFuga, () => battle.DialogFuga.gameObject.SetActive(false));
+            battle.MenuAzioni = Node("MenuAzioni", ui);
+            Button("ButtonLotta", battle.MenuAzioni, () => battle.MenuMosse.gameObject.SetActive(true));
+            Button("ButtonBorsa", battle.MenuAzioni, () => battle.MenuInventario.gameObject.SetActive(true));
+            Button("ButtonCambia", battle.MenuAzioni, () => battle.MenuCambi.gameObject.SetActive(true));
+            Button("ButtonFuga", battle.MenuAzioni, () => battle.DialogFuga.gameObject.SetActive(true));
+
+            battle.MenuTargetSelector = Node("MenuTargetSelector", ui);
+            GameObject target = Player.Prefab("TargetButton");
+            target.AddComponent<ButtonBattleTarget>();
+            target.AddComponent<Button>();
+            battle.MenuTargetSelectorButton = target.transform;
+            GameObject group = Player.Prefab("GroupButton");
+            group.AddComponent<Button>();
+            Add<Text>("Text", group.transform);
+            battle.MenuTargetSelectorGroupButton = group.transform;
+            battle.MovePreviewBox = Add<UIMoveDetailsMenu>("MovePreviewBox", battle.MenuTargetSelector);
+
+            YesNoQuestion question = Add<YesNoQuestion>("YesNoQuestion", ui);
+            Button("ButtonSi", question.transform, () => question.SetResultAsBoolean(true));
+            Button("ButtonNo", question.transform, () => question.SetResultAsBoolean(false));
+            battle.YesNoQuestionTransform = question.transform;
+
+            BattleResultView result = Add<BattleResultView>("ResultView", ui);
+            Add<Text>("YouWinMessage", result.transform);
+            GameObject row = Player.Prefab("RewardRow");
+            UIRewardRow rewardRow = row.AddComponent<UIRewardRow>();
+            rewardRow.UIDescription = Add<Text>("Description", row.transform);
+            rewardRow.UIRemoteImage = RemoteImage("Icon", row.transform);
+            result.RowToUsePrefab = rewardRow;
+            Button("ButtonChiudi", result.transform, battle.CloseBattle);
+            battle.ResultView = result.transform;
+
+            ChatController chat = Menu<ChatController>("Chat", ui);
+            chat.MyChatMessagePrefab = ChatMessagePrefab("MyChatMessage");
+            chat.OtherChatMessagePrefab = ChatMessagePrefab("OtherChatMessage");
+            chat.InputField = Add<InputField>("InputField", chat.transform);
+            Button("ButtonInvia", chat.transform, chat.ConfirmSendMessage);
+            Button("ButtonChiudi", chat.transform, chat.MenuToggler.Hide);
+            battle.Chat = chat;
+            Button("ButtonChat", ui, chat.Open);
+
+            foreach (Transform menu in new[] { battle.MenuAzioni, battle.MenuMosse, battle.MenuCambi, battle.MenuCambiScelta, battle.MenuInventario,
+                battle.DialogFuga, battle.MenuTargetSelector, battle.MovePreviewBox.transform, battle.YesNoQuestionTransform, battle.ResultView, chat.transform })
+            {
+                Hidden(menu);
+            }
+        }
+
+        // A fighter: its sprite (with the Animator its effects switch off and on) and its panel of
+        // name, level, status and bars, which the battle fills from the server's state.
+        private static Transform Fighter(string name, Transform parent)
+        {
+            BattleEntity entity = Add<BattleEntity>(name, parent);
+            entity.Canvas = Add<UIToggler>("Canvas", entity.transform);
+            Add<BarController>("HpBar", entity.Canvas.transform).LabelFormat = "{0}/{1}";
+            BattleSprite sprite = Add<BattleSprite>("Sprite", entity.transform);
+            sprite.gameObject.AddComponent<SpriteRenderer>();
+            sprite.SpriteAnimator = sprite.gameObject.AddComponent<Animator>();
+            sprite.informationCanvas = entity.Canvas;
+            entity.Sprite = sprite.transform;
+            return entity.transform;
+        }
+
+        // The six party slots; a touch on one hands its index to the menu's action.
+        private static Transform PartyMenu(string name, Transform parent, System.Action<int> choose)
+        {
+            Transform menu = Node(name, parent);
+            for (int i = 1; i <= 6; i++)
+            {
+                int slot = i - 1;
+                Button("ButtonCambio" + i, menu, () => choose(slot)).gameObject.AddComponent<ButtonCambio>();
+            }
+            Button("Annulla", menu, () => menu.gameObject.SetActive(false));
+            return menu;
+        }
+
+        // The animations the turn results name: the hit a fighter takes when its HP drops, and the
+        // move "Azione", whose fighters take their new state between the source and target effects.
+        private static AnimationDatabase Animations(Transform parent)
+        {
+            AnimationDatabase database = Add<AnimationDatabase>("AnimationDatabase", parent);
+            database.Animations.Add(new AnimDescriptor { Name = "AfterHit", Source = Effect("Colpito", 0.5f) });
+            database.Animations.Add(new AnimDescriptor
+            {
+                Name = "Azione",
+                Order = AnimDescriptor.OrderEnum.SourceDestination,
+                UpdateOrder = AnimDescriptor.UpdateMomentEnum.AfterSource,
+                Source = Effect("AzioneSource", 2f),
+                Destination = Effect("AzioneDestination", 1f),
+                ZoomSource = true,
+                WaitSource = true,
+                WaitDestination = true
+            });
+            return database;
+        }
+
+        private static GameObject Effect(string name, float duration)
+        {
+            GameObject prefab = Player.Prefab(name);
+            prefab.AddComponent<Animator>();
+            BattleAnimation animation = prefab.AddComponent<BattleAnimation>();
+            animation.Duration = duration;
+            animation.SpriteRenderer = Add<SpriteRenderer>("Sprite", prefab.transform);
+            return prefab;
+        }
+
+        private static Transform ChatMessagePrefab(string name)
+        {
+            UIChatMessage message = Player.Prefab(name).AddComponent<UIChatMessage>();
+            message.UIName = Add<Text>("UIName", message.transform);
+            message.UIWhen = Add<Text>("UIWhen", message.transform);
+            message.UIMessage = Add<Text>("UIMessage", message.transform);
+            message.UIImage = RemoteImage("UIImage", message.transform);
+            return message.transform;
+        }
+
+        // The evolution, loaded over the battle: it shows the two forms with its own camera.
+        private static void EvolveScene()
+        {
+            EvolveAnimationScript evolve = Add<EvolveAnimationScript>("EvolveScene");
+            evolve.UIMessage = Add<Text>("UIMessage", evolve.transform);
+            evolve.PushButton = Hidden(Add<Image>("PushButton", evolve.transform)).transform;
+            evolve.UseThisCamera = Add<Camera>("Camera", evolve.transform);
+            Hidden(evolve.UseThisCamera);
         }
     }
 }

@@ -130,9 +130,20 @@ namespace Game.Tests
                 }
                 lines.CompleteAdding();
             }) { IsBackground = true }.Start();
-            process.StandardError.BaseStream.CopyToAsync(Stream.Null);
+            new Thread(() =>
+            {
+                string line;
+                while ((line = process.StandardError.ReadLine()) != null)
+                {
+                    lock (output)
+                    {
+                        output.AppendLine(line);
+                    }
+                }
+            }) { IsBackground = true }.Start();
         }
 
+        // What the game logged, to standard output and standard error.
         internal string Output
         {
             get

@@ -258,7 +258,7 @@ namespace Host
                 Name = "Azione",
                 Order = AnimDescriptor.OrderEnum.SourceDestination,
                 UpdateOrder = AnimDescriptor.UpdateMomentEnum.AfterSource,
-                Source = Effect("AzioneSource", 2f),
+                Source = Effect("AzioneSource", 3f),
                 Destination = Effect("AzioneDestination", 1f),
                 ZoomSource = true,
                 WaitSource = true,

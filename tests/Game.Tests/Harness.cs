@@ -137,6 +137,10 @@ namespace Game.Tests
                 {
                     errors.AppendLine(e.Data);
                 }
+                lock (output)
+                {
+                    output.AppendLine(e.Data);
+                }
             };
             process.BeginErrorReadLine();
         }
@@ -161,6 +165,7 @@ namespace Game.Tests
             Send("call LoginController.StartLogin credentials");
         }
 
+        // What the game logged, to standard output and standard error.
         internal string Output
         {
             get

@@ -114,18 +114,16 @@ namespace Game.Tests
             string screen = game.WaitFor("FlashChatPrefab(Clone)/UIText [Text \"Ci vediamo in palestra?\"]");
             Assert.Contains("RootMapScene/FlashBadges/FlashChatPrefab(Clone)/UIName [Text \"Brock\"]", screen);
 
-            standIn.Push(Command("BattleEvent", new Dictionary<string, string> { ["tag"] = "join", ["bid"] = "b-77" }));
+            standIn.Push(Command("BattleEvent", new Dictionary<string, string> { ["tag"] = "join", ["bid"] = "b1" }));
             game.Send("wait 1");
             Assert.Contains("\nRootMapScene\n", game.Screen());
             standIn.Push(Command("ZoneInformation", new Dictionary<string, string>
             {
                 ["coverage"] = "true", ["territory"] = "{\"Name\":\"Colle Oppio\"}", ["magic"] = "8", ["battle"] = ""
             }));
-            game.WaitForLog("BattleEventCommand join for battle b-77");
-            game.Send("wait 1");
-            Assert.DoesNotContain("\nRootMapScene\n", game.Screen());
+            Assert.DoesNotContain("\nRootMapScene\n", game.WaitFor("\nBattle\n"));
             game.Quit();
-            Assert.Contains("\"BattleId\":\"b-77\"", File.ReadAllText(Path.Combine(game.DataPath, "playerprefs.json")));
+            Assert.Contains("\"BattleId\":\"b1\"", File.ReadAllText(Path.Combine(game.DataPath, "playerprefs.json")));
         }
 
         [Fact]

@@ -193,5 +193,51 @@ namespace Game.Tests
             Assert.DoesNotContain("EvolveScene", screen);
             Assert.Contains("\nBattle/Canvas/WaitButton\n", screen);
         }
+        private static GameRun InBattleFromTheMap(StandIn standIn)
+        {
+            standIn.Reply("api/GetGameStateView", "{\"Covered\":true,\"BattleId\":\"b1\"}");
+            var game = new GameRun(standIn, "Login");
+            game.SignIn();
+            return game;
+        }
+
+        [Fact]
+        public void AnOpenBattleOfTheMapStartsOverTheHiddenMapAndLeavingShowsTheMapAgain()
+        {
+            using var standIn = new StandIn();
+            using var game = InBattleFromTheMap(standIn);
+            string screen = game.WaitFor(Asked);
+            Assert.DoesNotContain("\nRootMapScene\n", screen);
+            Assert.Equal("t1", standIn.Requests("/mc/battle/b1")[0].GetProperty("AuthToken").GetString());
+
+            standIn.Reply("api/GetGameStateView", "{\"Covered\":true}");
+            game.Send("call BattleLogic.CloseBattle");
+            Assert.DoesNotContain("\nBattle\n", game.WaitFor("\nRootMapScene\n"));
+        }
+
+        [Fact]
+        public void TheBattleChatShowsItsRoomAndSendsToIt()
+        {
+            using var standIn = new StandIn();
+            standIn.Reply("api/ResumeChat", "[{\"Id\":\"c1\",\"SessionId\":\"battle-b1\",\"Name\":\"Brock\",\"SenderId\":\"t2\",\"ProfilePic\":\"\",\"Text\":\"Buona fortuna!\"}]");
+            standIn.Reply("api/SendMessageToChatRoom", "{\"Id\":\"c3\",\"SessionId\":\"battle-b1\",\"Name\":\"Ash\",\"SenderId\":\"t1\",\"ProfilePic\":\"\",\"Text\":\"Grazie!\"}");
+            using var game = InBattleFromTheMap(standIn);
+            game.WaitFor(Asked);
+            game.Send("click Battle/Canvas/ButtonChat");
+            game.WaitFor("[Text \"Buona fortuna!\"]");
+            Assert.Contains("\"ChatRoomId\":\"battle-b1\"", standIn.Requests("/api/ResumeChat")[0].GetProperty("Body").GetString());
+
+            standIn.Push(MapTests.Command("Chat", new System.Collections.Generic.Dictionary<string, string>
+            {
+                ["Id"] = "c2", ["Name"] = "Brock", ["Number"] = "2", ["ProfilePic"] = "", ["When"] = DateTime.UtcNow.ToBinary().ToString(),
+                ["SenderId"] = "t2", ["SessionId"] = "battle-b1", ["Text"] = "Attento!"
+            }));
+            game.WaitFor("[Text \"Attento!\"]");
+
+            game.Send("type ChatController.InputField Grazie!");
+            game.Send("call ChatController.ConfirmSendMessage");
+            game.WaitFor("[Text \"Grazie!\"]");
+            Assert.Contains("\"ChatRoomId\":\"battle-b1\"", standIn.Requests("/api/SendMessageToChatRoom")[0].GetProperty("Body").GetString());
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace Game.Tests
         private const string Markers = "RootMapScene/GameViewUpdater/Markers/";
 
         // A real-time command as the server pushes it; every value travels as a string.
-        private static string Command(string name, Dictionary<string, string> parameters)
+        internal static string Command(string name, Dictionary<string, string> parameters)
         {
             return JsonSerializer.Serialize(new { Number = 0, Command = name, Params = parameters });
         }

@@ -193,6 +193,7 @@ namespace Game.Tests
             Assert.DoesNotContain("EvolveScene", screen);
             Assert.Contains("\nBattle/Canvas/WaitButton\n", screen);
         }
+
         private static GameRun InBattleFromTheMap(StandIn standIn)
         {
             standIn.Reply("api/GetGameStateView", "{\"Covered\":true,\"BattleId\":\"b1\"}");

@@ -7,6 +7,22 @@ namespace UnityEngine.Advertisements
         Skipped,
         Finished
     }
+
+    public class ShowOptions
+    {
+        public System.Action<ShowResult> resultCallback { get; set; }
+    }
+
+    public static class Advertisement
+    {
+        /// <summary>
+        /// No ad service here: the placement answers at once that no ad was shown.
+        /// </summary>
+        public static void Show(string placementId, ShowOptions showOptions)
+        {
+            showOptions?.resultCallback?.Invoke(ShowResult.Failed);
+        }
+    }
 }
 
 // Stand-in for the Unity engine's event system: the scripts import the namespace and use none of

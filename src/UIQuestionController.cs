@@ -21,11 +21,13 @@ public class UIQuestionController : UIAlertController {
 
 		for (int i = 0; i < Buttons.Length; i++) {
 			Button btnObj = Instantiate(ButtonPrefab, ButtonsContainer.position, Quaternion.identity, ButtonsContainer);
-			btnObj.GetComponentInChildren<Text>().text = Buttons[i];
+			// The box is still hidden while its buttons are made, so the look-ups include inactive
+			// objects.
+			btnObj.GetComponentInChildren<Text>(true).text = Buttons[i];
 			// The label is stored in the object's name, so the closure reads it back from the
 			// button rather than from the loop index.
 			btnObj.name = Buttons[i];
-			btnObj.GetComponentInChildren<Button>().onClick.AddListener(() => {
+			btnObj.GetComponentInChildren<Button>(true).onClick.AddListener(() => {
 				this.Hide();
 
 				Callback(btnObj.name);

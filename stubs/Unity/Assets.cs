@@ -204,9 +204,10 @@ namespace UnityEngine
             get { return false; }
         }
 
+        // With no device, nothing plays.
         public void Play()
         {
-            isPlaying = true;
+            isPlaying = devices.Length > 0;
         }
 
         public void Stop()

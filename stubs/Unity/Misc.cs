@@ -131,7 +131,8 @@ namespace UnityEngine
             Player.Quit();
         }
 
-        // No camera on this machine: the request is answered at once, and refused.
+        // As on a desktop player, nobody is asked: the request is answered at once, and granted.
+        // There is still no camera (WebCamTexture.devices is empty).
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
         {
             return AsyncOperation.Finished();
@@ -139,7 +140,7 @@ namespace UnityEngine
 
         public static bool HasUserAuthorization(UserAuthorization mode)
         {
-            return false;
+            return true;
         }
     }
 

@@ -137,7 +137,7 @@ namespace Host
             preview.GymPanel = Menu<GymPreviewPanel>("GymPanel", preview.transform, true);
             preview.LeaguePanel = Menu<LeaguePreviewPanel>("LeaguePanel", preview.transform, true);
             preview.DungeonPanel = Menu<DungeonPreviewPanel>("DungeonPanel", preview.transform, true);
-            preview.MultiRoomDungeonPanel = Menu<GenericEntityPreviewPanel>("MultiRoomDungeonPanel", preview.transform, true);
+            preview.MultiRoomDungeonPanel = Menu<MultiRoomDungeonPreviewPanel>("MultiRoomDungeonPanel", preview.transform, true);
             preview.TrainerPanel = Menu<TrainerPreviewPanel>("TrainerPanel", preview.transform, true);
             preview.PokestopPanel = Menu<PokestopPreviewPanel>("PokestopPanel", preview.transform, true);
             preview.BattleTowerPanel = Menu<BattleTowerPreviewPanel>("BattleTowerPanel", preview.transform, true);
@@ -182,6 +182,104 @@ namespace Host
             var notifications = Add<ChatNotifications>("ChatNotifications", root);
             notifications.OnNewChatMessage = new OnChatMessageHandler();
             notifications.OnNewChatMessage.AddListener(chats.OnNewChatMessage);
+            PlacesMenus(root, preview);
+        }
+
+        // What the places open: the hospital's dialogue, the photo camera, the screens a place
+        // enters (menus under the root that the panels find by their type), the gym's payment
+        // panel, and the map's buttons for flying, the territory and the open-world tag.
+        private static void PlacesMenus(Transform root, MenuEntityPreview preview)
+        {
+            Add<SystemAudio>("SystemAudio", root);
+            Button answer = Prefab("AnswerPrefab", typeof(Button)).GetComponent<Button>();
+            Add<Text>("Text", answer.transform);
+            // A menu's question box: one answer button a choice, each with its label.
+            void Question(BasicController menu)
+            {
+                menu.QuestionController = Add<UIQuestionController>("QuestionController", menu.transform);
+                menu.QuestionController.ButtonPrefab = answer;
+                menu.QuestionController.gameObject.SetActive(false);
+            }
+            // A list the code searches by row name: a look-up finds only the rows it made.
+            Transform Rows(string name, Transform parent)
+            {
+                Transform rows = new GameObject(name).transform;
+                rows.SetParent(parent, false);
+                Player.Written(rows.gameObject);
+                return rows;
+            }
+            var cure = Add<TalkDialogue>("CureDialogOk", preview.HospitalPanel.transform);
+            cure.TalkSystem = TalkSystemPrefab();
+            cure.Message = "La tua squadra è di nuovo in forma!";
+            ((HospitalPreviewPanel)preview.HospitalPanel).CureDialogOk = cure;
+
+            preview.PhotoTaker = Add<WebCamPhotoCamera>("PhotoCamera", root);
+            Add<Button>("Close", preview.PhotoTaker.transform).onClick.AddListener(() => preview.PhotoTaker.gameObject.SetActive(false));
+            preview.PhotoTaker.gameObject.SetActive(false);
+            preview.PhotoTakerButton = Add<Button>("PhotoTakerButton", preview.transform);
+            preview.PhotoTakerButton.onClick.AddListener(preview.StartTakePhoto);
+
+            var fly = Menu<MenuSearchAtController>("MenuSearchAt", root, true);
+            Add<Button>("ButtonFly", root).onClick.AddListener(fly.Open);
+            fly.EntityPreviewer = preview;
+            Question(fly);
+            fly.ListItemPrefab = Prefab("FlyItemPrefab", typeof(UIFlyMenuRow), typeof(Button));
+            fly.ListGroupPrefab = Prefab("FlyGroupPrefab", typeof(Text));
+
+            var territory = root.Find("MenuTerritoryInformation").GetComponent<MenuTerritoryInformation>();
+            Add<Button>("ButtonTerritory", root).onClick.AddListener(territory.Open);
+            territory.ListItemPrefab = Prefab("TerritoryItemPrefab", typeof(UITerritoryPreview));
+            var openWorld = Add<OpenWorldTag>("OpenWorldTag", root);
+            openWorld.Base = "openworld";
+            openWorld.gameObject.AddComponent<Button>().onClick.AddListener(openWorld.Open);
+            Menu<MenuOpenWorldAttackController>("MenuOpenWorldAttack", root, true);
+
+            // Gym and league trainers share one row and one trainer panel.
+            Transform trainerRow = Prefab("TrainerItemPrefab", typeof(TrainerButton), typeof(Button));
+            trainerRow.GetComponent<TrainerButton>().Button = trainerRow.GetComponent<Button>();
+            Transform hallOfFameRow = Prefab("HallOfFameItemPrefab", typeof(UIButtonHallOfFameEntry), typeof(Button));
+            Transform noItems = Prefab("NoItemsPrefab", typeof(Text));
+            noItems.GetComponent<Text>().text = "Nessun allenatore in classifica";
+            var gym = Menu<MenuGymController>("MenuGym", root, true);
+            gym.ListItemPrefab = trainerRow;
+            var payment = Add<UIPaymentController>("UIPayment", gym.transform);
+            payment.UIToggler = payment.gameObject.AddComponent<UIToggler>();
+            payment.gameObject.SetActive(false);
+            gym.OnPaymentOK = new UnityEngine.Events.UnityEvent();
+            gym.OnPaymentOK.AddListener(gym.RequestFullUpdate);
+            gym.OnPaymentRefused = new UnityEngine.Events.UnityEvent();
+            gym.OnPaymentRefused.AddListener(payment.UIToggler.Hide);
+            gym.OnPaymentRefused.AddListener(gym.TryExit);
+            Menu<GymTrainerPreviewPanel>("GymTrainerPanel", root, true);
+            var hallOfFame = Menu<MenuHallOfFameController>("MenuHallOfFame", root, true);
+            hallOfFame.ListItemPrefab = hallOfFameRow;
+            hallOfFame.NoItemsPrefab = noItems;
+            Menu<MenuLeagueController>("MenuLeague", root, true).ListItemPrefab = trainerRow;
+
+            var dungeon = Menu<MenuDungeonController>("MenuDungeon", root, true);
+            dungeon.ListItemPrefab = trainerRow;
+            dungeon.BagItemPrefab = Prefab("DungeonItemPrefab", typeof(UIItemButton), typeof(Button));
+            dungeon.BagItemPrefab.GetComponent<UIItemButton>().UIQuantity = Add<Text>("UIQuantity", dungeon.BagItemPrefab).transform;
+            Menu<DungeonTrainerPreviewPanel>("DungeonTrainerPanel", root, true);
+            var multiRoom = Menu<MenuMultiRoomDungeon>("MenuMultiRoomDungeon", root, true);
+            multiRoom.gameObject.AddComponent<AdController>();
+            Question(multiRoom);
+            multiRoom.DoorItemPrefab = Prefab("DoorItemPrefab", typeof(ButtonDoor), typeof(Button));
+            multiRoom.DoorItemPrefab.GetComponent<ButtonDoor>().ButtonReference = multiRoom.DoorItemPrefab.GetComponent<Button>();
+
+            var tower = Menu<MenuBattleTowerController>("MenuBattleTower", root, true);
+            tower.ListItemPrefab = hallOfFameRow;
+            tower.NoItemsPrefab = noItems;
+            tower.Container = Rows("Container", tower.transform);
+            var raid = Menu<MenuRaidTowerController>("MenuRaidTower", root, true);
+            Question(raid);
+            raid.TrainersItemPrefab = Prefab("RaidTrainerItemPrefab", typeof(UIHistoryTrainer));
+            raid.TeamItemPrefab = Prefab("RaidTeamItemPrefab", typeof(UIRaidTeamButton));
+            var teamButton = raid.TeamItemPrefab.GetComponent<UIRaidTeamButton>();
+            teamButton.UIMainButton = Add<Button>("UIMainButton", raid.TeamItemPrefab);
+            Add<Text>("Text", teamButton.UIMainButton.transform);
+            raid.TrainersContainer = Rows("TrainersContainer", raid.transform);
+            raid.TeamContainer = Rows("TeamContainer", raid.transform);
         }
     }
 }

@@ -16,7 +16,8 @@ namespace WatsonTcp
         private readonly object SendLock = new object();
         private int Closed;
 
-        // Connects at once (throws on failure or after 5 s), then reads frames on a background thread.
+        // Connects at once (throws on failure or after 5 s), tells the owner on a pool thread, then
+        // reads frames on a background thread.
         public WatsonTcpClient(string host, int port, Func<bool> serverConnected, Func<bool> serverDisconnected, Func<byte[], bool> messageReceived, bool debug)
         {
             ServerDisconnected = serverDisconnected;
@@ -38,7 +39,10 @@ namespace WatsonTcp
             }
             Client.NoDelay = true;
             Stream = Client.GetStream();
-            serverConnected?.Invoke();
+            if (serverConnected != null)
+            {
+                Task.Run(serverConnected);
+            }
             Thread reader = new Thread(ReceiveLoop);
             reader.IsBackground = true;
             reader.Start();

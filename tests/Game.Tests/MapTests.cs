@@ -47,18 +47,20 @@ namespace Game.Tests
 
             game.WaitFor("RootMapScene/TopBar/UIRTELine [Text \"\"]");
             standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "x1", ["stub"] = Stub("x1", "Mercato", "Market") }));
-            standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "leave", ["id"] = "h1" }));
-            screen = game.WaitFor("\n" + Markers + "x1\n");
-            Assert.DoesNotContain(Markers + "h1", screen);
+            game.WaitFor("\n" + Markers + "x1\n");
+            standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "leave", ["id"] = "x1" }));
+            game.Send("wait 1");
+            Assert.DoesNotContain(Markers + "x1", game.Screen());
 
             string list = JsonSerializer.Serialize(new[]
             {
                 new Dictionary<string, string> { ["state"] = "upd", ["id"] = "y1", ["stub"] = Stub("y1", "Torre", "BattleTower") },
-                new Dictionary<string, string> { ["state"] = "leave", ["id"] = "x1" }
+                new Dictionary<string, string> { ["state"] = "upd", ["id"] = "z1", ["stub"] = Stub("z1", "Mercato", "Market") },
+                new Dictionary<string, string> { ["state"] = "leave", ["id"] = "z1" }
             });
             standIn.Push(Command("ZoneUpdateAll", new Dictionary<string, string> { ["data"] = list }));
             screen = game.WaitFor("\n" + Markers + "y1\n");
-            Assert.DoesNotContain(Markers + "x1", screen);
+            Assert.DoesNotContain(Markers + "z1", screen);
 
             standIn.Push(Command("ZoneInformation", new Dictionary<string, string> { ["coverage"] = "false" }));
             game.WaitFor("RootMapScene/GameViewUpdater/NotCovered [Text \"Nessuna copertura in questa zona\"]");

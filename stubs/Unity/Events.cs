@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine: UnityEvent and UnityAction; Invoke runs the listeners.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -9,7 +11,14 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        internal abstract UnityEventBase Copy();
+        internal abstract UnityEventBase Copy(Func<object, object> remap);
+
+        // A listener on an object of a copied tree calls that object's copy, as a saved listener does.
+        internal static T Retarget<T>(T call, Func<object, object> remap) where T : Delegate
+        {
+            object target = remap(call.Target);
+            return target == call.Target ? call : (T)Delegate.CreateDelegate(typeof(T), target, call.Method);
+        }
     }
 
     public class UnityEvent : UnityEventBase
@@ -39,10 +48,10 @@ namespace UnityEngine.Events
             }
         }
 
-        internal override UnityEventBase Copy()
+        internal override UnityEventBase Copy(Func<object, object> remap)
         {
             var copy = (UnityEvent)MemberwiseClone();
-            copy.listeners = new List<UnityAction>(listeners);
+            copy.listeners = listeners.Select(a => Retarget(a, remap)).ToList();
             return copy;
         }
     }
@@ -74,10 +83,10 @@ namespace UnityEngine.Events
             }
         }
 
-        internal override UnityEventBase Copy()
+        internal override UnityEventBase Copy(Func<object, object> remap)
         {
             var copy = (UnityEvent<T0>)MemberwiseClone();
-            copy.listeners = new List<UnityAction<T0>>(listeners);
+            copy.listeners = listeners.Select(a => Retarget(a, remap)).ToList();
             return copy;
         }
     }

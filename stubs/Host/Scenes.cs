@@ -2,9 +2,11 @@
 // names a scene's root objects, their components, tags and the values a scene holds. The engine
 // stand-in wires the remaining fields (see README.md).
 using System.Collections.Generic;
+using System.Linq;
 using Mapbox.Unity.Location;
 using Mapbox.Unity.Map;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Host
@@ -20,6 +22,7 @@ namespace Host
             Player.AddScene("CreatePlayer", CreatePlayer);
             Player.AddScene("MapScene", MapScene);
             Player.AddScene("Preload", Preload);
+            Player.AddScene("EvolveScene", EvolveScene);
         }
 
         private static T Add<T>(string name, Transform parent = null) where T : Component
@@ -182,6 +185,134 @@ namespace Host
             var notifications = Add<ChatNotifications>("ChatNotifications", root);
             notifications.OnNewChatMessage = new OnChatMessageHandler();
             notifications.OnNewChatMessage.AddListener(chats.OnNewChatMessage);
+            MonsterMenus(root);
+        }
+
+        // The squad, box, bag, market, eggs, evolution, dex, quests, spawn level and secret gift.
+        // The screens these open (MenuSquad, MenuMonster, MenuItemPreview, MenuShop, MenuEvolve, ...)
+        // are one object each, which the wiring hands to every field of their type.
+        private static void MonsterMenus(Transform root)
+        {
+            // A hidden menu and the map's button that opens it.
+            T Opened<T>(string name, string button) where T : BasicController
+            {
+                T menu = Menu<T>(name, root, true);
+                Add<Button>(button, root).onClick.AddListener(menu.Open);
+                return menu;
+            }
+            // An empty object the builder wrote in full: a look-up on it finds only what is there.
+            Transform Written(string name, Transform parent)
+            {
+                Transform written = new GameObject(name).transform;
+                written.SetParent(parent, false);
+                Player.Written(written.gameObject);
+                return written;
+            }
+            Button Press(string name, Transform parent, UnityAction onClick)
+            {
+                var button = Add<Button>(name, parent);
+                button.onClick.AddListener(onClick);
+                return button;
+            }
+
+            Add<SystemAudio>("SystemAudio", root);
+            Transform squadRow = Prefab("SquadItemPrefab", typeof(UISquadElement), typeof(UIRemoteDragableMonster), typeof(Button));
+            var dragMonster = squadRow.GetComponent<UIRemoteDragableMonster>();
+            Press("Up", squadRow, dragMonster.StartRequestMoveUp);
+            Press("Down", squadRow, dragMonster.StartRequestMoveDown);
+            squadRow.GetComponent<UISquadElement>().UIHpBar = Add<BarController>("UIHpBar", squadRow);
+            squadRow.GetComponent<UISquadElement>().UIHpBar.LabelFormat = "PS {0}/{1}";
+            Opened<MenuSquadController>("MenuSquad", "ButtonSquad").ListItemPrefab = squadRow;
+            var box = Opened<MenuPCSquadController>("MenuBox", "ButtonBox");
+            box.ListItemPrefab = squadRow;
+            box.ContainerSquad = Written("ContainerSquad", box.transform);
+            box.ContainerBox = Written("ContainerBox", box.transform);
+
+            var monster = Menu<MenuMonsterController>("MenuMonster", root, true);
+            monster.MoveItemPrefab = Prefab("MoveItemPrefab", typeof(UIMoveButton), typeof(UIRemoteDragableMove));
+            var dragMove = monster.MoveItemPrefab.GetComponent<UIRemoteDragableMove>();
+            Press("Up", monster.MoveItemPrefab, dragMove.StartRequestMoveUp);
+            Press("Down", monster.MoveItemPrefab, dragMove.StartRequestMoveDown);
+
+            var panel = Menu<MonsterBoxPanel>("MonsterBoxPanel", root, true);
+            panel.ButtonsSquad = Press("Deposit", panel.transform, panel.MoveToBox).transform;
+            panel.ButtonsBox = Press("Withdraw", panel.transform, panel.MoveToSquad).transform;
+            Press("Release", panel.transform, panel.RequestRelease);
+            Press("Details", panel.transform, panel.OpenDetails);
+            // The answers stand beside the question, since the question sets them while hidden.
+            panel.QuestionController = Add<UIQuestionController>("QuestionController", panel.transform);
+            panel.QuestionController.ButtonsContainer = Written("Answers", panel.transform);
+            panel.QuestionController.ButtonPrefab = Prefab("AnswerPrefab", typeof(Button)).GetComponent<Button>();
+            Add<Text>("Text", panel.QuestionController.ButtonPrefab.transform);
+            panel.QuestionController.gameObject.SetActive(false);
+
+            var bag = Opened<MenuBagController>("MenuBag", "ButtonBag");
+            bag.ListItemPrefab = Prefab("ItemPrefab", typeof(UIItemButton), typeof(Button));
+            bag.ListItemPrefab.GetComponent<UIItemButton>().UIQuantity = Add<Text>("UIQuantity", bag.ListItemPrefab).transform;
+            foreach (string category in new[] { "generic", "capture", "moves", "quests", "specials" })
+            {
+                Press(category, bag.transform, () => bag.SetFilter(category));
+            }
+            var item = Menu<MenuItemPreview>("MenuItemPreview", root, true);
+            item.UIButtonUsa = Press("UIButtonUsa", item.transform, item.RequestUseItem);
+            item.UIButtonPanel = Written("UIButtonPanel", item.transform);
+            Press("Less", item.UIButtonPanel, () => item.AddQuantity(-1));
+            Press("More", item.UIButtonPanel, () => item.AddQuantity(1));
+            item.UIButtonSellAll = Press("UIButtonSellAll", item.UIButtonPanel, item.RequestSellAll);
+            // The buy or sell button stands on the shop, since the preview labels it while hidden.
+            var shop = Menu<MenuShopController>("MenuShop", root, true);
+            shop.ListItemPrefab = bag.ListItemPrefab;
+            item.UIButtonCompra = Press("UIButtonCompra", shop.transform, item.RequestBuyItem);
+            Add<Text>("Text", item.UIButtonCompra.transform);
+            var evolve = Menu<MenuEvolve>("MenuEvolve", root, true);
+            evolve.Buttons = Press("Evolve", evolve.transform, evolve.RequestEvolve).transform;
+
+            Opened<MenuEggsBagController>("MenuEggs", "ButtonEggs").ListItemPrefab = Prefab("EggItemPrefab", typeof(UIEggButton), typeof(Button));
+            var egg = Menu<MenuEggController>("MenuEgg", root, true);
+            egg.UIButton = Press("UIButton", egg.transform, egg.HatchEgg);
+
+            var dex = Opened<MenuDexController>("MenuDex", "ButtonDex");
+            dex.ListItemPrefab = Prefab("DexItemPrefab", typeof(UIDexEntry), typeof(Button));
+            var entry = Add<UIDexMenu>("UIDexMenu", dex.transform);
+            entry.UIToggler = entry.gameObject.AddComponent<UIToggler>();
+            // The element badges stand beside the entry, since the entry labels them while hidden.
+            entry.UITypesPanels = new[] { Add<Text>("Type1", dex.transform).transform, Add<Text>("Type2", dex.transform).transform };
+            Press("Close", entry.transform, entry.UIToggler.Hide);
+            entry.gameObject.SetActive(false);
+
+            var quests = Opened<MenuQuestsListController>("MenuQuests", "ButtonQuests");
+            quests.ListItemPrefab = Prefab("QuestItemPrefab", typeof(Button));
+            Add<Text>("UIName", quests.ListItemPrefab);
+            var quest = Menu<MenuQuestController>("MenuQuest", root, true);
+            quest.ListGoalsPrefab = Prefab("GoalItemPrefab", typeof(UIQuestGoalRow));
+            quest.ListRewardsPrefab = Prefab("RewardItemPrefab", typeof(UIRewardRow));
+            quest.AcceptQuestButton = Press("Accept", quest.transform, () => quest.MakeCommand(1));
+            quest.LeaveQuestButton = Press("Leave", quest.transform, () => quest.MakeCommand(2));
+            quest.TakeRewardButton = Press("TakeReward", quest.transform, () => quest.MakeCommand(3));
+
+            var spawn = Opened<MenuSpawnController>("MenuSpawn", "ButtonSpawn");
+            spawn.Buttons = new[] { ("min", "Pochi"), ("mid", "Normale"), ("max", "Tanti") }.Select(level =>
+            {
+                Button button = Press(level.Item1, spawn.transform, () => spawn.SetSpawnLevel(level.Item1));
+                Add<Text>("Text", button.transform).text = level.Item2;
+                return button;
+            }).ToArray();
+
+            var gift = Opened<MenuDonoSegretoController>("MenuDonoSegreto", "ButtonDonoSegreto");
+            Press("Redeem", gift.transform, gift.PostDonoSegreto);
+        }
+
+        // The evolution and hatching animation, loaded over the map: its own main camera, off until
+        // the animation starts, and the button shown at the end; the wiring adds the two pictures
+        // and the message.
+        private static void EvolveScene()
+        {
+            var evolve = Add<EvolveAnimationScript>("EvolveScene");
+            evolve.UseThisCamera = Add<Camera>("EvolveCamera", evolve.transform);
+            evolve.UseThisCamera.tag = "MainCamera";
+            evolve.UseThisCamera.gameObject.SetActive(false);
+            evolve.PushButton = Add<Button>("PushButton", evolve.transform).transform;
+            evolve.PushButton.gameObject.SetActive(false);
         }
     }
 }

@@ -302,12 +302,14 @@ namespace Host
             Press("Redeem", gift.transform, gift.PostDonoSegreto);
         }
 
-        // The evolution and hatching animation, loaded over the map: its own main camera, off until
-        // the animation starts, and the button shown at the end; the wiring adds the two pictures
-        // and the message.
+        // The evolution and hatching animation, loaded over the map: the two pictures, the message,
+        // its own main camera, off until the animation starts, and the button shown at the end.
         private static void EvolveScene()
         {
             var evolve = Add<EvolveAnimationScript>("EvolveScene");
+            evolve.SpriteSource = Add<SpriteRenderer>("SpriteSource", evolve.transform);
+            evolve.SpriteDestination = Add<SpriteRenderer>("SpriteDestination", evolve.transform);
+            evolve.UIMessage = Add<Text>("UIMessage", evolve.transform);
             evolve.UseThisCamera = Add<Camera>("EvolveCamera", evolve.transform);
             evolve.UseThisCamera.tag = "MainCamera";
             evolve.UseThisCamera.gameObject.SetActive(false);

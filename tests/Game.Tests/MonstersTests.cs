@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -38,7 +37,8 @@ namespace Game.Tests
         // The routes the stand-in received, in order.
         private static string[] Routes(StandIn standIn)
         {
-            string json = new HttpClient().GetStringAsync(standIn.Url + "/standin/requests").Result;
+            using var http = new HttpClient();
+            string json = http.GetStringAsync(standIn.Url + "/standin/requests").Result;
             return JsonDocument.Parse(json).RootElement.EnumerateArray().Select(r => r.GetProperty("Route").GetString()).ToArray();
         }
 

@@ -122,13 +122,13 @@ public class BattleInvite1VS1Preview : BasicController
     }
 
     /// <summary>
-    /// Both event arguments are ignored; any invite update triggers a fresh fetch.
+    /// Both event arguments are ignored; any invite update fetches the invite again and redraws.
     /// </summary>
     void InviteUpdateCommand_OnInviteUpdate(string arg1, string arg2)
     {
         try
         {
-            StartCoroutine("UpdateData");
+            RequestRefresh("Attendere");
         }
         catch (Exception ex)
         {

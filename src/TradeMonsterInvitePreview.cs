@@ -478,8 +478,7 @@ public class TradeMonsterInvitePreview : BasicController
     {
         try
         {
-            // Started by name, so it depends on the method being named exactly "UpdateData".
-            StartCoroutine("UpdateData");
+            RequestRefresh("Attendere");
         }
         catch (Exception e)
         {

@@ -103,8 +103,7 @@ public class InviteChangeNameController : BasicController
     private IEnumerator SendResponseToInviteCoroutine(bool accepted)
     {
         LoadingPanel.SetVisible(true);
-        // Only an invite set directly can be answered; one opened by reference id alone has no
-        // Invite here.
+        // Opened by reference id, Invite is set only once the fetched session has been shown.
         if (Invite == null)
         {
             SetMessage("Non posso effettaure questa operazione adesso");
@@ -185,9 +184,9 @@ public class InviteChangeNameController : BasicController
 
     protected override IEnumerator UpdateUI()
     {
-        // The fetched session is only checked for errors and validity; it never fills Invite, so
-        // without a directly set invite the screen always ends with the access message.
-        if (Invite == null && this.LastServerResponse != null)
+        // Opened by reference id, the fetched session is checked for errors and validity, then
+        // its invite is the one shown and answered.
+        if (!openedFromInvited && this.LastServerResponse != null)
         {
 
             if (LastServerResponse.IsError())
@@ -206,6 +205,7 @@ public class InviteChangeNameController : BasicController
                 LoadingPanel.SetVisible(false);
                 yield break;
             }
+            Invite = Room.Invite;
         }
         if (Invite != null)
         {

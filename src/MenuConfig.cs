@@ -103,8 +103,8 @@ public class MenuConfig : BasicController
 
 	public void ToggleMenuAnim()
 	{
-		// Inverted compared with the other toggles: 0 is stored when the toggle is on. Load reads
-		// the key back without inverting, so saved values and the toggle state can differ.
+		// Inverted compared with the other toggles: 0 is stored when the toggle is on, and Load
+		// reads it back the same way.
 		PlayerPrefs.SetInt("menu_anim", UIMenuAnimation.isOn ? 0 : 1);
 		Debug.Log("Menu = " + UIMenuAnimation.isOn);
 		PlayerPrefs.Save();
@@ -119,7 +119,7 @@ public class MenuConfig : BasicController
 		// Audio defaults to on when no value is saved; every other setting defaults to off.
 		UIAudio.isOn = PlayerPrefs.GetInt("config_audio", 1) == 1;
 		UIVSync.isOn = PlayerPrefs.GetInt("config_vsync", 0) == 1;
-		UIMenuAnimation.isOn = PlayerPrefs.GetInt("menu_anim", 0) == 1;
+		UIMenuAnimation.isOn = PlayerPrefs.GetInt("menu_anim", 0) == 0;
 	}
 
 	/// <summary>

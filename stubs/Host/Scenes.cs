@@ -182,6 +182,82 @@ namespace Host
             var notifications = Add<ChatNotifications>("ChatNotifications", root);
             notifications.OnNewChatMessage = new OnChatMessageHandler();
             notifications.OnNewChatMessage.AddListener(chats.OnNewChatMessage);
+            SocialMenus(root);
+        }
+
+        // The trainer's profile and the social screens. Each is one object, which the wiring hands
+        // to every field of its type (the friend panel, the chat, the invites); the map's buttons
+        // open them.
+        private static void SocialMenus(Transform root)
+        {
+            T Opened<T>(string name, string button) where T : BasicController
+            {
+                T menu = Menu<T>(name, root, true);
+                Add<Button>(button, root).onClick.AddListener(menu.Open);
+                return menu;
+            }
+            void Press(string name, Transform parent, UnityEngine.Events.UnityAction action)
+            {
+                Add<Button>(name, parent).onClick.AddListener(action);
+            }
+            Add<SystemAudio>("SystemAudio", root);
+
+            var trainer = Menu<MenuTrainerController>("MenuTrainer", root, true);
+            Press("ButtonProfile", root, () => { trainer.SetTrainerToShow("me"); trainer.Open(); });
+            trainer.ExpBar = Add<BarController>("ExpBar", trainer.transform);
+            trainer.ExpBar.LabelFormat = "{0}/{1}";
+            Transform edit = new GameObject("Edit").transform;
+            edit.SetParent(trainer.transform, false);
+            trainer.TransformToEnableIfItsMe = new[] { edit };
+            trainer.UIChangeNameField = Add<InputField>("UIChangeNameField", edit);
+            Press("ChangeName", edit, trainer.ChangeName);
+            Press("PickFromGallery", edit, trainer.PickFromGallery);
+            var mastery = Prefab("MasteryBarPrefab", typeof(UIMasteryBar)).GetComponent<UIMasteryBar>();
+            mastery.UIElement = Add<Image>("UIElement", mastery.transform).transform;
+            Add<Text>("Text", mastery.UIElement);
+            trainer.UIMasteryBarPrefab = mastery.transform;
+            trainer.UIClassBox = new TrainerClassBox[2];
+            for (int i = 0; i < trainer.UIClassBox.Length; i++)
+            {
+                int slot = i;
+                trainer.UIClassBox[i] = Add<TrainerClassBox>("ClassBox", trainer.transform);
+                trainer.UIClassBox[i].gameObject.AddComponent<Button>().onClick.AddListener(() => trainer.OpenChangeClass(slot));
+            }
+            Menu<BadgePreviewController>("BadgePreview", root, true);
+            Menu<MenuClassSelectorController>("MenuClassSelector", root, true);
+
+            var team = Opened<MenuSelectTeamController>("MenuSelectTeam", "ButtonTeam");
+            team.entryDialog = Add<TalkDialogue>("EntryDialog", team.transform);
+            team.exitDialog = Add<TalkDialogue>("ExitDialog", team.transform);
+            team.entryDialog.TalkSystem = team.exitDialog.TalkSystem = TalkSystemPrefab();
+            team.entryDialog.Message = "@Name, scegli la squadra con cui conquistare la tua città!";
+            team.exitDialog.Message = "Benvenuto nella squadra!";
+
+            var friends = Opened<MenuFriendsListController>("MenuFriends", "ButtonFriends");
+            Opened<MenuFriendsListController>("MenuParty", "ButtonParty").FriendListName = "party";
+            Menu<UIFriendsAction>("FriendsAction", root, true).MenuFriendsToUpdate = friends;
+            Opened<MenuSearchFriendsListController>("MenuSearchFriends", "ButtonSearch");
+            // A trade's own slot is the button that picks the monster to offer.
+            var trade = root.Find("TradeInvite").GetComponent<TradeMonsterInvitePreview>();
+            trade.MyElement = Add<UITradeElement>("MyElement", trade.transform);
+            trade.MyElement.gameObject.AddComponent<Button>().onClick.AddListener(trade.OpenSquad);
+            Menu<ChatController>("MenuChat", root, true);
+            Press("ButtonChats", root, root.Find("MenuChats").GetComponent<ChatsMenuController>().Open);
+
+            var config = Opened<MenuConfig>("MenuConfig", "ButtonConfig");
+            Toggle Switch(string name, UnityEngine.Events.UnityAction toggled)
+            {
+                var toggle = Add<Toggle>(name, config.transform);
+                toggle.onValueChanged.AddListener(on => toggled());
+                return toggle;
+            }
+            config.UIVibrateOnAppear = Switch("UIVibrateOnAppear", config.ToggleVibrate);
+            config.UIPrefretchDetails = Switch("UIPrefretchDetails", config.TogglePrefetch);
+            config.UIAudio = Switch("UIAudio", config.ToggleAudio);
+            config.UIVSync = Switch("UIVSync", config.ToggleVSync);
+            config.UIMenuAnimation = Switch("UIMenuAnimation", config.ToggleMenuAnim);
+            Press("Feedback", config.transform, config.LeaveFeedback);
+            Press("Logout", config.transform, config.Logout);
         }
     }
 }

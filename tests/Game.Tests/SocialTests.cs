@@ -249,6 +249,12 @@ namespace Game.Tests
             game.Send("call TrainerPreviewPanel.TryInviteToBeAFriend false");
             game.WaitForLog("Rimosso dagli amici con successo!");
             Assert.Contains("\"ListName\":\"general\",\"Request\":{\"Action\":2,\"TrainerId\":\"t2\"}", Bodies(standIn, "/api/RemoveFromFriends")[0]);
+
+            game.Send("call TrainerPreviewPanel.TryInviteToTradeMonster");
+            game.WaitFor(Root + "MenuSquad/Container/SquadItemPrefab(Clone)#1/UIName [Text \"Goccino\"]");
+            game.Send("click " + Root + "MenuSquad/Container/SquadItemPrefab(Clone)#1");
+            game.WaitFor(Root + "TradeInvite\n");
+            Assert.Contains("\"MID\":\"m2\"", Bodies(standIn, "/api/InviteToTradeMonster")[0]);
         }
 
         [Fact]
@@ -314,11 +320,21 @@ namespace Game.Tests
             Assert.Contains(Root + "TradeInvite/MyElement/UIName [Text \"Fiammino\"]", screen);
             Assert.DoesNotContain(Root + "TradeInvite/LoadingPanel", screen);
 
+            standIn.Reply("api/SendResponseToInvite", "{\"Id\":\"tr1\",\"Kind\":\"Trade\",\"IsCompleted\":false,\"Recipients\":[{\"ID\":\"t1\",\"TypeName\":\"Trainer\",\"State\":0,\"Payload\":"
+                + JsonSerializer.Serialize(new { MID = "m2", TradedMonster = Monster("m2", "Goccino", 7, 10) }) + "}]}");
+            game.Send("click " + Root + "TradeInvite/MyElement");
+            game.WaitFor(Root + "MenuSquad/Container/SquadItemPrefab(Clone)#1/UIName [Text \"Goccino\"]");
+            game.Send("click " + Root + "MenuSquad/Container/SquadItemPrefab(Clone)#1");
+            game.WaitFor(Root + "TradeInvite/MyElement/UIName [Text \"Goccino\"]");
+            string offer = Bodies(standIn, "/api/SendResponseToInvite")[0];
+            Assert.Contains("\"State\":0", offer);
+            Assert.Contains("\"MID\":\"m2\"", offer);
+
             standIn.Reply("api/SendResponseToInvite", "{\"Id\":\"tr1\",\"Kind\":\"Trade\",\"IsCompleted\":true,"
                 + "\"Recipients\":[{\"ID\":\"t1\",\"TypeName\":\"Trainer\",\"State\":4,\"Payload\":" + JsonSerializer.Serialize(goccino) + "}]}");
             game.Send("call TradeMonsterInvitePreview.SendResponseToInvite true");
             game.WaitForLog("Perfetto, lo scambio è avvenuto con successo!");
-            Assert.Contains("\"InviteId\":\"tr1\",\"Request\":{\"State\":1", Bodies(standIn, "/api/SendResponseToInvite")[0]);
+            Assert.Contains("\"InviteId\":\"tr1\",\"Request\":{\"State\":1", Bodies(standIn, "/api/SendResponseToInvite")[1]);
             game.Send("wait 4");
             Assert.DoesNotContain(Root + "TradeInvite", game.Screen());
         }

@@ -81,6 +81,33 @@ namespace Host
             Add<PreloadScript>("Preload");
         }
 
+        // A hidden menu and the map's button that opens it.
+        private static T Opened<T>(Transform root, string name, string button) where T : BasicController
+        {
+            T menu = Menu<T>(name, root, true);
+            Button(button, root, menu.Open);
+            return menu;
+        }
+
+        // An empty object the builder wrote in full: a look-up on it finds only what is there (a
+        // list the code searches by row name finds only the rows it made).
+        private static Transform Written(string name, Transform parent)
+        {
+            Transform written = new GameObject(name).transform;
+            written.SetParent(parent, false);
+            Player.Written(written.gameObject);
+            return written;
+        }
+
+        // A menu's question box: one answer button a choice, each with its label.
+        private static void Question(BasicController menu)
+        {
+            menu.QuestionController = Add<UIQuestionController>("QuestionController", menu.transform);
+            menu.QuestionController.ButtonPrefab = Prefab("AnswerPrefab", typeof(Button)).GetComponent<Button>();
+            Add<Text>("Text", menu.QuestionController.ButtonPrefab.transform);
+            menu.QuestionController.gameObject.SetActive(false);
+        }
+
         // The first scene: it checks the version and downloads the asset bundles, then loads Login.
         private static void Boot()
         {
@@ -198,23 +225,6 @@ namespace Host
         private static void PlacesMenus(Transform root, MenuEntityPreview preview)
         {
             Add<SystemAudio>("SystemAudio", root);
-            Button answer = Prefab("AnswerPrefab", typeof(Button)).GetComponent<Button>();
-            Add<Text>("Text", answer.transform);
-            // A menu's question box: one answer button a choice, each with its label.
-            void Question(BasicController menu)
-            {
-                menu.QuestionController = Add<UIQuestionController>("QuestionController", menu.transform);
-                menu.QuestionController.ButtonPrefab = answer;
-                menu.QuestionController.gameObject.SetActive(false);
-            }
-            // A list the code searches by row name: a look-up finds only the rows it made.
-            Transform Rows(string name, Transform parent)
-            {
-                Transform rows = new GameObject(name).transform;
-                rows.SetParent(parent, false);
-                Player.Written(rows.gameObject);
-                return rows;
-            }
             var cure = Add<TalkDialogue>("CureDialogOk", preview.HospitalPanel.transform);
             cure.TalkSystem = TalkSystemPrefab();
             cure.Message = "La tua squadra è di nuovo in forma!";
@@ -277,7 +287,7 @@ namespace Host
             var tower = Menu<MenuBattleTowerController>("MenuBattleTower", root, true);
             tower.ListItemPrefab = hallOfFameRow;
             tower.NoItemsPrefab = noItems;
-            tower.Container = Rows("Container", tower.transform);
+            tower.Container = Written("Container", tower.transform);
             var raid = Menu<MenuRaidTowerController>("MenuRaidTower", root, true);
             Question(raid);
             raid.TrainersItemPrefab = Prefab("RaidTrainerItemPrefab", typeof(UIHistoryTrainer));
@@ -285,8 +295,8 @@ namespace Host
             var teamButton = raid.TeamItemPrefab.GetComponent<UIRaidTeamButton>();
             teamButton.UIMainButton = Add<Button>("UIMainButton", raid.TeamItemPrefab);
             Add<Text>("Text", teamButton.UIMainButton.transform);
-            raid.TrainersContainer = Rows("TrainersContainer", raid.transform);
-            raid.TeamContainer = Rows("TeamContainer", raid.transform);
+            raid.TrainersContainer = Written("TrainersContainer", raid.transform);
+            raid.TeamContainer = Written("TeamContainer", raid.transform);
         }
 
         private static Transform Node(string name, Transform parent)
@@ -497,36 +507,15 @@ namespace Host
         // are one object each, which the wiring hands to every field of their type.
         private static void MonsterMenus(Transform root)
         {
-            // A hidden menu and the map's button that opens it.
-            T Opened<T>(string name, string button) where T : BasicController
-            {
-                T menu = Menu<T>(name, root, true);
-                Add<Button>(button, root).onClick.AddListener(menu.Open);
-                return menu;
-            }
-            // An empty object the builder wrote in full: a look-up on it finds only what is there.
-            Transform Written(string name, Transform parent)
-            {
-                Transform written = new GameObject(name).transform;
-                written.SetParent(parent, false);
-                Player.Written(written.gameObject);
-                return written;
-            }
-            Button Press(string name, Transform parent, UnityAction onClick)
-            {
-                var button = Add<Button>(name, parent);
-                button.onClick.AddListener(onClick);
-                return button;
-            }
 
             Transform squadRow = Prefab("SquadItemPrefab", typeof(UISquadElement), typeof(UIRemoteDragableMonster), typeof(Button));
             var dragMonster = squadRow.GetComponent<UIRemoteDragableMonster>();
-            Press("Up", squadRow, dragMonster.StartRequestMoveUp);
-            Press("Down", squadRow, dragMonster.StartRequestMoveDown);
+            Button("Up", squadRow, dragMonster.StartRequestMoveUp);
+            Button("Down", squadRow, dragMonster.StartRequestMoveDown);
             squadRow.GetComponent<UISquadElement>().UIHpBar = Add<BarController>("UIHpBar", squadRow);
             squadRow.GetComponent<UISquadElement>().UIHpBar.LabelFormat = "PS {0}/{1}";
-            Opened<MenuSquadController>("MenuSquad", "ButtonSquad").ListItemPrefab = squadRow;
-            var box = Opened<MenuPCSquadController>("MenuBox", "ButtonBox");
+            Opened<MenuSquadController>(root, "MenuSquad", "ButtonSquad").ListItemPrefab = squadRow;
+            var box = Opened<MenuPCSquadController>(root, "MenuBox", "ButtonBox");
             box.ListItemPrefab = squadRow;
             box.ContainerSquad = Written("ContainerSquad", box.transform);
             box.ContainerBox = Written("ContainerBox", box.transform);
@@ -534,75 +523,70 @@ namespace Host
             var monster = Menu<MenuMonsterController>("MenuMonster", root, true);
             monster.MoveItemPrefab = Prefab("MoveItemPrefab", typeof(UIMoveButton), typeof(UIRemoteDragableMove));
             var dragMove = monster.MoveItemPrefab.GetComponent<UIRemoteDragableMove>();
-            Press("Up", monster.MoveItemPrefab, dragMove.StartRequestMoveUp);
-            Press("Down", monster.MoveItemPrefab, dragMove.StartRequestMoveDown);
+            Button("Up", monster.MoveItemPrefab, dragMove.StartRequestMoveUp);
+            Button("Down", monster.MoveItemPrefab, dragMove.StartRequestMoveDown);
 
             var panel = Menu<MonsterBoxPanel>("MonsterBoxPanel", root, true);
-            panel.ButtonsSquad = Press("Deposit", panel.transform, panel.MoveToBox).transform;
-            panel.ButtonsBox = Press("Withdraw", panel.transform, panel.MoveToSquad).transform;
-            Press("Release", panel.transform, panel.RequestRelease);
-            Press("Details", panel.transform, panel.OpenDetails);
-            // The answers stand beside the question, since the question sets them while hidden.
-            panel.QuestionController = Add<UIQuestionController>("QuestionController", panel.transform);
-            panel.QuestionController.ButtonsContainer = Written("Answers", panel.transform);
-            panel.QuestionController.ButtonPrefab = Prefab("AnswerPrefab", typeof(Button)).GetComponent<Button>();
-            Add<Text>("Text", panel.QuestionController.ButtonPrefab.transform);
-            panel.QuestionController.gameObject.SetActive(false);
+            panel.ButtonsSquad = Button("Deposit", panel.transform, panel.MoveToBox).transform;
+            panel.ButtonsBox = Button("Withdraw", panel.transform, panel.MoveToSquad).transform;
+            Button("Release", panel.transform, panel.RequestRelease);
+            Button("Details", panel.transform, panel.OpenDetails);
+            Question(panel);
 
-            var bag = Opened<MenuBagController>("MenuBag", "ButtonBag");
+            var bag = Opened<MenuBagController>(root, "MenuBag", "ButtonBag");
             bag.ListItemPrefab = Prefab("ItemPrefab", typeof(UIItemButton), typeof(Button));
             bag.ListItemPrefab.GetComponent<UIItemButton>().UIQuantity = Add<Text>("UIQuantity", bag.ListItemPrefab).transform;
             foreach (string category in new[] { "generic", "capture", "moves", "quests", "specials" })
             {
-                Press(category, bag.transform, () => bag.SetFilter(category));
+                Button(category, bag.transform, () => bag.SetFilter(category));
             }
             var item = Menu<MenuItemPreview>("MenuItemPreview", root, true);
-            item.UIButtonUsa = Press("UIButtonUsa", item.transform, item.RequestUseItem);
+            item.UIButtonUsa = Button("UIButtonUsa", item.transform, item.RequestUseItem);
             item.UIButtonPanel = Written("UIButtonPanel", item.transform);
-            Press("Less", item.UIButtonPanel, () => item.AddQuantity(-1));
-            Press("More", item.UIButtonPanel, () => item.AddQuantity(1));
-            item.UIButtonSellAll = Press("UIButtonSellAll", item.UIButtonPanel, item.RequestSellAll);
+            Button("Less", item.UIButtonPanel, () => item.AddQuantity(-1));
+            Button("More", item.UIButtonPanel, () => item.AddQuantity(1));
+            item.UIButtonSellAll = Button("UIButtonSellAll", item.UIButtonPanel, item.RequestSellAll);
             // The buy or sell button stands on the shop, since the preview labels it while hidden.
             var shop = Menu<MenuShopController>("MenuShop", root, true);
             shop.ListItemPrefab = bag.ListItemPrefab;
-            item.UIButtonCompra = Press("UIButtonCompra", shop.transform, item.RequestBuyItem);
+            item.UIButtonCompra = Button("UIButtonCompra", shop.transform, item.RequestBuyItem);
             Add<Text>("Text", item.UIButtonCompra.transform);
             var evolve = Menu<MenuEvolve>("MenuEvolve", root, true);
-            evolve.Buttons = Press("Evolve", evolve.transform, evolve.RequestEvolve).transform;
+            evolve.Buttons = Button("Evolve", evolve.transform, evolve.RequestEvolve).transform;
 
-            Opened<MenuEggsBagController>("MenuEggs", "ButtonEggs").ListItemPrefab = Prefab("EggItemPrefab", typeof(UIEggButton), typeof(Button));
+            Opened<MenuEggsBagController>(root, "MenuEggs", "ButtonEggs").ListItemPrefab = Prefab("EggItemPrefab", typeof(UIEggButton), typeof(Button));
             var egg = Menu<MenuEggController>("MenuEgg", root, true);
-            egg.UIButton = Press("UIButton", egg.transform, egg.HatchEgg);
+            egg.UIButton = Button("UIButton", egg.transform, egg.HatchEgg);
 
-            var dex = Opened<MenuDexController>("MenuDex", "ButtonDex");
+            var dex = Opened<MenuDexController>(root, "MenuDex", "ButtonDex");
             dex.ListItemPrefab = Prefab("DexItemPrefab", typeof(UIDexEntry), typeof(Button));
             var entry = Add<UIDexMenu>("UIDexMenu", dex.transform);
             entry.UIToggler = entry.gameObject.AddComponent<UIToggler>();
             // The element badges stand beside the entry, since the entry labels them while hidden.
             entry.UITypesPanels = new[] { Add<Text>("Type1", dex.transform).transform, Add<Text>("Type2", dex.transform).transform };
-            Press("Close", entry.transform, entry.UIToggler.Hide);
+            Button("Close", entry.transform, entry.UIToggler.Hide);
             entry.gameObject.SetActive(false);
 
-            var quests = Opened<MenuQuestsListController>("MenuQuests", "ButtonQuests");
+            var quests = Opened<MenuQuestsListController>(root, "MenuQuests", "ButtonQuests");
             quests.ListItemPrefab = Prefab("QuestItemPrefab", typeof(Button));
             Add<Text>("UIName", quests.ListItemPrefab);
             var quest = Menu<MenuQuestController>("MenuQuest", root, true);
             quest.ListGoalsPrefab = Prefab("GoalItemPrefab", typeof(UIQuestGoalRow));
             quest.ListRewardsPrefab = Prefab("RewardItemPrefab", typeof(UIRewardRow));
-            quest.AcceptQuestButton = Press("Accept", quest.transform, () => quest.MakeCommand(1));
-            quest.LeaveQuestButton = Press("Leave", quest.transform, () => quest.MakeCommand(2));
-            quest.TakeRewardButton = Press("TakeReward", quest.transform, () => quest.MakeCommand(3));
+            quest.AcceptQuestButton = Button("Accept", quest.transform, () => quest.MakeCommand(1));
+            quest.LeaveQuestButton = Button("Leave", quest.transform, () => quest.MakeCommand(2));
+            quest.TakeRewardButton = Button("TakeReward", quest.transform, () => quest.MakeCommand(3));
 
-            var spawn = Opened<MenuSpawnController>("MenuSpawn", "ButtonSpawn");
+            var spawn = Opened<MenuSpawnController>(root, "MenuSpawn", "ButtonSpawn");
             spawn.Buttons = new[] { ("min", "Pochi"), ("mid", "Normale"), ("max", "Tanti") }.Select(level =>
             {
-                Button button = Press(level.Item1, spawn.transform, () => spawn.SetSpawnLevel(level.Item1));
+                Button button = Button(level.Item1, spawn.transform, () => spawn.SetSpawnLevel(level.Item1));
                 Add<Text>("Text", button.transform).text = level.Item2;
                 return button;
             }).ToArray();
 
-            var gift = Opened<MenuDonoSegretoController>("MenuDonoSegreto", "ButtonDonoSegreto");
-            Press("Redeem", gift.transform, gift.PostDonoSegreto);
+            var gift = Opened<MenuDonoSegretoController>(root, "MenuDonoSegreto", "ButtonDonoSegreto");
+            Button("Redeem", gift.transform, gift.PostDonoSegreto);
         }
 
         // The evolution and hatching animation, loaded over the map or the battle: the two pictures, the message,
@@ -625,27 +609,16 @@ namespace Host
         // open them.
         private static void SocialMenus(Transform root)
         {
-            T Opened<T>(string name, string button) where T : BasicController
-            {
-                T menu = Menu<T>(name, root, true);
-                Add<Button>(button, root).onClick.AddListener(menu.Open);
-                return menu;
-            }
-            void Press(string name, Transform parent, UnityEngine.Events.UnityAction action)
-            {
-                Add<Button>(name, parent).onClick.AddListener(action);
-            }
-
             var trainer = Menu<MenuTrainerController>("MenuTrainer", root, true);
-            Press("ButtonProfile", root, () => { trainer.SetTrainerToShow("me"); trainer.Open(); });
+            Button("ButtonProfile", root, () => { trainer.SetTrainerToShow("me"); trainer.Open(); });
             trainer.ExpBar = Add<BarController>("ExpBar", trainer.transform);
             trainer.ExpBar.LabelFormat = "{0}/{1}";
             Transform edit = new GameObject("Edit").transform;
             edit.SetParent(trainer.transform, false);
             trainer.TransformToEnableIfItsMe = new[] { edit };
             trainer.UIChangeNameField = Add<InputField>("UIChangeNameField", edit);
-            Press("ChangeName", edit, trainer.ChangeName);
-            Press("PickFromGallery", edit, trainer.PickFromGallery);
+            Button("ChangeName", edit, trainer.ChangeName);
+            Button("PickFromGallery", edit, trainer.PickFromGallery);
             var mastery = Prefab("MasteryBarPrefab", typeof(UIMasteryBar)).GetComponent<UIMasteryBar>();
             mastery.UIElement = Add<Image>("UIElement", mastery.transform).transform;
             Add<Text>("Text", mastery.UIElement);
@@ -660,25 +633,25 @@ namespace Host
             Menu<BadgePreviewController>("BadgePreview", root, true);
             Menu<MenuClassSelectorController>("MenuClassSelector", root, true);
 
-            var team = Opened<MenuSelectTeamController>("MenuSelectTeam", "ButtonTeam");
+            var team = Opened<MenuSelectTeamController>(root, "MenuSelectTeam", "ButtonTeam");
             team.entryDialog = Add<TalkDialogue>("EntryDialog", team.transform);
             team.exitDialog = Add<TalkDialogue>("ExitDialog", team.transform);
             team.entryDialog.TalkSystem = team.exitDialog.TalkSystem = TalkSystemPrefab();
             team.entryDialog.Message = "@Name, scegli la squadra con cui conquistare la tua città!";
             team.exitDialog.Message = "Benvenuto nella squadra!";
 
-            var friends = Opened<MenuFriendsListController>("MenuFriends", "ButtonFriends");
-            Opened<MenuFriendsListController>("MenuParty", "ButtonParty").FriendListName = "party";
+            var friends = Opened<MenuFriendsListController>(root, "MenuFriends", "ButtonFriends");
+            Opened<MenuFriendsListController>(root, "MenuParty", "ButtonParty").FriendListName = "party";
             Menu<UIFriendsAction>("FriendsAction", root, true).MenuFriendsToUpdate = friends;
-            Opened<MenuSearchFriendsListController>("MenuSearchFriends", "ButtonSearch");
+            Opened<MenuSearchFriendsListController>(root, "MenuSearchFriends", "ButtonSearch");
             // A trade's own slot is the button that picks the monster to offer.
             var trade = root.Find("TradeInvite").GetComponent<TradeMonsterInvitePreview>();
             trade.MyElement = Add<UITradeElement>("MyElement", trade.transform);
             trade.MyElement.gameObject.AddComponent<Button>().onClick.AddListener(trade.OpenSquad);
             Menu<ChatController>("MenuChat", root, true);
-            Press("ButtonChats", root, root.Find("MenuChats").GetComponent<ChatsMenuController>().Open);
+            Button("ButtonChats", root, root.Find("MenuChats").GetComponent<ChatsMenuController>().Open);
 
-            var config = Opened<MenuConfig>("MenuConfig", "ButtonConfig");
+            var config = Opened<MenuConfig>(root, "MenuConfig", "ButtonConfig");
             Toggle Switch(string name, UnityEngine.Events.UnityAction toggled)
             {
                 var toggle = Add<Toggle>(name, config.transform);
@@ -690,8 +663,8 @@ namespace Host
             config.UIAudio = Switch("UIAudio", config.ToggleAudio);
             config.UIVSync = Switch("UIVSync", config.ToggleVSync);
             config.UIMenuAnimation = Switch("UIMenuAnimation", config.ToggleMenuAnim);
-            Press("Feedback", config.transform, config.LeaveFeedback);
-            Press("Logout", config.transform, config.Logout);
+            Button("Feedback", config.transform, config.LeaveFeedback);
+            Button("Logout", config.transform, config.Logout);
         }
     }
 }

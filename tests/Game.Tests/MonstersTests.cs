@@ -124,7 +124,7 @@ namespace Game.Tests
             game.WaitFor(Panel + "Release [Button]");
             game.Send("click " + Panel + "Release");
             game.WaitFor(Panel + "QuestionController/UIText [Text \"Vuoi davvero rilasciare questo Pokémon?\"]");
-            game.Send("click " + Panel + "Answers/Sì");
+            game.Send("click " + Panel + "QuestionController/ButtonsContainer/Sì");
             game.WaitForLog("Addio Foglino!");
             Assert.Contains("\"MonsterId\":\"m3\"", Body(standIn, "/api/ReleaseMonster"));
             WaitGone(game, "\n" + Panel.TrimEnd('/') + "\n");

@@ -72,7 +72,6 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public float normalizedTime { get; set; }
     }
 
     public sealed class ParticleSystem : Component

@@ -141,8 +141,6 @@ namespace UnityEngine
             get { return done ? 1f : 0f; }
         }
 
-        public bool allowSceneActivation { get; set; } = true;
-
         internal static AsyncOperation Finished()
         {
             return new AsyncOperation { done = true };

@@ -167,13 +167,6 @@ namespace UnityEngine
             return a + (b - a) * t;
         }
 
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 d = target - current;
-            float m = d.magnitude;
-            return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
-        }
-
         public static float Distance(Vector3 a, Vector3 b)
         {
             return (a - b).magnitude;
@@ -187,11 +180,6 @@ namespace UnityEngine
         public static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-        }
-
-        public static float Dot(Vector3 a, Vector3 b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z;
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b)
@@ -514,26 +502,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public float xMin
-        {
-            get { return x; }
-        }
-
-        public float yMin
-        {
-            get { return y; }
-        }
-
-        public float xMax
-        {
-            get { return x + width; }
-        }
-
-        public float yMax
-        {
-            get { return y + height; }
-        }
-
         public Vector2 size
         {
             get { return new Vector2(width, height); }
@@ -617,16 +585,6 @@ namespace UnityEngine
         public static int RoundToInt(float f)
         {
             return (int)Math.Round(f, MidpointRounding.ToEven);
-        }
-
-        public static int FloorToInt(float f)
-        {
-            return (int)Math.Floor(f);
-        }
-
-        public static int CeilToInt(float f)
-        {
-            return (int)Math.Ceiling(f);
         }
     }
 

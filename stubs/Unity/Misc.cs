@@ -75,11 +75,6 @@ namespace UnityEngine
             }
         }
 
-        public static void LogWarning(object message)
-        {
-            Log(message);
-        }
-
         public static void LogError(object message)
         {
             lock (gate)
@@ -199,16 +194,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int i) ? i : defaultValue;
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
         public static void Save()
         {
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
@@ -229,8 +214,6 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
 
         public Vector2 position { get; set; }
-
-        public Vector2 deltaPosition { get; set; }
     }
 
     public enum KeyCode

@@ -34,11 +34,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID()
-        {
-            return id;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -111,14 +106,6 @@ namespace UnityEngine
         public static void DestroyObject(Object obj)
         {
             Destroy(obj);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj)
-            {
-                Player.DestroyNow(obj);
-            }
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -473,11 +460,6 @@ namespace UnityEngine
             return FindGameObjectsWithTag(tag).FirstOrDefault();
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return SceneManager.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
@@ -645,11 +627,6 @@ namespace UnityEngine
         {
             yield return new WaitForSeconds(time);
             Messages.Send(this, methodName, null);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 

@@ -33,17 +33,6 @@ namespace UnityEngine.SceneManagement
         {
             get { return Data?.Name; }
         }
-
-        public bool isLoaded
-        {
-            get { return Data != null && Data.Loaded; }
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            SceneData d = Data;
-            return Player.Objects.Where(g => g.sceneData == d && g.transform.parent == null).ToArray();
-        }
     }
 
     public enum LoadSceneMode

@@ -140,16 +140,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
         public void DetachChildren()
         {
             foreach (Transform c in children.ToArray())
@@ -176,11 +166,6 @@ namespace UnityEngine
                 t = next;
             }
             return t;
-        }
-
-        public Transform FindChild(string n)
-        {
-            return Find(n);
         }
 
         public bool IsChildOf(Transform p)
@@ -245,10 +230,6 @@ namespace UnityEngine
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 
         public Vector2 anchoredPosition { get; set; }
-
-        public Vector2 anchorMin { get; set; }
-
-        public Vector2 anchorMax { get; set; }
 
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 

@@ -125,10 +125,7 @@ namespace Host
         private static void CreatePlayer()
         {
             MenuStarterController menu = Menu<MenuStarterController>("CreatePlayer");
-            GameObject starter = Player.Prefab("StarterItemPrefab");
-            starter.AddComponent<UISquadElement>();
-            starter.AddComponent<Button>();
-            menu.StarterItemPrefab = starter.transform;
+            menu.StarterItemPrefab = Prefab("StarterItemPrefab", typeof(UISquadElement), typeof(Button));
             menu.OpeningDialog = Add<TalkDialogue>("OpeningDialog", menu.transform);
             menu.OpeningDialog.TalkSystem = TalkSystemPrefab();
             menu.OpeningDialog.Message = "Ciao @Name! Scegli se sei un ragazzo o una ragazza, poi il tuo primo compagno di avventura.";

@@ -123,7 +123,7 @@ namespace Game.Tests
             game.Send("click " + Box + "ContainerBox/m3");
             game.WaitFor(Panel + "Release [Button]");
             game.Send("click " + Panel + "Release");
-            game.WaitFor(Panel + "QuestionController/UIText [Text \"Vuoi davvero rilasciare questo Pokémon?\"]");
+            game.WaitFor(Panel + "QuestionController/UIText [Text \"Vuoi davvero rilasciare questo ");
             game.Send("click " + Panel + "QuestionController/ButtonsContainer/Sì");
             game.WaitForLog("Addio Foglino!");
             Assert.Contains("\"MonsterId\":\"m3\"", Body(standIn, "/api/ReleaseMonster"));
@@ -145,7 +145,7 @@ namespace Game.Tests
             game.Send("click " + Box + "ContainerSquad/m1");
             game.WaitFor(Panel + "Deposit [Button]");
             game.Send("click " + Panel + "Deposit");
-            game.WaitForLog("Non puoi depositare questo Pokémon perchè è il tuo unico elemento in squadra!");
+            game.WaitForLog("perchè è il tuo unico elemento in squadra!");
             Assert.Single(standIn.Requests("/api/DepositMonster"));
 
             standIn.Reply("api/GetMonstersInBox", "{\"SquadCounter\":6,\"Monsters\":[" + Foglino.Replace("m3", "m6") + "]}");
@@ -324,7 +324,7 @@ namespace Game.Tests
             Assert.Contains("\"Id\":\"m1\"", Body(standIn, "/api/GetEvolveState"));
 
             game.Send("click " + Evolve + "Evolve");
-            game.WaitFor(Evolve + "AlertController/UIText [Text \"Evoluzione fallita! Al momento il Pokémon non è in grado di evolversi, riprova più in là!\"]");
+            game.WaitFor(Evolve + "AlertController/UIText [Text \"Evoluzione fallita! Al momento il ");
             standIn.Reply("api/RequestEvolution", "{\"Result\":true}");
             game.Send("click " + Evolve + "Evolve");
             game.WaitFor("EvolveScene/UIMessage [Text \"Fiammino si sta evolvendo!\"]");

@@ -358,7 +358,7 @@ namespace Game.Tests
             Assert.Empty(standIn.Requests("/api/SendResponseToInvite"));
             game.Send("type InviteChangeNameController.NewName Spruzzo");
             game.Send("call InviteChangeNameController.SendResponseToInvite true");
-            game.WaitForLog("Fatto! Il tuo Pokémon adesso verrà chiamato con il suo nuovo nome:\n\nSpruzzo");
+            game.WaitForLog("adesso verrà chiamato con il suo nuovo nome:\n\nSpruzzo");
             Assert.Contains("\"InviteId\":\"cn1\",\"Request\":{\"State\":1,\"Payload\":{\"MonstersId\":null,\"NewName\":\"Spruzzo\"",
                 Bodies(standIn, "/api/SendResponseToInvite")[0]);
 

@@ -86,6 +86,19 @@ namespace Game.Tests
             return JsonDocument.Parse(json).RootElement.EnumerateArray().Where(r => r.GetProperty("Route").GetString() == route).ToArray();
         }
 
+        // What the stand-in received on a route, once it has received at least that many.
+        internal JsonElement[] WaitForRequests(string route, int count = 1)
+        {
+            var clock = Stopwatch.StartNew();
+            JsonElement[] found;
+            while ((found = Requests(route)).Length < count)
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 20, "fewer than " + count + " requests on " + route);
+                Thread.Sleep(100);
+            }
+            return found;
+        }
+
         internal void Push(string command)
         {
             Http.PostAsync(Url + "/standin/push", new StringContent(command)).Result.EnsureSuccessStatusCode();

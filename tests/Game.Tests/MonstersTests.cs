@@ -223,12 +223,7 @@ namespace Game.Tests
             game.Send("click RootMapScene/MenuBag/Container/ItemPrefab(Clone)#1");
             game.WaitFor(Item + "UIName [Text \"Repellente\"]");
             game.Send("click " + Item + "UIButtonUsa");
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (standIn.Requests("/mc/battle/b-9").Length == 0)
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "the battle b-9 never started");
-                System.Threading.Thread.Sleep(100);
-            }
+            standIn.WaitForRequests("/mc/battle/b-9");
             Assert.Contains("\"Targets\":[\"t1\"]", Body(standIn, "/api/UseItem", 1));
         }
 

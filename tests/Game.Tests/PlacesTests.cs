@@ -49,14 +49,7 @@ namespace Game.Tests
         // The bodies the game sent on a route, oldest first; waits until there are at least n.
         private static JsonElement[] Bodies(StandIn standIn, string route, int n = 1)
         {
-            var clock = Stopwatch.StartNew();
-            JsonElement[] found;
-            while ((found = standIn.Requests(route)).Length < n)
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "fewer than " + n + " requests on " + route);
-                Thread.Sleep(100);
-            }
-            return found.Select(r => JsonDocument.Parse(r.GetProperty("Body").GetString()).RootElement).ToArray();
+            return standIn.WaitForRequests(route, n).Select(r => JsonDocument.Parse(r.GetProperty("Body").GetString()).RootElement).ToArray();
         }
 
         // The bodies on a route whose field holds the value, oldest first; waits until there are at
@@ -71,17 +64,6 @@ namespace Game.Tests
                 Thread.Sleep(100);
             }
             return found;
-        }
-
-        // The battle starts: the battle scene asks the server for the battle of that id.
-        private static void AssertBattleStarted(StandIn standIn, string battleId)
-        {
-            var clock = Stopwatch.StartNew();
-            while (standIn.Requests("/mc/battle/" + battleId).Length == 0)
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "the battle " + battleId + " never started");
-                Thread.Sleep(100);
-            }
         }
 
         [Fact]
@@ -130,7 +112,7 @@ namespace Game.Tests
 
             standIn.Reply("api/EntityRPC/Monster", "{\"OperationResult\":1,\"StateDescription\":\"b-w1\"}");
             game.Send("call MonsterPreviewPanel.TryEngage");
-            AssertBattleStarted(standIn, "b-w1");
+            standIn.WaitForRequests("/mc/battle/b-w1");
             Assert.All(Bodies(standIn, "/api/EntityRPC/Monster/w1", 2), b => Assert.Equal(1, b.GetProperty("Operation").GetInt32()));
         }
 
@@ -284,7 +266,7 @@ namespace Game.Tests
             WaitUntilGone(game, "RootMapScene/MenuGym\n");
             standIn.Reply("api/EntityRPC/Gym", gym);
             game.Send("call GymTrainerPreviewPanel.TryEngage");
-            AssertBattleStarted(standIn, "b-g1");
+            standIn.WaitForRequests("/mc/battle/b-g1");
             JsonElement[] bodies = Bodies(standIn, "/api/EntityRPC/Gym/g1");
             Assert.Contains(bodies, b => b.GetProperty("Request").GetInt32() == 3);
             Assert.Equal("gt1", bodies.Last().GetProperty("Target").GetString());
@@ -362,7 +344,7 @@ namespace Game.Tests
             game.Send("click RootMapScene/MenuDungeon/Container/TrainerItemPrefab(Clone)#1");
             game.WaitFor("RootMapScene/DungeonTrainerPanel/UIName [Text \"Scienziato Pio\"]");
             game.Send("call DungeonTrainerPreviewPanel.TryEngage");
-            AssertBattleStarted(standIn, "b-d1");
+            standIn.WaitForRequests("/mc/battle/b-d1");
             Assert.Equal("dt2", With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 1).Single().GetProperty("Target").GetString());
         }
 
@@ -451,7 +433,7 @@ namespace Game.Tests
             game.WaitFor(Tower + "Container/t1/UIPole [Text \"#2\"]");
             standIn.Reply("api/EntityRPC/BattleTower", tower.Replace("\"MatchmakingBattleRefId\":\"\"", "\"MatchmakingBattleRefId\":\"b-bt1\""));
             game.Send("call MenuBattleTowerController.AcceptBattle");
-            AssertBattleStarted(standIn, "b-bt1");
+            standIn.WaitForRequests("/mc/battle/b-bt1");
             With(standIn, Route, "Action", 4);
         }
 

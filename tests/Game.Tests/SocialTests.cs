@@ -286,12 +286,7 @@ namespace Game.Tests
             game.Send("call BattleInvite1VS1Preview.SendResponseToInvite true");
             game.WaitForLog("Perfetto, lo scontro sta per cominciare!");
             Assert.Contains("\"InviteId\":\"inv1\",\"Request\":{\"State\":1", Bodies(standIn, "/api/SendResponseToInvite")[0]);
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (standIn.Requests("/mc/battle/b-9").Length == 0)
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "the battle b-9 never started");
-                System.Threading.Thread.Sleep(100);
-            }
+            standIn.WaitForRequests("/mc/battle/b-9");
         }
 
         [Fact]

@@ -220,8 +220,8 @@ namespace Game.Tests
         public void TheBattleChatShowsItsRoomAndSendsToIt()
         {
             using var standIn = new StandIn();
-            standIn.Reply("api/ResumeChat", "[{\"Id\":\"c1\",\"SessionId\":\"battle-b1\",\"Name\":\"Brock\",\"SenderId\":\"t2\",\"ProfilePic\":\"\",\"Text\":\"Buona fortuna!\"}]");
-            standIn.Reply("api/SendMessageToChatRoom", "{\"Id\":\"c3\",\"SessionId\":\"battle-b1\",\"Name\":\"Ash\",\"SenderId\":\"t1\",\"ProfilePic\":\"\",\"Text\":\"Grazie!\"}");
+            standIn.Reply("api/ResumeChat", "[{\"Id\":\"c1\",\"SessionId\":\"battle-b1\",\"Name\":\"Bruno\",\"SenderId\":\"t2\",\"ProfilePic\":\"\",\"Text\":\"Buona fortuna!\"}]");
+            standIn.Reply("api/SendMessageToChatRoom", "{\"Id\":\"c3\",\"SessionId\":\"battle-b1\",\"Name\":\"Alex\",\"SenderId\":\"t1\",\"ProfilePic\":\"\",\"Text\":\"Grazie!\"}");
             using var game = InBattleFromTheMap(standIn);
             game.WaitFor(Asked);
             game.Send("click Battle/Canvas/ButtonChat");
@@ -230,7 +230,7 @@ namespace Game.Tests
 
             standIn.Push(MapTests.Command("Chat", new System.Collections.Generic.Dictionary<string, string>
             {
-                ["Id"] = "c2", ["Name"] = "Brock", ["Number"] = "2", ["ProfilePic"] = "", ["When"] = DateTime.UtcNow.ToBinary().ToString(),
+                ["Id"] = "c2", ["Name"] = "Bruno", ["Number"] = "2", ["ProfilePic"] = "", ["When"] = DateTime.UtcNow.ToBinary().ToString(),
                 ["SenderId"] = "t2", ["SessionId"] = "battle-b1", ["Text"] = "Attento!"
             }));
             game.WaitFor("[Text \"Attento!\"]");

@@ -171,7 +171,7 @@ namespace Game.Tests
         }
 
         // Signs in with a username and password, as the Login screen's button does.
-        internal void SignIn(string username = "ashketchum", string password = "pikachu1")
+        internal void SignIn(string username = "alexrossi", string password = "segreto1")
         {
             Send("type LoginController.txtUsername " + username);
             Send("type LoginController.txtPassword " + password);

@@ -17,16 +17,16 @@ namespace Game.Tests
         {
             using var standIn = new StandIn();
             using var game = new GameRun(standIn, "Login");
-            game.SignIn("ashketchum", "pikachu1");
+            game.SignIn("alexrossi", "segreto1");
 
             game.WaitFor("\nRootMapScene\n");
-            game.WaitForLog("Benvenuto Ash!");
+            game.WaitForLog("Benvenuto Alex!");
             JsonElement login = Body(standIn.Requests("/api/Login").Single());
             Assert.Equal(0, login.GetProperty("AccountType").GetInt32());
-            Assert.Equal("ashketchum", login.GetProperty("Email").GetString());
-            Assert.Equal("pikachu1", login.GetProperty("Password").GetString());
+            Assert.Equal("alexrossi", login.GetProperty("Email").GetString());
+            Assert.Equal("segreto1", login.GetProperty("Password").GetString());
             game.Quit();
-            Assert.Contains("\"login_token\":\"token-ash-2\"", File.ReadAllText(Path.Combine(game.DataPath, "playerprefs.json")));
+            Assert.Contains("\"login_token\":\"token-alex-2\"", File.ReadAllText(Path.Combine(game.DataPath, "playerprefs.json")));
         }
 
         [Fact]
@@ -37,7 +37,7 @@ namespace Game.Tests
             using (var first = new GameRun(standIn, "Login"))
             {
                 dataPath = first.DataPath;
-                first.SignIn("ashketchum", "pikachu1");
+                first.SignIn("alexrossi", "segreto1");
                 first.WaitFor("\nRootMapScene\n");
                 first.Quit();
             }
@@ -45,9 +45,9 @@ namespace Game.Tests
             using var again = new GameRun(standIn, "Login", dataPath);
             again.WaitFor("\nRootMapScene\n");
             JsonElement request = standIn.Requests("/api/Login")[1];
-            Assert.Equal("token-ash-2", request.GetProperty("AuthToken").GetString());
+            Assert.Equal("token-alex-2", request.GetProperty("AuthToken").GetString());
             Assert.Equal(2, Body(request).GetProperty("AccountType").GetInt32());
-            Assert.Equal("token-ash-2", Body(request).GetProperty("Password").GetString());
+            Assert.Equal("token-alex-2", Body(request).GetProperty("Password").GetString());
         }
 
         [Fact]
@@ -55,7 +55,7 @@ namespace Game.Tests
         {
             using var standIn = new StandIn();
             using (var game = new GameRun(standIn, "Login", null,
-                ("GOOGLE_ACCOUNT_ID", "g-42"), ("GOOGLE_ACCOUNT_TOKEN", "gtok"), ("GOOGLE_ACCOUNT_EMAIL", "ash@example.org"), ("GOOGLE_ACCOUNT_NAME", "Ash")))
+                ("GOOGLE_ACCOUNT_ID", "g-42"), ("GOOGLE_ACCOUNT_TOKEN", "gtok"), ("GOOGLE_ACCOUNT_EMAIL", "alex@example.org"), ("GOOGLE_ACCOUNT_NAME", "Alex")))
             {
                 game.Send("call LoginController.StartLogin google");
                 game.WaitFor("\nRootMapScene\n");
@@ -63,8 +63,8 @@ namespace Game.Tests
                 Assert.Equal(1, login.GetProperty("AccountType").GetInt32());
                 Assert.Equal("g-42", login.GetProperty("GoogleUserID").GetString());
                 Assert.Equal("gtok", login.GetProperty("GoogleToken").GetString());
-                Assert.Equal("ash@example.org", login.GetProperty("Email").GetString());
-                Assert.Equal("Ash", login.GetProperty("Name").GetString());
+                Assert.Equal("alex@example.org", login.GetProperty("Email").GetString());
+                Assert.Equal("Alex", login.GetProperty("Name").GetString());
             }
 
             using var noAccount = new GameRun(standIn, "Login");
@@ -83,7 +83,7 @@ namespace Game.Tests
             game.Send("type LoginController.txtUsername http://127.0.0.1:9");
             game.Send("call ServerConfig.ConfirmFromInput Login/txtUsername");
             game.WaitFor("Login/ServerConfig [Text \"http://127.0.0.1:9\"]");
-            game.SignIn("ashketchum", "pikachu1");
+            game.SignIn("alexrossi", "segreto1");
             game.WaitForLog("Si è verificato un errore di connessione.");
             Assert.Empty(standIn.Requests("/api/Login"));
         }
@@ -92,14 +92,14 @@ namespace Game.Tests
         public void ANewPlayerPicksAGenderAndAStarterThenGoesToTheMap()
         {
             using var standIn = new StandIn();
-            standIn.Reply("api/Login", "{\"State\":1,\"IdToken\":\"tok-new\",\"Trainer\":{\"Id\":\"t9\",\"Name\":\"Misty\",\"Squad\":[]}}");
+            standIn.Reply("api/Login", "{\"State\":1,\"IdToken\":\"tok-new\",\"Trainer\":{\"Id\":\"t9\",\"Name\":\"Marina\",\"Squad\":[]}}");
             using var game = new GameRun(standIn, "Login");
-            game.SignIn("mistywater", "starmie1");
+            game.SignIn("marinablu", "stella12");
 
-            string screen = game.WaitFor("TalkSystem(Clone)/Frame/TextParent/UIText [Text \"Ciao Misty!");
+            string screen = game.WaitFor("TalkSystem(Clone)/Frame/TextParent/UIText [Text \"Ciao Marina!");
             game.Send("call TalkSystem.NextPage");
             screen = game.WaitFor("CreatePlayer/StarterContainer/StarterItemPrefab(Clone)#2/UIName [Text \"Fogliolo\"]");
-            Assert.Contains("CreatePlayer/UIWelcome [Text \"Benvenuto Misty!\"]", screen);
+            Assert.Contains("CreatePlayer/UIWelcome [Text \"Benvenuto Marina!\"]", screen);
             Assert.Contains("StarterItemPrefab(Clone)#1/UIName [Text \"Goccino\"]", screen);
 
             game.Send("call MenuStarterController.Confirm");
@@ -121,11 +121,11 @@ namespace Game.Tests
         {
             using var standIn = new StandIn();
             using var game = new GameRun(standIn, "Login");
-            game.SignIn("", "pikachu1");
+            game.SignIn("", "segreto1");
             game.WaitForLog("Il campo username deve essere compilato!");
-            game.SignIn("ash", "pikachu1");
+            game.SignIn("alex", "segreto1");
             game.WaitForLog("Il campo username è troppo corto!");
-            game.SignIn("ashketchum", "pika");
+            game.SignIn("alexrossi", "pika");
             game.WaitForLog("Il campo password è troppo corto!");
             game.Screen();
             Assert.Empty(standIn.Requests("/api/Login"));
@@ -141,7 +141,7 @@ namespace Game.Tests
             foreach (var refusal in refusals)
             {
                 standIn.Reply("api/Login", refusal.Reply, refusal.Status);
-                game.SignIn("ashketchum", "pikachu1");
+                game.SignIn("alexrossi", "segreto1");
                 game.WaitForLog(refusal.Message);
                 game.WaitFor("\nLogin\n");
                 game.Send("wait 5");

@@ -106,15 +106,15 @@ namespace Game.Tests
             using var standIn = new StandIn();
             using var game = OnTheMap(standIn);
             game.WaitFor("RootMapScene/TopBar/UIRTELine [Text \"\"]");
-            Assert.Contains("token-ash-2", standIn.Requests("Auth")[0].GetProperty("Body").GetString());
+            Assert.Contains("token-alex-2", standIn.Requests("Auth")[0].GetProperty("Body").GetString());
 
             standIn.Push(Command("Chat", new Dictionary<string, string>
             {
-                ["Id"] = "c1", ["Name"] = "Brock", ["Number"] = "1", ["ProfilePic"] = "", ["When"] = DateTime.UtcNow.ToBinary().ToString(),
+                ["Id"] = "c1", ["Name"] = "Bruno", ["Number"] = "1", ["ProfilePic"] = "", ["When"] = DateTime.UtcNow.ToBinary().ToString(),
                 ["SenderId"] = "t2", ["SessionId"] = "room-1", ["Text"] = "Ci vediamo in palestra?"
             }));
             string screen = game.WaitFor("FlashChatPrefab(Clone)/UIText [Text \"Ci vediamo in palestra?\"]");
-            Assert.Contains("RootMapScene/FlashBadges/FlashChatPrefab(Clone)/UIName [Text \"Brock\"]", screen);
+            Assert.Contains("RootMapScene/FlashBadges/FlashChatPrefab(Clone)/UIName [Text \"Bruno\"]", screen);
 
             standIn.Push(Command("BattleEvent", new Dictionary<string, string> { ["tag"] = "join", ["bid"] = "b1" }));
             game.Send("wait 1");
@@ -168,7 +168,7 @@ namespace Game.Tests
             Assert.Equal(2, standIn.Requests("/api/GetPendingInvites").Length);
 
             game.Send("click RootMapScene/MenuPendingInvites/Container/InviteItemPrefab(Clone)");
-            game.WaitFor("RootMapScene/BattleInvite/UIName [Text \"Brock\"]");
+            game.WaitFor("RootMapScene/BattleInvite/UIName [Text \"Bruno\"]");
             Assert.Contains("\"RefId\":\"inv1\"", standIn.Requests("/api/GetInvitesFromRefId")[0].GetProperty("Body").GetString());
         }
 

@@ -81,7 +81,7 @@ namespace Game.Tests
             Assert.Contains("RootMapScene/MenuMonster/UILevel [Text \"Livello 12\"]", screen);
             Assert.Contains("RootMapScene/MenuMonster/UIStats [Text \"PS 30/34\\nAttacco 20\\nDifesa 18\\nAttacco Sp. 24\\nDifesa Sp. 19\\nVelocità 26\"]", screen);
             Assert.Contains("RootMapScene/MenuMonster/UIStatus [Text \"OK\"]", screen);
-            Assert.Contains("RootMapScene/MenuMonster/HistoryContainer/HistoryItemPrefab(Clone)/UIName [Text \"Ash\"]", screen);
+            Assert.Contains("RootMapScene/MenuMonster/HistoryContainer/HistoryItemPrefab(Clone)/UIName [Text \"Alex\"]", screen);
             Assert.Contains("RootMapScene/MenuMonster/MovesContainer/MoveItemPrefab(Clone)/UIPP [Text \"PP 30/35\"]", screen);
 
             game.Send("click RootMapScene/MenuMonster/MovesContainer/MoveItemPrefab(Clone)#1/Up");
@@ -409,10 +409,10 @@ namespace Game.Tests
             using var standIn = new StandIn();
             using var game = OnTheMap(standIn);
             game.Send("click RootMapScene/ButtonDonoSegreto");
-            string screen = game.WaitFor(Gift + "UIYourCode [Text \"ASH-1234\"]");
+            string screen = game.WaitFor(Gift + "UIYourCode [Text \"ALEX-1234\"]");
             Assert.Contains(Gift + "UITimes [Text \"Riscattabile ancora 2 volte\"]", screen);
             game.Send("click " + Gift + "Redeem");
-            game.Send("type MenuDonoSegretoController.UIFriendsCode ASH-1234 ");
+            game.Send("type MenuDonoSegretoController.UIFriendsCode ALEX-1234 ");
             game.Send("click " + Gift + "Redeem");
             game.Send("wait 1");
             game.Screen();
@@ -427,15 +427,15 @@ namespace Game.Tests
             };
             foreach (var (result, message) in replies)
             {
-                standIn.Reply("api/PostDonoSegreto", "{\"YourCode\":\"ASH-1234\",\"Remaining\":1,\"Result\":" + result + "}");
+                standIn.Reply("api/PostDonoSegreto", "{\"YourCode\":\"ALEX-1234\",\"Remaining\":1,\"Result\":" + result + "}");
                 game.Send("click RootMapScene/ButtonDonoSegreto");
-                game.WaitFor(Gift + "UIYourCode [Text \"ASH-1234\"]");
-                game.Send("type MenuDonoSegretoController.UIFriendsCode MISTY-77");
+                game.WaitFor(Gift + "UIYourCode [Text \"ALEX-1234\"]");
+                game.Send("type MenuDonoSegretoController.UIFriendsCode MARINA-77");
                 game.Send("click " + Gift + "Redeem");
                 game.WaitForLog(message);
                 WaitGone(game, "\n" + Gift.TrimEnd('/') + "\n");
             }
-            Assert.Equal("{\"FriendsCode\":\"MISTY-77\"}", Body(standIn, "/api/PostDonoSegreto"));
+            Assert.Equal("{\"FriendsCode\":\"MARINA-77\"}", Body(standIn, "/api/PostDonoSegreto"));
             string[] after = Routes(standIn).SkipWhile(r => r != "/api/PostDonoSegreto").ToArray();
             Assert.Contains("/api/GetGameStateView", after);
         }

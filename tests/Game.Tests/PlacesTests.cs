@@ -123,7 +123,7 @@ namespace Game.Tests
             using var game = OnTheMap(standIn);
             Open(game, "w1", "MonsterPanel/UIEngageWithGroupButton\n");
             game.Send("call MonsterPreviewPanel.TryEngageWithGroup");
-            string screen = game.WaitFor("RootMapScene/MenuOnMap/Container/OnMapItemPrefab(Clone)/UIName [Text \"Brock\"]");
+            string screen = game.WaitFor("RootMapScene/MenuOnMap/Container/OnMapItemPrefab(Clone)/UIName [Text \"Bruno\"]");
             Assert.DoesNotContain("OnMapItemPrefab(Clone)#1", screen);
             game.Send("call MenuOnMapController.Cancel");
             WaitUntilGone(game, "RootMapScene/MenuOnMap\n");
@@ -445,7 +445,7 @@ namespace Game.Tests
             const string Raid = "RootMapScene/MenuRaidTower/";
             string raid = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "EntityRPC", "RaidTower.json"));
             Open(game, "rt1", "RaidTowerPanel/UIMaxPlayers [Text \"2/10\"]", "RaidTowerPreviewPanel");
-            string screen = game.WaitFor(Raid + "TrainersContainer/Rowt2/UIName [Text \"Brock\"]");
+            string screen = game.WaitFor(Raid + "TrainersContainer/Rowt2/UIName [Text \"Bruno\"]");
             Assert.Contains(Raid + "TeamContainer/Rowt2/UIMainButton/Text [Text \"Invita\"]", screen);
             Assert.Contains(Raid + "UIEnemyName [Text \"Golemone\"]", screen);
             const string Route = "/api/EntityRPC/RaidTower/rt1";
@@ -456,9 +456,9 @@ namespace Game.Tests
             int polls = With(standIn, Route, "Action", 1).Length;
             With(standIn, Route, "Action", 1, polls + 1);
             var clock = Stopwatch.StartNew();
-            standIn.Reply("api/EntityRPC/RaidTower", raid.Replace("\"PendingRequest\":null", "\"PendingRequest\":{\"Code\":4242,\"FromId\":\"t2\",\"FromName\":\"Brock\"}"));
+            standIn.Reply("api/EntityRPC/RaidTower", raid.Replace("\"PendingRequest\":null", "\"PendingRequest\":{\"Code\":4242,\"FromId\":\"t2\",\"FromName\":\"Bruno\"}"));
             standIn.Push(JsonSerializer.Serialize(new { Number = 0, Command = "RoomUpdate", Params = new Dictionary<string, string> { ["id"] = "rt1" } }));
-            game.WaitFor(Raid + "QuestionController/UIText [Text \"Brock vuole aggiungerti al suo team. Accetti?\"]");
+            game.WaitFor(Raid + "QuestionController/UIText [Text \"Bruno vuole aggiungerti al suo team. Accetti?\"]");
             Assert.True(clock.Elapsed.TotalSeconds < 2, "the push did not refresh the lobby");
 
             game.Send("click " + Raid + "QuestionController/ButtonsContainer/No");

@@ -32,13 +32,13 @@ namespace Game.Tests
             return JsonSerializer.Serialize(new { Number = 0, Command = name, Params = parameters });
         }
 
-        // An invite session as the server keeps it: Brock (t2) and the player (t1) with their answers.
+        // An invite session as the server keeps it: Bruno (t2) and the player (t1) with their answers.
         private static string Session(string id, string kind, int myState, object myPayload = null, object hisPayload = null)
         {
             return JsonSerializer.Serialize(new
             {
                 IsValid = true,
-                Trainers = new[] { new { Id = "t2", Name = "Brock", ProfilePic = "Trainers/2.png", Squad = new string[0] } },
+                Trainers = new[] { new { Id = "t2", Name = "Bruno", ProfilePic = "Trainers/2.png", Squad = new string[0] } },
                 Invite = new
                 {
                     Id = id,
@@ -66,7 +66,7 @@ namespace Game.Tests
             using var game = OnTheMap(standIn);
             game.Send("click " + Root + "ButtonProfile");
             string screen = game.WaitFor(Trainer + "ExpBar/UILabel [Text \"200/500\"]");
-            Assert.Contains(Trainer + "UIName [Text \"Ash\"]", screen);
+            Assert.Contains(Trainer + "UIName [Text \"Alex\"]", screen);
             Assert.Contains(Trainer + "UIClassName [Text \"Asso\"]", screen);
             Assert.Contains(Trainer + "UILevel [Text \"Lv. Allenatore 5\"]", screen);
             Assert.Contains(Trainer + "UIBadgesContainer/BadgePrefab(Clone) [Button]", screen);
@@ -76,14 +76,14 @@ namespace Game.Tests
             Assert.Contains(Trainer + "ClassBox#1 [Button]", screen);
             Assert.Contains("\"TrainerId\":\"t1\"", Bodies(standIn, "/api/GetTrainerProfileComplete")[0]);
 
-            string brock = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "GetTrainerProfileComplete.json"))
-                .Replace("\"Id\":\"t1\"", "\"Id\":\"t2\"").Replace("\"Name\":\"Ash\"", "\"Name\":\"Brock\"");
-            standIn.Reply("api/GetTrainerProfileComplete", brock);
+            string bruno = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "GetTrainerProfileComplete.json"))
+                .Replace("\"Id\":\"t1\"", "\"Id\":\"t2\"").Replace("\"Name\":\"Alex\"", "\"Name\":\"Bruno\"");
+            standIn.Reply("api/GetTrainerProfileComplete", bruno);
             game.Send("click " + Trainer + "Close");
             game.Send("click " + Root + "GameViewUpdater/Markers/t2");
-            game.WaitFor(Root + "MenuEntityPreview/TrainerPanel/UIName [Text \"Brock\"]");
+            game.WaitFor(Root + "MenuEntityPreview/TrainerPanel/UIName [Text \"Bruno\"]");
             game.Send("call TrainerPreviewPanel.OpenDetails");
-            screen = game.WaitFor(Trainer + "UIName [Text \"Brock\"]");
+            screen = game.WaitFor(Trainer + "UIName [Text \"Bruno\"]");
             Assert.Contains(Trainer + "ClassBox#1 [Button disabled]", screen);
             Assert.DoesNotContain(Trainer + "Edit", screen);
             Assert.DoesNotContain("UICostumePrefab(Clone)", screen);
@@ -98,7 +98,7 @@ namespace Game.Tests
             File.WriteAllText(picture, "questa non è una foto");
             using var game = OnTheMap(standIn, ("GALLERY_IMAGE", picture));
             game.Send("click " + Root + "ButtonProfile");
-            game.WaitFor(Trainer + "UIName [Text \"Ash\"]");
+            game.WaitFor(Trainer + "UIName [Text \"Alex\"]");
             game.Send("type MenuTrainerController.UIChangeNameField !!");
             game.Send("click " + Trainer + "Edit/ChangeName");
             game.Send("click " + Trainer + "Edit/PickFromGallery");
@@ -106,10 +106,10 @@ namespace Game.Tests
             game.Screen();
             Assert.Empty(standIn.Requests("/api/UpdateTrainerProfileComplete"));
 
-            game.Send("type MenuTrainerController.UIChangeNameField Ash Ketchum!");
+            game.Send("type MenuTrainerController.UIChangeNameField Alex Rossi!");
             game.Send("click " + Trainer + "Edit/ChangeName");
-            game.WaitFor(Trainer + "UIName [Text \"Ash Ketchum\"]");
-            Assert.Contains("\"Name\":\"Ash Ketchum\"", Bodies(standIn, "/api/UpdateTrainerProfileComplete")[0]);
+            game.WaitFor(Trainer + "UIName [Text \"Alex Rossi\"]");
+            Assert.Contains("\"Name\":\"Alex Rossi\"", Bodies(standIn, "/api/UpdateTrainerProfileComplete")[0]);
 
             byte[] png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 0x0D, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 4, 0, 0, 0, 4, 8, 6, 0, 0, 0 };
             File.WriteAllBytes(picture, png);
@@ -138,7 +138,7 @@ namespace Game.Tests
             game.WaitFor(Trainer + "UIBadgesContainer/BadgePrefab(Clone) [Button]");
             game.Send("click " + Trainer + "UIBadgesContainer/BadgePrefab(Clone)");
             string screen = game.WaitFor(Root + "BadgePreview/UIName [Text \"Medaglia Roccia\"]");
-            Assert.Contains(Root + "BadgePreview/UIDescription [Text \"Livello 1\\nPalestra Foro Romano di Brock\\nRoma, Lazio, Italia\\nOttenuta il 04/05/2024\"]", screen);
+            Assert.Contains(Root + "BadgePreview/UIDescription [Text \"Livello 1\\nPalestra Foro Romano di Bruno\\nRoma, Lazio, Italia\\nOttenuta il 04/05/2024\"]", screen);
         }
 
         [Fact]
@@ -147,7 +147,7 @@ namespace Game.Tests
             using var standIn = new StandIn();
             using var game = OnTheMap(standIn);
             game.Send("click " + Root + "ButtonTeam");
-            game.WaitFor("UIText [Text \"Ash, scegli la squadra con cui conquistare la tua città!\"]");
+            game.WaitFor("UIText [Text \"Alex, scegli la squadra con cui conquistare la tua città!\"]");
             string good = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "SetTrainersGroupId.json"));
             standIn.Reply("api/SetTrainersGroupId", "", 500);
             game.Send("call MenuSelectTeamController.SetGroup rossi");
@@ -168,20 +168,20 @@ namespace Game.Tests
             using var game = OnTheMap(standIn);
             const string list = Root + "MenuFriends/Container/ListItemPrefab(Clone)";
             game.Send("click " + Root + "ButtonFriends");
-            string screen = game.WaitFor(list + "#1/UIName [Text \"Misty\"]");
-            Assert.Contains(list + "/UIName [Text \"Brock\"]", screen);
+            string screen = game.WaitFor(list + "#1/UIName [Text \"Marina\"]");
+            Assert.Contains(list + "/UIName [Text \"Bruno\"]", screen);
             Assert.Contains(list + "/UIStatus [Image #00FF00]", screen);
             Assert.Contains(list + "#1/UIStatus [Image #808080]", screen);
             Assert.Contains("\"ListName\":\"general\"", Bodies(standIn, "/api/GetFriendsList")[0]);
 
             game.Send("click " + list);
-            game.WaitFor(Root + "FriendsAction/UIName [Text \"Brock\"]");
+            game.WaitFor(Root + "FriendsAction/UIName [Text \"Bruno\"]");
             game.Send("call UIFriendsAction.OpenChat");
             game.WaitFor(Root + "MenuChat/Container/OtherChatMessagePrefab(Clone)/UIMessage [Text \"Ci sei?\"]");
-            Assert.Contains(Root + "MenuChat/ChatTitle [Text \"Chat con Brock\"]", game.Screen());
+            Assert.Contains(Root + "MenuChat/ChatTitle [Text \"Chat con Bruno\"]", game.Screen());
             Assert.Contains("\"ChatRoomId\":\"room-1\"", Bodies(standIn, "/api/ResumeChat")[0]);
             game.Send("call UIFriendsAction.OpenDetails");
-            game.WaitFor(Trainer + "UIName [Text \"Ash\"]");
+            game.WaitFor(Trainer + "UIName [Text \"Alex\"]");
             Assert.Contains("\"TrainerId\":\"t2\"", Bodies(standIn, "/api/GetTrainerProfileComplete")[0]);
 
             game.Send("click " + Root + "MenuFriends/Close");
@@ -205,18 +205,18 @@ namespace Game.Tests
             game.Screen();
             Assert.Empty(standIn.Requests("/api/SearchFriends"));
 
-            var page = Enumerable.Range(1, 20).Select(i => new { Id = "s" + i, ProfilePicture = "", Name = "Brock " + i, Level = i, IsOnline = false, ChatSession = "" });
+            var page = Enumerable.Range(1, 20).Select(i => new { Id = "s" + i, ProfilePicture = "", Name = "Bruno " + i, Level = i, IsOnline = false, ChatSession = "" });
             standIn.Reply("api/SearchFriends", JsonSerializer.Serialize(new { Response = 0, Message = "", Totals = 40, Pages = 2, Friends = page }));
-            game.Send("type MenuSearchFriendsListController.UISearchText Brock");
+            game.Send("type MenuSearchFriendsListController.UISearchText Bruno");
             game.Send("call MenuSearchFriendsListController.Search");
-            game.WaitFor(Root + "MenuSearchFriends/Container/ListItemPrefab(Clone)#19/UIName [Text \"Brock 20\"]");
+            game.WaitFor(Root + "MenuSearchFriends/Container/ListItemPrefab(Clone)#19/UIName [Text \"Bruno 20\"]");
             game.Send("call MenuSearchFriendsListController.OnScroll");
             game.Send("call ScrollRect.set_verticalNormalizedPosition 0.1");
             game.Send("call MenuSearchFriendsListController.OnScroll");
-            game.WaitFor(Root + "MenuSearchFriends/Container/ListItemPrefab(Clone)#39/UIName [Text \"Brock 20\"]");
+            game.WaitFor(Root + "MenuSearchFriends/Container/ListItemPrefab(Clone)#39/UIName [Text \"Bruno 20\"]");
             string[] sent = Bodies(standIn, "/api/SearchFriends");
             Assert.Equal(2, sent.Length);
-            Assert.Contains("\"Name\":\"Brock\",\"Page\":0,\"PerPage\":20", sent[0]);
+            Assert.Contains("\"Name\":\"Bruno\",\"Page\":0,\"PerPage\":20", sent[0]);
             Assert.Contains("\"Page\":1", sent[1]);
         }
 
@@ -226,13 +226,13 @@ namespace Game.Tests
             using var standIn = new StandIn();
             using var game = OnTheMap(standIn);
             game.Send("click " + Root + "GameViewUpdater/Markers/t2");
-            string screen = game.WaitFor(Root + "MenuEntityPreview/TrainerPanel/UIName [Text \"Brock\"]");
+            string screen = game.WaitFor(Root + "MenuEntityPreview/TrainerPanel/UIName [Text \"Bruno\"]");
             Assert.Contains(Root + "MenuEntityPreview/TrainerPanel/AddToFriendButton\n", screen);
 
             standIn.Reply("api/GetInvitesFromRefId", Session("inv2", "Battle", 1).Replace("\"ID\":\"t2\",\"TypeName\":\"Trainer\"},", "\"ID\":\"t1\",\"TypeName\":\"Trainer\"},"));
             game.Send("call TrainerPreviewPanel.TryInviteToBattle");
             screen = game.WaitFor(Root + "BattleInvite/UIWhatToDoNext [Text \"Sei in attesa di una risposta\"]");
-            Assert.Contains(Root + "BattleInvite/UIName [Text \"Brock\"]", screen);
+            Assert.Contains(Root + "BattleInvite/UIName [Text \"Bruno\"]", screen);
             Assert.Contains("\"RefId\":\"inv2\"", Bodies(standIn, "/api/GetInvitesFromRefId")[0]);
             Assert.Contains("\"Destinations\":[{\"ID\":\"t2\",\"TypeName\":\"Trainer\"", Bodies(standIn, "/api/InviteToBattle")[0]);
 
@@ -240,10 +240,10 @@ namespace Game.Tests
             game.Send("call TrainerPreviewPanel.TryInviteToBePartyOfTheTeam true");
             game.WaitFor(Root + "BattleInvite/UIWhatToDoNext [Text \"Sei in attesa di una risposta\"]");
             Assert.Contains("\"FriendListName\":\"party\"", Bodies(standIn, "/api/InviteToBeFriend")[0]);
-            standIn.Reply("api/InviteToBeFriend", "{\"IsSuccess\":false,\"Message\":\"Brock ha già una tua richiesta\"}");
+            standIn.Reply("api/InviteToBeFriend", "{\"IsSuccess\":false,\"Message\":\"Bruno ha già una tua richiesta\"}");
             game.Send("click " + Root + "BattleInvite/Close");
             game.Send("call TrainerPreviewPanel.TryInviteToBeAFriend true");
-            game.WaitForLog("Brock ha già una tua richiesta");
+            game.WaitForLog("Bruno ha già una tua richiesta");
             Assert.Contains("\"FriendListName\":\"general\"", Bodies(standIn, "/api/InviteToBeFriend")[1]);
 
             game.Send("call TrainerPreviewPanel.TryInviteToBeAFriend false");
@@ -301,7 +301,7 @@ namespace Game.Tests
             game.Send("click " + Root + "ButtonInvites");
             game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button] [Text \"Proposta di scambio\"]");
             game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
-            string screen = game.WaitFor(Root + "TradeInvite/UIName [Text \"Brock\"]");
+            string screen = game.WaitFor(Root + "TradeInvite/UIName [Text \"Bruno\"]");
             Assert.Contains(Root + "TradeInvite/MyElement/UIName [Text \"Seleziona\"]", screen);
             game.Send("call TradeMonsterInvitePreview.SendResponseToInvite true");
             game.WaitForLog("Prima di accettare attendi che entrambi gli slot siano riempiti!");
@@ -382,7 +382,7 @@ namespace Game.Tests
             const string chat = Root + "MenuChat/Container/";
             game.WaitFor(Root + "TopBar/UIRTELine [Text \"\"]");
             game.Send("click " + Root + "ButtonChats");
-            string screen = game.WaitFor(Root + "MenuChats/Container/ListItemPrefab(Clone)#1/UILastMessageText [Text \"Brock: Ci sei?\"]");
+            string screen = game.WaitFor(Root + "MenuChats/Container/ListItemPrefab(Clone)#1/UILastMessageText [Text \"Bruno: Ci sei?\"]");
             Assert.Contains(Root + "MenuChats/Container/HeaderPrefab(Clone) [Text \"Zone locali\"]", screen);
             Assert.Contains(Root + "MenuChats/Container/ListItemPrefab(Clone)/UIName [Text \"Colle Oppio\"]", screen);
             Assert.Contains(Root + "MenuChats/Container/HeaderPrefab(Clone)#1 [Text \"Allenatori\"]", screen);
@@ -390,7 +390,7 @@ namespace Game.Tests
             game.Send("click " + Root + "MenuChats/Container/ListItemPrefab(Clone)#1");
             screen = game.WaitFor(chat + "MyChatMessagePrefab(Clone)/UIMessage [Text \"Sì, arrivo!\"]");
             Assert.Contains(chat + "OtherChatMessagePrefab(Clone)/UIMessage [Text \"Ci sei?\"]", screen);
-            Assert.Contains(Root + "MenuChat/ChatTitle [Text \"Brock\"]", screen);
+            Assert.Contains(Root + "MenuChat/ChatTitle [Text \"Bruno\"]", screen);
             Assert.Contains("\"ChatRoomId\":\"room-1\"", Bodies(standIn, "/api/ResumeChat")[0]);
 
             game.Send("type ChatController.InputField    ");
@@ -406,7 +406,7 @@ namespace Game.Tests
 
             standIn.Push(Command("Chat", new Dictionary<string, string>
             {
-                ["Id"] = "c10", ["Name"] = "Brock", ["Number"] = "10", ["ProfilePic"] = "", ["When"] = DateTime.UtcNow.ToBinary().ToString(),
+                ["Id"] = "c10", ["Name"] = "Bruno", ["Number"] = "10", ["ProfilePic"] = "", ["When"] = DateTime.UtcNow.ToBinary().ToString(),
                 ["SenderId"] = "t2", ["SessionId"] = "room-1", ["Text"] = "Arrivo anch'io"
             }));
             game.WaitFor(chat + "OtherChatMessagePrefab(Clone)#1/UIMessage [Text \"Arrivo anch'io\"]");

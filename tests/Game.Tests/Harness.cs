@@ -235,6 +235,19 @@ namespace Game.Tests
             return screen;
         }
 
+        // Looks at the screen until it no longer shows the text; fails after the given seconds.
+        internal string WaitUntilGone(string text, double seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            string screen;
+            while ((screen = Screen()).Contains(text))
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "the screen still shows \"" + text + "\":\n" + screen);
+                Thread.Sleep(200);
+            }
+            return screen;
+        }
+
         // Waits until the game's log shows the text; fails after the given seconds.
         internal void WaitForLog(string text, double seconds = 20)
         {

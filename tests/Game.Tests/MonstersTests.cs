@@ -22,18 +22,6 @@ namespace Game.Tests
             return standIn.Requests(route)[index].GetProperty("Body").GetString();
         }
 
-        // Looks at the screen until the text is gone.
-        private static string WaitGone(GameRun game, string text)
-        {
-            string screen;
-            for (int i = 0; (screen = game.Screen()).Contains(text); i++)
-            {
-                Assert.True(i < 100, "the screen kept showing \"" + text + "\":\n" + screen);
-                Thread.Sleep(200);
-            }
-            return screen;
-        }
-
         // The routes the stand-in received, in order.
         private static string[] Routes(StandIn standIn)
         {
@@ -66,7 +54,7 @@ namespace Game.Tests
             game.Send("click RootMapScene/MenuSquad/Close");
             game.Send("click RootMapScene/ButtonSquad");
             game.WaitForLog("Si è verificato un errore.");
-            WaitGone(game, "\nRootMapScene/MenuSquad\n");
+            game.WaitUntilGone("\nRootMapScene/MenuSquad\n");
         }
 
         [Fact]
@@ -110,7 +98,7 @@ namespace Game.Tests
             game.Send("click " + Box + "ContainerBox/m3");
             game.WaitFor(Panel + "Withdraw [Button]");
             game.Send("click " + Panel + "Withdraw");
-            WaitGone(game, "\n" + Panel.TrimEnd('/') + "\n");
+            game.WaitUntilGone("\n" + Panel.TrimEnd('/') + "\n");
             Assert.Contains("\"MonsterId\":\"m3\",\"ReplaceMonsterId\":\"\"", Body(standIn, "/api/WithdrawMonster"));
 
             game.Send("click " + Box + "ContainerBox/m4/Up");
@@ -127,12 +115,12 @@ namespace Game.Tests
             game.Send("click " + Panel + "QuestionController/ButtonsContainer/Sì");
             game.WaitForLog("Addio Foglino!");
             Assert.Contains("\"MonsterId\":\"m3\"", Body(standIn, "/api/ReleaseMonster"));
-            WaitGone(game, "\n" + Panel.TrimEnd('/') + "\n");
+            game.WaitUntilGone("\n" + Panel.TrimEnd('/') + "\n");
 
             game.Send("click " + Box + "ContainerSquad/m1");
             game.WaitFor(Panel + "Deposit [Button]");
             game.Send("click " + Panel + "Deposit");
-            WaitGone(game, "\n" + Panel.TrimEnd('/') + "\n");
+            game.WaitUntilGone("\n" + Panel.TrimEnd('/') + "\n");
             Assert.Contains("\"MonsterId\":\"m1\"", Body(standIn, "/api/DepositMonster"));
 
             // With one monster in the squad, depositing it is refused here; with six, a withdraw
@@ -141,7 +129,7 @@ namespace Game.Tests
             standIn.Reply("api/GetMonstersInBox", "{\"SquadCounter\":1,\"Monsters\":[" + Foglino + "]}");
             game.Send("click " + Box + "Close");
             game.Send("click RootMapScene/ButtonBox");
-            WaitGone(game, Box + "ContainerBox/m4");
+            game.WaitUntilGone(Box + "ContainerBox/m4");
             game.Send("click " + Box + "ContainerSquad/m1");
             game.WaitFor(Panel + "Deposit [Button]");
             game.Send("click " + Panel + "Deposit");
@@ -292,7 +280,7 @@ namespace Game.Tests
             Assert.Contains("{\"ID\":\"e2\",\"Action\":1}", Body(standIn, "/api/EggOperation", 1));
             Assert.Contains("\"MonsterId\":\"m5\"", Body(standIn, "/api/GetMonsterProfile"));
             game.Send("tap");
-            screen = WaitGone(game, "\nEvolveScene\n");
+            screen = game.WaitUntilGone("\nEvolveScene\n");
             Assert.Contains("\nRootMapScene/MenuMonster\n", screen);
 
             standIn.Reply("api/EggOperation", "{\"Result\":0,\"Egg\":{\"Id\":\"e1\",\"RequiredDistance\":5,\"DoneDistance\":3.5,\"Incubated\":true}}");
@@ -326,7 +314,7 @@ namespace Game.Tests
             Assert.Contains("{\"Id\":\"m1\",\"NextId\":\"5\"}", Body(standIn, "/api/RequestEvolution", 1));
             game.WaitFor("EvolveScene/UIMessage [Text \"Congratulazioni! Fiammino si è evoluto in Fiammone!\"]");
             game.Send("tap");
-            screen = WaitGone(game, "\nEvolveScene\n");
+            screen = game.WaitUntilGone("\nEvolveScene\n");
             Assert.DoesNotContain(Evolve, screen);
         }
 
@@ -369,10 +357,10 @@ namespace Game.Tests
             Assert.Contains(Quest + "Accept [Button]", screen);
 
             game.Send("click " + Quest + "Accept");
-            WaitGone(game, Quest + "Accept");
+            game.WaitUntilGone(Quest + "Accept");
             Assert.Contains("{\"Action\":1,\"ID\":\"q1\"}", Body(standIn, "/api/UpdateQuest"));
             game.Send("click " + Quest + "Leave");
-            WaitGone(game, "\n" + Quest.TrimEnd('/') + "\n");
+            game.WaitUntilGone("\n" + Quest.TrimEnd('/') + "\n");
             Assert.Contains("{\"Action\":2,\"ID\":\"q1\"}", Body(standIn, "/api/UpdateQuest", 1));
 
             standIn.Reply("api/UpdateQuest", "{\"Result\":1,\"Message\":\"La lettera non è ancora arrivata\"}");
@@ -433,7 +421,7 @@ namespace Game.Tests
                 game.Send("type MenuDonoSegretoController.UIFriendsCode MARINA-77");
                 game.Send("click " + Gift + "Redeem");
                 game.WaitForLog(message);
-                WaitGone(game, "\n" + Gift.TrimEnd('/') + "\n");
+                game.WaitUntilGone("\n" + Gift.TrimEnd('/') + "\n");
             }
             Assert.Equal("{\"FriendsCode\":\"MARINA-77\"}", Body(standIn, "/api/PostDonoSegreto"));
             string[] after = Routes(standIn).SkipWhile(r => r != "/api/PostDonoSegreto").ToArray();

@@ -35,17 +35,6 @@ namespace Game.Tests
             }
         }
 
-        private static void WaitUntilGone(GameRun game, string text)
-        {
-            var clock = Stopwatch.StartNew();
-            string screen;
-            while ((screen = game.Screen()).Contains(text))
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "the screen still shows \"" + text + "\":\n" + screen);
-                Thread.Sleep(200);
-            }
-        }
-
         // The bodies the game sent on a route, oldest first; waits until there are at least n.
         private static JsonElement[] Bodies(StandIn standIn, string route, int n = 1)
         {
@@ -126,7 +115,7 @@ namespace Game.Tests
             string screen = game.WaitFor("RootMapScene/MenuOnMap/Container/OnMapItemPrefab(Clone)/UIName [Text \"Bruno\"]");
             Assert.DoesNotContain("OnMapItemPrefab(Clone)#1", screen);
             game.Send("call MenuOnMapController.Cancel");
-            WaitUntilGone(game, "RootMapScene/MenuOnMap\n");
+            game.WaitUntilGone("RootMapScene/MenuOnMap\n");
             Assert.Empty(standIn.Requests("/api/EntityRPC/Monster/w1"));
 
             game.Send("call MonsterPreviewPanel.TryEngageWithGroup");
@@ -161,7 +150,7 @@ namespace Game.Tests
             standIn.Reply("api/SearchAt", "{\"AvaibleFlights\":0,\"Entities\":[]}");
             game.Send("click RootMapScene/ButtonFly");
             game.WaitFor("RootMapScene/MenuSearchAt/LoadingPanel/Text [Text \"Non hai più voli disponibili.\"]");
-            WaitUntilGone(game, "RootMapScene/MenuSearchAt\n");
+            game.WaitUntilGone("RootMapScene/MenuSearchAt\n");
         }
 
         [Fact]
@@ -184,7 +173,7 @@ namespace Game.Tests
             game.Send("click RootMapScene/MenuTerritoryInformation/Close");
             game.Send("click RootMapScene/ButtonTerritory");
             game.WaitFor("RootMapScene/MenuTerritoryInformation/LoadingPanel/Text [Text \"Si è verificato un errore.\"]");
-            WaitUntilGone(game, "RootMapScene/MenuTerritoryInformation\n");
+            game.WaitUntilGone("RootMapScene/MenuTerritoryInformation\n");
         }
 
         [Fact]
@@ -204,7 +193,7 @@ namespace Game.Tests
             game.Send("call WebCamPhotoCamera.CancelPhoto");
             game.WaitFor("RootMapScene/PhotoCamera/TakePhotoPanel\n");
             game.Send("click RootMapScene/PhotoCamera/Close");
-            WaitUntilGone(game, "RootMapScene/PhotoCamera");
+            game.WaitUntilGone("RootMapScene/PhotoCamera");
             Assert.Empty(standIn.Requests("/api/UploadPhotoForEntity"));
 
             game.Send("click " + Preview + "PhotoTakerButton");
@@ -240,16 +229,16 @@ namespace Game.Tests
             Assert.Equal(3, Bodies(standIn, "/api/EntityRPC/Gym/g1", 2)[1].GetProperty("Level").GetInt32());
             game.Send("call UIPaymentController.AcceptPayment");
             game.WaitFor("UIPayment/Alert/UIText [Text \"Si è verificato un errore, riprova!\"]");
-            WaitUntilGone(game, "UIPayment/Alert\n");
+            game.WaitUntilGone("UIPayment/Alert\n");
             standIn.Reply("api/MakePaymentToPaymentRequest", "{\"Id\":\"pay-1\",\"State\":2,\"Kind\":\"GoldPaymentRequest\"}");
             game.Send("call UIPaymentController.AcceptPayment");
             game.WaitFor("UIPayment/Alert/UIText [Text \"Non possiedi quella somma di denaro!\"]");
-            WaitUntilGone(game, "UIPayment/Alert\n");
+            game.WaitUntilGone("UIPayment/Alert\n");
             standIn.Reply("api/MakePaymentToPaymentRequest", "{\"Id\":\"pay-1\",\"State\":1,\"Kind\":\"GoldPaymentRequest\"}");
             standIn.Reply("api/EntityRPC/Gym", gym);
             game.Send("call UIPaymentController.AcceptPayment");
             game.WaitFor("UIPayment/Alert/UIText [Text \"Grazie del tuo pagamento, solo un momento!\"]");
-            WaitUntilGone(game, "RootMapScene/MenuGym/UIPayment\n");
+            game.WaitUntilGone("RootMapScene/MenuGym/UIPayment\n");
             game.WaitFor("RootMapScene/MenuGym/BossesContainer/TrainerItemPrefab(Clone) [Button]");
             Assert.All(Bodies(standIn, "/api/MakePaymentToPaymentRequest", 3), b => Assert.Equal("pay-1", b.GetProperty("Id").GetString()));
 
@@ -263,7 +252,7 @@ namespace Game.Tests
             }
 
             game.Send("call MenuGymController.TryExit");
-            WaitUntilGone(game, "RootMapScene/MenuGym\n");
+            game.WaitUntilGone("RootMapScene/MenuGym\n");
             standIn.Reply("api/EntityRPC/Gym", gym);
             game.Send("call GymTrainerPreviewPanel.TryEngage");
             standIn.WaitForRequests("/mc/battle/b-g1");
@@ -308,7 +297,7 @@ namespace Game.Tests
             game.WaitFor("RootMapScene/MenuLeague/AlertController/UIText [Text \"Non puoi andare avanti in questo momento.\"]");
 
             game.Send("call MenuLeagueController.TryExit");
-            WaitUntilGone(game, "RootMapScene/MenuLeague\n");
+            game.WaitUntilGone("RootMapScene/MenuLeague\n");
             Assert.Equal(3, Bodies(standIn, "/api/EntityRPC/League/l1", 3)[2].GetProperty("Request").GetInt32());
         }
 
@@ -322,14 +311,14 @@ namespace Game.Tests
             Assert.Contains("RootMapScene/MenuDungeon/UILevel [Text \"Stanza 1/2\"]", screen);
             Assert.Contains("RootMapScene/MenuDungeon/Container/TrainerItemPrefab(Clone)/UIName [Text \"Montanaro Rino\" #00FF00]", screen);
             game.Send("click RootMapScene/MenuDungeon/Container/DungeonItemPrefab(Clone)");
-            WaitUntilGone(game, "DungeonItemPrefab(Clone)");
+            game.WaitUntilGone("DungeonItemPrefab(Clone)");
             Assert.Equal("i1", With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 2).Single().GetProperty("Target").GetString());
 
             // A trainer still able to fight keeps the room closed.
             game.Send("call MenuDungeonController.GotoNextRoom");
             game.WaitFor("RootMapScene/MenuDungeon/AlertController/UIText [Text \"Devi ripulire questa stanza prima di poter procedere!\"]");
             game.Send("call MenuDungeonController.TryExit");
-            WaitUntilGone(game, "RootMapScene/MenuDungeon\n");
+            game.WaitUntilGone("RootMapScene/MenuDungeon\n");
             With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 4);
 
             string dungeon = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "EntityRPC", "Dungeon.json"));
@@ -364,7 +353,7 @@ namespace Game.Tests
 
             // The room's own requests go to the dungeon as actions.
             game.Send("click RootMapScene/MenuDungeon/Container/DungeonItemPrefab(Clone)");
-            WaitUntilGone(game, "DungeonItemPrefab(Clone)");
+            game.WaitUntilGone("DungeonItemPrefab(Clone)");
             JsonElement action = With(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", "Request", 2, 2)[1];
             JsonElement room = JsonDocument.Parse(action.GetProperty("RoomsPacket").GetString()).RootElement;
             Assert.Equal(2, room.GetProperty("Request").GetInt32());
@@ -373,7 +362,7 @@ namespace Game.Tests
             game.Send("click " + Doors + "#1");
             game.WaitFor(Question + "UIText [Text \"Il cancello è chiuso da rovi.\"]");
             game.Send("click " + Question + "ButtonsContainer/Annulla");
-            WaitUntilGone(game, Question);
+            game.WaitUntilGone(Question);
             Assert.Empty(Bodies(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", 0).Where(b => b.GetProperty("Request").GetInt32() == 1));
             game.Send("click " + Doors + "#1");
             game.WaitFor(Question + "ButtonsContainer/Taglia [Button]");
@@ -385,7 +374,7 @@ namespace Game.Tests
             game.WaitFor(Question + "ButtonsContainer/Entra [Button]");
             game.Send("click " + Question + "ButtonsContainer/Entra");
             game.WaitForLog("[AD] rewardedVideo: Failed");
-            WaitUntilGone(game, "RootMapScene/MenuMultiRoomDungeon\n");
+            game.WaitUntilGone("RootMapScene/MenuMultiRoomDungeon\n");
             Assert.DoesNotContain("RootMapScene/MenuDungeon\n", game.Screen());
             With(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", "Request", 3);
             Assert.Empty(standIn.Requests("/api/EntityRPC/fake/fake"));
@@ -410,7 +399,7 @@ namespace Game.Tests
             standIn.Reply("api/EntityRPC/BattleTower", tower);
             const string Route = "/api/EntityRPC/BattleTower/bt1";
             With(standIn, Route, "Action", 2, 5);
-            WaitUntilGone(game, Tower + "SearchingOpponentUI\n");
+            game.WaitUntilGone(Tower + "SearchingOpponentUI\n");
             int stops = With(standIn, Route, "Action", 3).Length;
 
             standIn.Reply("api/EntityRPC/BattleTower", tower.Replace("\"IsMatchmaking\":0", "\"IsMatchmaking\":1")
@@ -420,14 +409,14 @@ namespace Game.Tests
             Assert.Contains(Tower + "OnNewOpponentButton [Button]", game.Screen());
             standIn.Reply("api/EntityRPC/BattleTower", tower.Replace("\"IsSubscriber\":0", "\"IsSubscriber\":1"));
             game.Send("call MenuBattleTowerController.StopMatchmaking");
-            WaitUntilGone(game, Tower + "SearchingOpponentUI\n");
+            game.WaitUntilGone(Tower + "SearchingOpponentUI\n");
             With(standIn, Route, "Action", 3, stops + 1);
             game.Send("call MenuBattleTowerController.ToggleSubscription");
             game.WaitFor("<color=green>Sottoscritto</color>");
             With(standIn, Route, "Action", 6);
 
             game.Send("call MenuBattleTowerController.TryExit");
-            WaitUntilGone(game, "RootMapScene/MenuBattleTower\n");
+            game.WaitUntilGone("RootMapScene/MenuBattleTower\n");
             With(standIn, Route, "Action", 0);
             game.Send("call BattleTowerPreviewPanel.Enter");
             game.WaitFor(Tower + "Container/t1/UIPole [Text \"#2\"]");
@@ -468,7 +457,7 @@ namespace Game.Tests
             Assert.Equal("4242", With(standIn, Route, "Action", 3, 2)[1].GetProperty("Data").GetString());
 
             game.Send("call MenuRaidTowerController.TryExit");
-            WaitUntilGone(game, "RootMapScene/MenuRaidTower\n");
+            game.WaitUntilGone("RootMapScene/MenuRaidTower\n");
             With(standIn, Route, "Action", 0);
         }
     }

@@ -27,11 +27,6 @@ namespace Game.Tests
             return standIn.Requests(route).Select(r => r.GetProperty("Body").GetString()).ToArray();
         }
 
-        private static string Command(string name, Dictionary<string, string> parameters)
-        {
-            return JsonSerializer.Serialize(new { Number = 0, Command = name, Params = parameters });
-        }
-
         // An invite session as the server keeps it: Bruno (t2) and the player (t1) with their answers.
         private static string Session(string id, string kind, int myState, object myPayload = null, object hisPayload = null)
         {
@@ -268,7 +263,7 @@ namespace Game.Tests
             game.WaitFor(Root + "BattleInvite/Buttons\n");
 
             standIn.Reply("api/GetInvitesFromRefId", Session("inv1", "Battle", 1));
-            standIn.Push(Command("InviteUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "inv1" }));
+            standIn.Push(MapTests.Command("InviteUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "inv1" }));
             string screen = game.WaitFor(Root + "BattleInvite/UIWhatToDoNext [Text \"Hai accettato, attendi gli altri.\"]");
             Assert.DoesNotContain(Root + "BattleInvite/Buttons\n", screen);
             game.Send("wait 1");
@@ -308,7 +303,7 @@ namespace Game.Tests
             Assert.Empty(standIn.Requests("/api/SendResponseToInvite"));
 
             standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 0, new { MID = "m1", TradedMonster = Monster("m1", "Fiammino", 4, 12) }, goccino));
-            standIn.Push(Command("InviteUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "tr1" }));
+            standIn.Push(MapTests.Command("InviteUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "tr1" }));
             game.WaitForLog("InviteUpdate");
             game.Send("wait 1");
             screen = game.Screen();
@@ -404,7 +399,7 @@ namespace Game.Tests
             Assert.Contains("\"ChatRoomId\":\"room-1\"", sent[0]);
             Assert.Contains("\"SenderId\":\"t1\",\"Text\":\"Ci vediamo al Foro\"", sent[0]);
 
-            standIn.Push(Command("Chat", new Dictionary<string, string>
+            standIn.Push(MapTests.Command("Chat", new Dictionary<string, string>
             {
                 ["Id"] = "c10", ["Name"] = "Bruno", ["Number"] = "10", ["ProfilePic"] = "", ["When"] = DateTime.UtcNow.ToBinary().ToString(),
                 ["SenderId"] = "t2", ["SessionId"] = "room-1", ["Text"] = "Arrivo anch'io"

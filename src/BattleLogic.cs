@@ -620,7 +620,7 @@ public class BattleLogic : MonoBehaviour
         else
         {
             Transform instended = Instantiate(MenuTargetSelectorGroupButton, container);
-            Text instendedText = instended.GetComponentInChildren<Text>();
+            Text instendedText = instended.GetComponentInChildren<Text>(true);
             instendedText.text = groupDescription;
             instended.GetComponent<Button>().onClick.AddListener(() =>
             {
@@ -792,7 +792,7 @@ public class BattleLogic : MonoBehaviour
         else
         {
             Transform instended = Instantiate(MenuTargetSelectorGroupButton, container);
-            Text instendedText = instended.GetComponentInChildren<Text>();
+            Text instendedText = instended.GetComponentInChildren<Text>(true);
             instendedText.text = groupDescription;
             instended.GetComponent<Button>().onClick.AddListener(() =>
             {

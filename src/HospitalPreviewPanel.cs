@@ -43,7 +43,6 @@ public class HospitalPreviewPanel : GenericEntityPreviewPanel
         var holder = new ServerResponseHolder<List<string>>();
         yield return ServerScript.Server.EntityRPC<List<string>>("Hospital", EntityId, null, holder);
 
-        LoadingPanel.SetVisible(false);
         var results = holder.Data;
 
         // On failure the message stays on screen and no dialogue opens.

@@ -315,9 +315,6 @@ public class MenuBattleTowerController : BasicController
     {
         StartCoroutine(MakeRequestCoroutine(BattleTowerRequest.ActionEnum.Matchmaking, true));
         StartCoroutine("SearchingPolling");
-        // SearchingPolling sets the flag itself as soon as it starts, so this reset only affects a
-        // case where the coroutine had not started yet.
-        isPolling = false;
     }
 
     void EnsureSearching()
@@ -339,6 +336,7 @@ public class MenuBattleTowerController : BasicController
         // The string form of StopCoroutine only works because polling is always started with the
         // string overload.
         StopCoroutine("SearchingPolling");
+        isPolling = false;
     }
 
     public void ToggleSubscription()

@@ -119,7 +119,7 @@ public class MenuConfig : BasicController
 		// Audio defaults to on when no value is saved; every other setting defaults to off.
 		UIAudio.isOn = PlayerPrefs.GetInt("config_audio", 1) == 1;
 		UIVSync.isOn = PlayerPrefs.GetInt("config_vsync", 0) == 1;
-		UIMenuAnimation.isOn = PlayerPrefs.GetInt("menu_anim", 0) == 0;
+		UIMenuAnimation.isOn = PlayerPrefs.GetInt("menu_anim", 1) == 0;
 	}
 
 	/// <summary>

@@ -39,8 +39,7 @@ public class MenuFriendsListController : BasicController {
     }
 
     /// <summary>
-    /// The poll is stopped by name here. It was started from an IEnumerator, so StopCoroutine by
-    /// name does not match it. Only clearing isPolling ends its loop, after its current wait.
+    /// The poll, started by name, is stopped by name here.
     /// </summary>
     public void ForceUpdate()
     {
@@ -94,7 +93,7 @@ public class MenuFriendsListController : BasicController {
         // refresh calls UpdateUI again.
         if (!isPolling)
         {
-            StartCoroutine(ContinousPollingCoroutine());
+            StartCoroutine("ContinousPollingCoroutine");
         }
         LoadingPanel.SetVisible(false);
 

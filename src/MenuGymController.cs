@@ -180,6 +180,7 @@ public class MenuGymController : BasicController
 		if(LastServerResponse.Data.Result == GymStateResponse.ResultEnum.NeedLevels)
 		{
             // Mostra messaggio
+            LoadingPanel.Show ();
             SetMessage ("Non puoi ancora competere in questa palestra.\nRitorna quando avrai raggiunto il livello 7!");
 			yield return new WaitForSeconds(3);
 

@@ -149,8 +149,6 @@ public class MenuPCSquadController : BasicController
 
                     RectTransform position = obj.GetComponent<RectTransform>();
 
-                    // Unlike the box list, an existing squad row is never refreshed with new
-                    // monster data; only newly created rows call SetElement.
                     obj.GetComponent<UISquadElement>().SetElement(m);
                     
 
@@ -167,11 +165,9 @@ public class MenuPCSquadController : BasicController
                         {
                             SetMessage("Si è verificato un errore durante lo spostamento del Pokémon, riprova.");
                         };
-                        // The swap acts on the box list, not the squad list, even for squad rows,
-                        // mirroring a slot move on the client copy.
                         dragable.OnSuccess += delegate (int OldSlot, int NewSlot)
                         {
-                            var list = LastServerBoxResponse.Data.Monsters;
+                            var list = LastServerSquadResponse.Data;
                             var monsterOld = list[OldSlot];
                             list[OldSlot] = list[NewSlot];
                             list[NewSlot] = monsterOld;
@@ -183,6 +179,10 @@ public class MenuPCSquadController : BasicController
                         // flag is reflected.
                         OnSelectItem(m, dragable.IsBox);
                     });
+                }
+                else
+                {
+                    obj.GetComponent<UISquadElement>().SetElement(m);
                 }
             }
 

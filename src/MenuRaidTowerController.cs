@@ -303,6 +303,7 @@ public class MenuRaidTowerController : BasicController
 			if (LastServerResponse.Data.BattleRefId.StartsWith("+err"))
 			{
 				handleRequest = false;
+				LoadingPanel.Show();
 				this.SetMessage(LastServerResponse.Data.BattleRefId.Substring(4));
 				yield return new WaitForSeconds(4.0F);
 				MenuToggler.SetVisible(false);

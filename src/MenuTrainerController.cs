@@ -415,13 +415,13 @@ public class MenuTrainerController : BasicController
 
     }
     /// <summary>
-    /// This keeps two leading children, one fewer than ClearUI keeps.
+    /// This keeps the same three leading children as ClearUI.
     /// </summary>
     private void ClearBonusContainer()
     {
-        while (UIBonusContainer.childCount > 2)
+        while (UIBonusContainer.childCount > 3)
         {
-            var child = UIBonusContainer.GetChild(2);
+            var child = UIBonusContainer.GetChild(3);
             Destroy(child.gameObject);
             child.SetParent(null);
         }

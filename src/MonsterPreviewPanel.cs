@@ -246,10 +246,8 @@ public class MonsterPreviewPanel : GenericEntityPreviewPanel
                 yield break;
             }
 
-            // The counter resets to 0 whenever it is below 5, so with this check it never reaches
-            // 5 and the server query below is not reached.
-            if (ticks < 5)
-            { ticks = 0; continue; }
+            if (ticks % 5 != 0)
+            { continue; }
 
             // O ogni 5 secondi chiedo una repsonse
             var response = new BattleClient.Remote.ServerResponseHolder<BattleLib.Protocol.Invite.InviteSession>();
@@ -304,8 +302,6 @@ public class MonsterPreviewPanel : GenericEntityPreviewPanel
             else
             {
                 SetMessage("Attendere\nSei ancora in attesa ...");
-                // Any other state ends polling right away, leaving the waiting message on screen.
-                yield break;
             }
 
         }

@@ -340,7 +340,7 @@ public class TradeMonsterInvitePreview : BasicController
             // straight away.
             if (MyInvite.State == Recipient.InviteState.CompletedAccepted)
             {
-                yield return TradeCompleted();
+                yield return TradeCompleted(holder.Data);
                 yield break;
             }
         }
@@ -409,7 +409,7 @@ public class TradeMonsterInvitePreview : BasicController
                 {
                     if (newState == Recipient.InviteState.CompletedAccepted)
                     {
-                        yield return TradeCompleted();
+                        yield return TradeCompleted(response.Data.Invite);
                         yield break;
                     }
                 }
@@ -421,7 +421,7 @@ public class TradeMonsterInvitePreview : BasicController
     /// Shows the success message, closes the menu, and opens the evolution screen for the received
     /// monster when the server reports new evolutions.
     /// </summary>
-    IEnumerator TradeCompleted()
+    IEnumerator TradeCompleted(InviteGroup invite)
     {
         LoadingPanel.Show();
         SetMessage("Perfetto, lo scambio è avvenuto con successo!");
@@ -431,10 +431,7 @@ public class TradeMonsterInvitePreview : BasicController
 
         if (EvolveController != null)
         {
-            // Reads LastServerResponse. The server reply to the accept is never stored there, so
-            // when it is called from SendResponseToInviteCoroutine this is the response from
-            // before that reply.
-            var me = LastServerResponse.Data.Invite.Recipients.Where(x => x.ID == ServerScript.Identity.Id).FirstOrDefault();
+            var me = invite.Recipients.Where(x => x.ID == ServerScript.Identity.Id).FirstOrDefault();
             var payload = me.GetPayload<InviteToTradeMonster>();
 
             if (payload.NewEvolutionsAfterTrade)

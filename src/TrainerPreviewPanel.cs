@@ -121,7 +121,7 @@ public class TrainerPreviewPanel : GenericEntityPreviewPanel
     }
 
     /// <summary>
-    /// Removal succeeds only when the server answers Refused. Any other status shows the server
+    /// Removal succeeds only when the server answers OK. Any other status shows the server
     /// message, or a fallback when that message is empty.
     /// </summary>
     IEnumerator InviteToBeAFriendCoroutine(string TargetId, bool shouldAdd, string listName)

@@ -50,11 +50,10 @@ public class UIChatRoomRow : MonoBehaviour
     {
         this.ChatRoomInformation = info;
         this.UIName.text = info.Title;
-        // Territory rooms get the map icon; the second branch repeats the same test, so it is
-        // never reached and other categories show the placeholder.
+        // Territory rooms get the map icon, trainers' rooms the user icon; other categories show the placeholder.
         if( info.Category == "Territory" )
             UIChatIcon.SetImage("SystemSprites/map");
-        else if (info.Category == "Territory")
+        else if (info.Category == "Player")
             UIChatIcon.SetImage("System/user");
         else
             UIChatIcon.ShowPlaceholder();

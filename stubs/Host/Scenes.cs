@@ -620,6 +620,12 @@ namespace Host
             mastery.UIElement = Add<Image>("UIElement", mastery.transform).transform;
             Add<Text>("Text", mastery.UIElement);
             trainer.UIMasteryBarPrefab = mastery.transform;
+            // The bonus list's three fixed layout children, above the class bonus rows.
+            trainer.UIBonusContainer = Node("UIBonusContainer", trainer.transform);
+            for (int i = 0; i < 3; i++)
+            {
+                Node("Layout", trainer.UIBonusContainer);
+            }
             trainer.UIClassBox = new TrainerClassBox[2];
             for (int i = 0; i < trainer.UIClassBox.Length; i++)
             {

@@ -65,12 +65,20 @@ namespace Game.Tests
         public void TheTurnShowsTheFightersAndPostsEachChoiceInTheCodesForm()
         {
             using var standIn = new StandIn();
-            // The player is in TeamB: its fighter still goes on the player's side.
+            // The player is in TeamB: its fighter still goes on the player's side. After the first
+            // turn's results, its Azione hits all enemies.
             standIn.Reply("mc/battle/b1", Data("b1.GET.json", s =>
             {
                 JsonNode teamA = s["TeamA"].DeepClone();
                 s["TeamA"] = s["TeamB"].DeepClone();
                 s["TeamB"] = teamA;
+            }), 200, "GET");
+            standIn.Reply("mc/battle/b1/turn/0/0", Data("b1/turn/0/0.GET.json", r =>
+            {
+                foreach (JsonNode entity in r["Results"].AsArray().SelectMany(result => result["Entities"].AsArray()).Where(e => e["DisplayName"].GetValue<string>() == "Goccino"))
+                {
+                    entity["Moves"][0]["TargetType"] = 2;
+                }
             }), 200, "GET");
             using var game = new GameRun(standIn, "Playground");
             string screen = game.WaitFor(Asked);
@@ -92,7 +100,7 @@ namespace Game.Tests
             game.WaitFor(Asked);
             AssertChoice(Posted(standIn, "/mc/battle/b1/turn/1/0", 1).Single(), 2, 2, "wild-w1");
 
-            // The move Azione at the enemy; the next turn's deadline has passed, so the code sends
+            // The move Azione at all enemies; the next turn's deadline has passed, so the code sends
             // its timeout choice.
             standIn.Reply("mc/battle/b1/turn", "OK", 200, "POST");
             standIn.Reply("mc/battle/b1/turn/1/0", NoResults, 200, "GET");
@@ -103,7 +111,8 @@ namespace Game.Tests
             }), 200, "GET");
             game.Send("click Battle/Canvas/MenuAzioni/ButtonLotta");
             game.Send("click Battle/Canvas/MenuMosse/MoveButton1");
-            ChooseTarget(game);
+            game.WaitFor("ContainerTarget/GroupButton(Clone)/Text [Text \"Tutti i nemici\"]");
+            game.Send("click Battle/Canvas/MenuTargetSelector/ContainerTarget/GroupButton(Clone)");
             AssertChoice(Posted(standIn, "/mc/battle/b1/turn/1/0", 2)[1], 1, 1, "wild-w1");
             AssertChoice(Posted(standIn, "/mc/battle/b1/turn/2/0", 1).Single(), 4, 0);
         }
@@ -212,8 +221,18 @@ namespace Game.Tests
             Assert.Equal("t1", standIn.Requests("/mc/battle/b1")[0].GetProperty("AuthToken").GetString());
 
             standIn.Reply("api/GetGameStateView", "{\"Covered\":true}");
+            int auths = standIn.Requests("Auth").Length;
             game.Send("call BattleLogic.CloseBattle");
             Assert.DoesNotContain("\nBattle\n", game.WaitFor("\nRootMapScene\n"));
+
+            // The map signs in on the real-time channel again, and a second battle starts on its join push.
+            standIn.WaitForRequests("Auth", auths + 1);
+            standIn.Push(MapTests.Command("BattleEvent", new System.Collections.Generic.Dictionary<string, string> { ["tag"] = "join", ["bid"] = "b2" }));
+            standIn.Push(MapTests.Command("ZoneInformation", new System.Collections.Generic.Dictionary<string, string>
+            {
+                ["coverage"] = "true", ["territory"] = "{\"Name\":\"Colle Oppio\"}", ["magic"] = "8", ["battle"] = ""
+            }));
+            standIn.WaitForRequests("/mc/battle/b2");
         }
 
         [Fact]

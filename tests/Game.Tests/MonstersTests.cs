@@ -89,6 +89,9 @@ namespace Game.Tests
             const string Box = "RootMapScene/MenuBox/";
             const string Panel = "RootMapScene/MonsterBoxPanel/";
             using var standIn = new StandIn();
+            // A squad of three beside a box of two.
+            string squad = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "GetSquad.json")).TrimEnd().TrimEnd(']');
+            standIn.Reply("api/GetSquad", squad + ",{\"Id\":\"m5\",\"Name\":\"Sassone\",\"Species\":75,\"Level\":20,\"Status\":{\"Name\":\"OK\",\"Background\":\"44AA44\"},\"Stats\":{\"Hp\":40,\"Maxhp\":40}}]");
             using var game = OnTheMap(standIn);
             game.Send("click RootMapScene/ButtonBox");
             string screen = game.WaitFor(Box + "ContainerBox/m4/UIName [Text \"Sassolino\"]");
@@ -102,11 +105,14 @@ namespace Game.Tests
             Assert.Contains("\"MonsterId\":\"m3\",\"ReplaceMonsterId\":\"\"", Body(standIn, "/api/WithdrawMonster"));
 
             game.Send("click " + Box + "ContainerBox/m4/Up");
-            game.Send("click " + Box + "ContainerSquad/m2/Up");
-            game.WaitFor(Box + "ContainerSquad\n" + Box + "ContainerSquad/m2 [Button]");
+            game.Send("click " + Box + "ContainerSquad/m5/Up");
             game.WaitFor(Box + "ContainerBox\n" + Box + "ContainerBox/m4 [Button]");
+            standIn.WaitForRequests("/api/OrderSquad");
+            game.Send("wait 1");
+            screen = game.Screen();
+            Assert.True(screen.IndexOf(Box + "ContainerSquad/m1 [") < screen.IndexOf(Box + "ContainerSquad/m5 [") && screen.IndexOf(Box + "ContainerSquad/m5 [") < screen.IndexOf(Box + "ContainerSquad/m2 ["), screen);
             Assert.Contains("\"MonsterId\":\"m4\",\"Slot\":0", Body(standIn, "/api/OrderBox"));
-            Assert.Contains("\"MonsterId\":\"m2\",\"Slot\":0", Body(standIn, "/api/OrderSquad"));
+            Assert.Contains("\"MonsterId\":\"m5\",\"Slot\":1", Body(standIn, "/api/OrderSquad"));
 
             game.Send("click " + Box + "ContainerBox/m3");
             game.WaitFor(Panel + "Release [Button]");
@@ -127,9 +133,11 @@ namespace Game.Tests
             // asks which squad monster leaves, and closing that choice gives up.
             const string Foglino = "{\"Id\":\"m3\",\"Name\":\"Foglino\",\"Species\":1,\"Level\":8,\"Status\":{\"Name\":\"OK\",\"Background\":\"44AA44\"},\"Stats\":{\"Hp\":25,\"Maxhp\":25}}";
             standIn.Reply("api/GetMonstersInBox", "{\"SquadCounter\":1,\"Monsters\":[" + Foglino + "]}");
+            standIn.Reply("api/GetSquad", squad.Replace("\"Level\":12", "\"Level\":13") + "]");
             game.Send("click " + Box + "Close");
             game.Send("click RootMapScene/ButtonBox");
             game.WaitUntilGone(Box + "ContainerBox/m4");
+            game.WaitFor(Box + "ContainerSquad/m1/UILevel [Text \"Livello 13\"]");
             game.Send("click " + Box + "ContainerSquad/m1");
             game.WaitFor(Panel + "Deposit [Button]");
             game.Send("click " + Panel + "Deposit");
@@ -149,6 +157,7 @@ namespace Game.Tests
             game.Send("wait 1");
             Assert.DoesNotContain("RootMapScene/MenuSquad\n", game.Screen());
             Assert.Single(standIn.Requests("/api/WithdrawMonster"));
+            Assert.DoesNotContain("ArgumentOutOfRangeException", game.Errors);
         }
 
         [Fact]

@@ -67,7 +67,7 @@ namespace Game.Tests
 
             standIn.Reply("api/EntityRPC/Hospital", "", 500);
             game.Send("call HospitalPreviewPanel.TryCure");
-            game.WaitForLog("Si è verificato un errore, riprova.");
+            game.WaitFor("HospitalPanel/LoadingPanel/Text [Text \"Si è verificato un errore, riprova.\"]");
         }
 
         [Fact]
@@ -125,6 +125,13 @@ namespace Game.Tests
             JsonElement invite = Bodies(standIn, "/api/EntityRPC/Monster/w1").Single();
             Assert.Equal(2, invite.GetProperty("Operation").GetInt32());
             Assert.Equal("t2", invite.GetProperty("Datas")[0].GetString());
+
+            // The invite is asked for every 5 seconds while nobody has answered, until the friend refuses.
+            game.WaitFor("MonsterPanel/LoadingPanel/Text [Text \"Attendere\\nSei ancora in attesa ...\"]");
+            Assert.Contains("\"RefId\":\"b-w1\"", standIn.Requests("/api/GetInvitesFromRefId")[0].GetProperty("Body").GetString());
+            string session = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "GetInvitesFromRefId.json"));
+            standIn.Reply("api/GetInvitesFromRefId", session.Replace("\"State\":0", "\"State\":5"));
+            game.WaitFor("MonsterPanel/LoadingPanel/Text [Text \"Qualcuno ha accettato lo scontro ma non può entrare in battaglia");
         }
 
         [Fact]
@@ -392,10 +399,12 @@ namespace Game.Tests
             Assert.Contains(Tower + "Container/t3/UIName [Text \"Leone\"]", screen);
             Assert.Contains("<color=red>Non sottoscritto</color>", screen);
 
-            // Nobody answers: after its polls the search stops by itself.
+            // Nobody answers: after four polls 5 seconds apart (20 s of game time, 5 s here) the search stops by itself.
             standIn.Reply("api/EntityRPC/BattleTower", tower.Replace("\"IsMatchmaking\":0", "\"IsMatchmaking\":1"));
+            var clock = Stopwatch.StartNew();
             game.Send("call MenuBattleTowerController.StartSearching");
             game.WaitFor(Tower + "SearchingOpponentUIText [Text \"Non ci sono avversarsi disponibili in questo momento!\"]", 40);
+            Assert.True(clock.Elapsed.TotalSeconds > 4.5, "the search gave up after " + clock.Elapsed.TotalSeconds + " s");
             standIn.Reply("api/EntityRPC/BattleTower", tower);
             const string Route = "/api/EntityRPC/BattleTower/bt1";
             With(standIn, Route, "Action", 2, 5);

@@ -321,12 +321,14 @@ namespace Game.Tests
             Assert.Contains("\"MID\":\"m2\"", offer);
 
             standIn.Reply("api/SendResponseToInvite", "{\"Id\":\"tr1\",\"Kind\":\"Trade\",\"IsCompleted\":true,"
-                + "\"Recipients\":[{\"ID\":\"t1\",\"TypeName\":\"Trainer\",\"State\":4,\"Payload\":" + JsonSerializer.Serialize(goccino) + "}]}");
+                + "\"Recipients\":[{\"ID\":\"t1\",\"TypeName\":\"Trainer\",\"State\":4,\"Payload\":"
+                + JsonSerializer.Serialize(new { MID = "m7", TradedMonster = Monster("m7", "Goccino", 7, 10), NewEvolutionsAfterTrade = true }) + "}]}");
             game.Send("call TradeMonsterInvitePreview.SendResponseToInvite true");
             game.WaitForLog("Perfetto, lo scambio è avvenuto con successo!");
             Assert.Contains("\"InviteId\":\"tr1\",\"Request\":{\"State\":1", Bodies(standIn, "/api/SendResponseToInvite")[1]);
             game.Send("wait 4");
             Assert.DoesNotContain(Root + "TradeInvite", game.Screen());
+            Assert.Contains("\"Id\":\"m7\"", standIn.WaitForRequests("/api/GetEvolveState")[0].GetProperty("Body").GetString());
         }
 
         [Fact]
@@ -416,7 +418,7 @@ namespace Game.Tests
             game.Send("click " + Root + "ButtonConfig");
             string screen = game.WaitFor(config + "UIVibrateOnAppear [Toggle off]");
             Assert.Contains(config + "UIAudio [Toggle on]", screen);
-            Assert.Contains(config + "UIMenuAnimation [Toggle on]", screen);
+            Assert.Contains(config + "UIMenuAnimation [Toggle off]", screen);
             game.Send("click " + config + "UIVibrateOnAppear");
             game.Send("click " + config + "UIPrefretchDetails");
             game.Send("click " + config + "UIAudio");
@@ -428,7 +430,7 @@ namespace Game.Tests
             Assert.Contains(config + "UIPrefretchDetails [Toggle on]", screen);
             Assert.Contains(config + "UIAudio [Toggle off]", screen);
             Assert.Contains(config + "UIVSync [Toggle on]", screen);
-            Assert.Contains(config + "UIMenuAnimation [Toggle off]", screen);
+            Assert.Contains(config + "UIMenuAnimation [Toggle on]", screen);
 
             game.Send("click " + config + "Feedback");
             game.WaitForLog("Feedback form requested");
@@ -440,7 +442,7 @@ namespace Game.Tests
             string prefs = File.ReadAllText(Path.Combine(game.DataPath, "playerprefs.json"));
             Assert.Contains("\"login_token\":\"\"", prefs);
             Assert.Contains("\"vibrate\":1", prefs);
-            Assert.Contains("\"menu_anim\":1", prefs);
+            Assert.Contains("\"menu_anim\":0", prefs);
         }
     }
 }

@@ -181,6 +181,7 @@ namespace BattleLib.Remote
         {
             Dispose();
             TcpClient = null;
+            IsConnected = false;
             IsAuth = false;
         }
 

@@ -49,14 +49,14 @@ namespace BattleLib.Protocol.UserIdentity
         }
 
         /// <summary>
-        /// Takes a level from 1 upwards; l = 0 indexes -1 and throws. Values above 9 are capped at
-        /// 9, so the result is at most 3600.
+        /// Takes a level from 1 upwards; l = 0 indexes -1 and throws. Values above 10 are capped at
+        /// 10, so the result is at most 4500.
         /// </summary>
         public int GetTotalExpForLevel(int l)
         {
 
-            if (l >= ExpForLevel.Length)
-                l = ExpForLevel.Length - 1;
+            if (l > ExpForLevel.Length)
+                l = ExpForLevel.Length;
 
             return ExpForLevel[l - 1];
         }

@@ -58,10 +58,16 @@ public class EntityMarker : MonoBehaviour
     }
 
     /// <summary>
-    /// A touch on the marker: the camera follows it and its preview opens.
+    /// A touch on the marker: the camera follows it and its preview opens, unless its shadow
+    /// refuses the touch.
     /// </summary>
     private void OnMouseUpAsButton()
     {
+        var shadow = GetComponent<ShadowEntity>();
+        if (shadow != null && !shadow.CheckTap())
+        {
+            return;
+        }
         var followCamera = Camera.main.GetComponent<FollowCamera>();
         followCamera.Target = transform;
         followCamera.EntityPreviewMenu.OpenForEntity(this, false);

@@ -43,6 +43,7 @@ public class GameViewUpdater : MonoBehaviour
     public TopBarController TopBar;
     public MenuEntityPreview EntityPreview;
     public MenuTerritoryInformation TerritoryInformation;
+    public UITerritoryPreview TerritoryPreview;
     public UINotifiesBadge NotifiesBadge;
     public FlashBadgesController FlashBadges;
     public BattleInvite1VS1Preview BattleInvitePreview;
@@ -132,6 +133,7 @@ public class GameViewUpdater : MonoBehaviour
         }
 
         GameStateViewResponse view = response.Data;
+        ServerScript.Identity.Level = view.Level;
         if (view.Zone != null)
         {
             zoneMagicNumber = view.Zone.MagicNumber;
@@ -212,11 +214,12 @@ public class GameViewUpdater : MonoBehaviour
     }
 
     /// <summary>
-    /// The territory the map is in; its information screen shows this one.
+    /// The territory the map is in: the map's preview shows it, and its information screen this one.
     /// </summary>
     public void SetTerritory(string tileId, EntityInformationResponse information, bool current)
     {
         TerritoryInformation.EntityId = tileId;
+        TerritoryPreview.Set(information);
     }
 
     public void SetFlight(int flights)

@@ -7,8 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Lists the markers of one entity type now on the map. Choosing a row hands its marker back;
-/// Cancel hands back null.
+/// Lists the markers of one entity type now on the map. Choosing a row hands its marker back.
 /// </summary>
 public class MenuOnMapController : BasicController
 {
@@ -24,11 +23,6 @@ public class MenuOnMapController : BasicController
         EntityType = entityType;
         OnPicked = onPicked;
         Open();
-    }
-
-    public void Cancel()
-    {
-        Pick(null);
     }
 
     /// <summary>

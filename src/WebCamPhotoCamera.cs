@@ -65,9 +65,9 @@ public class WebCamPhotoCamera : MonoBehaviour
        var device = WebCamTexture.devices;
         foreach (var item in device)
             Debug.Log(item.name);
-        // This uses the first device listed, or the default one when none is listed. The
-        // requested 480x800 is only a hint, and the delivered size may differ.
-        webCamTexture = new WebCamTexture(device.Length > 0 ? device[0].name : string.Empty);
+        // This uses the first device listed. The requested 480x800 is only a hint, and the
+        // delivered size may differ.
+        webCamTexture = new WebCamTexture(device[0].name);
         webCamTexture.requestedWidth = 480;
         webCamTexture.requestedHeight = 800;
     }

@@ -63,10 +63,12 @@ namespace Host
         }
 
         // The dialogue box prefab: its text sits two levels under the box, which pages by the
-        // height of that frame.
+        // height of that frame; the clip of its "Finish" trigger ends with the event AnimFinished.
         private static TalkSystem TalkSystemPrefab()
         {
             var talk = Player.Prefab("TalkSystem").AddComponent<TalkSystem>();
+            talk.Animator = talk.gameObject.AddComponent<Animator>();
+            talk.Animator.ClipEvents["Finish"] = "AnimFinished";
             Transform frame = new GameObject("Frame").transform;
             frame.SetParent(talk.transform, false);
             talk.UITextParent = (RectTransform)new GameObject("TextParent").transform;
@@ -181,6 +183,11 @@ namespace Host
 
             var updater = Add<GameViewUpdater>("GameViewUpdater", root);
             Transform marker = Prefab("MarkerPrefab", typeof(SpriteEntityMarker), typeof(Collider));
+            // A place's day and night looks, the night one shown only at night, far from the player.
+            var shadow = marker.gameObject.AddComponent<ShadowEntity>();
+            shadow.EnableOnDay = Node("EnableOnDay", marker).gameObject;
+            shadow.EnableOnNight = Hidden(Node("EnableOnNight", marker));
+            shadow.MyPlayer = player.GetComponent<MyPlayerMarker>();
             Transform monster = Prefab("MonsterMarkerPrefab", typeof(MonsterEntityMarker), typeof(Collider));
             updater.MarkerPrefabs = new List<GameViewUpdater.MarkerPrefab>
             {
@@ -190,6 +197,7 @@ namespace Host
             updater.NotCovered = Add<Text>("NotCovered", updater.transform).gameObject;
             updater.NotCovered.GetComponent<Text>().text = "Nessuna copertura in questa zona";
             updater.NotCovered.SetActive(false);
+            updater.TerritoryPreview = Add<UITerritoryPreview>("TerritoryPreview", root);
             Add<RTEClientComponent>("RTE", root);
 
             var events = Menu<MenuGameEventsController>("MenuGameEvents", root, true);
@@ -246,7 +254,12 @@ namespace Host
             var openWorld = Add<OpenWorldTag>("OpenWorldTag", root);
             openWorld.Base = "openworld";
             openWorld.gameObject.AddComponent<Button>().onClick.AddListener(openWorld.Open);
-            Menu<MenuOpenWorldAttackController>("MenuOpenWorldAttack", root, true);
+            // The open-world scores stand inside the content the menu hides while it loads.
+            var attack = Menu<MenuOpenWorldAttackController>("MenuOpenWorldAttack", root, true);
+            attack.Content = Node("Content", attack.transform);
+            attack.UIEnemyName = Add<Text>("UIEnemyName", attack.Content);
+            attack.UIEnemyPoints = Add<Text>("UIEnemyPoints", attack.Content);
+            attack.UIPlayersPoints = Add<Text>("UIPlayersPoints", attack.Content);
 
             // Gym and league trainers share one row and one trainer panel.
             Transform trainerRow = Prefab("TrainerItemPrefab", typeof(TrainerButton), typeof(Button));
@@ -643,14 +656,21 @@ namespace Host
             team.entryDialog.Message = "@Name, scegli la squadra con cui conquistare la tua città!";
             team.exitDialog.Message = "Benvenuto nella squadra!";
 
+            // Each friends list has its own friend panel, which refreshes that list; the search's
+            // friends go to the general list.
             var friends = Opened<MenuFriendsListController>(root, "MenuFriends", "ButtonFriends");
-            Opened<MenuFriendsListController>(root, "MenuParty", "ButtonParty").FriendListName = "party";
-            Menu<UIFriendsAction>("FriendsAction", root, true).MenuFriendsToUpdate = friends;
-            Opened<MenuSearchFriendsListController>(root, "MenuSearchFriends", "ButtonSearch");
+            var party = Opened<MenuFriendsListController>(root, "MenuParty", "ButtonParty");
+            party.FriendListName = "party";
+            friends.MenuFriendActions = Menu<UIFriendsAction>("FriendsAction", root, true);
+            friends.MenuFriendActions.MenuFriendsToUpdate = friends;
+            party.MenuFriendActions = Menu<UIFriendsAction>("PartyAction", root, true);
+            party.MenuFriendActions.MenuFriendsToUpdate = party;
+            Opened<MenuSearchFriendsListController>(root, "MenuSearchFriends", "ButtonSearch").MenuFriendActions = friends.MenuFriendActions;
             // A trade's own slot is the button that picks the monster to offer.
             var trade = root.Find("TradeInvite").GetComponent<TradeMonsterInvitePreview>();
             trade.MyElement = Add<UITradeElement>("MyElement", trade.transform);
             trade.MyElement.gameObject.AddComponent<Button>().onClick.AddListener(trade.OpenSquad);
+            trade.FriendsElement = Add<UITradeElement>("FriendsElement", trade.transform);
             Menu<ChatController>("MenuChat", root, true);
             Button("ButtonChats", root, root.Find("MenuChats").GetComponent<ChatsMenuController>().Open);
 

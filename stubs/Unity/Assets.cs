@@ -176,7 +176,7 @@ namespace UnityEngine
         public string name { get; set; }
     }
 
-    // No webcam on this machine: the device list is empty.
+    // One camera is listed, and it plays nothing.
     public sealed class WebCamTexture : Texture
     {
         public WebCamTexture(string deviceName)
@@ -185,10 +185,13 @@ namespace UnityEngine
 
         public static WebCamDevice[] devices
         {
-            get { return new WebCamDevice[0]; }
+            get { return new[] { new WebCamDevice { name = "Camera" } }; }
         }
 
-        public bool isPlaying { get; private set; }
+        public bool isPlaying
+        {
+            get { return false; }
+        }
 
         public int requestedWidth { get; set; }
 
@@ -204,15 +207,12 @@ namespace UnityEngine
             get { return false; }
         }
 
-        // With no device, nothing plays.
         public void Play()
         {
-            isPlaying = devices.Length > 0;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public Color[] GetPixels()
@@ -271,6 +271,11 @@ namespace UnityEngine
             }
             var blank = (T)Activator.CreateInstance(typeof(T), true);
             blank.name = name;
+            // A missing animation's frame list: one frame, slice 0 of its blank one-slice sheet.
+            if (blank is TextAsset frames && name.Contains(".animlist"))
+            {
+                frames.text = "0";
+            }
             return blank;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the rendering, audio, animation and physics components. They hold
 // their settings and draw, play and simulate nothing.
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -43,13 +44,21 @@ namespace UnityEngine
         }
     }
 
-    // No animations are played: triggers and parameters are kept, no animation event is raised.
+    // No animations are played: parameters are kept. A trigger whose saved clip holds an animation
+    // event raises it on the object once the trigger is set.
     public sealed class Animator : Behaviour
     {
+        // The saved clips' animation events, which the scene builder names: trigger -> method.
+        public readonly Dictionary<string, string> ClipEvents = new Dictionary<string, string>();
+
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public void SetTrigger(string name)
         {
+            if (ClipEvents.TryGetValue(name, out string method))
+            {
+                gameObject.SendMessage(method);
+            }
         }
 
         public void SetBool(string name, bool value)

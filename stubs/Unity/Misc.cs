@@ -127,7 +127,7 @@ namespace UnityEngine
         }
 
         // As on a desktop player, nobody is asked: the request is answered at once, and granted.
-        // There is still no camera (WebCamTexture.devices is empty).
+        // The camera listed still plays nothing.
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
         {
             return AsyncOperation.Finished();

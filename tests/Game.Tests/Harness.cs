@@ -99,8 +99,10 @@ namespace Game.Tests
             return found;
         }
 
+        // Pushes a real-time command once the game has signed in on the channel.
         internal void Push(string command)
         {
+            WaitForRequests("Auth");
             Http.PostAsync(Url + "/standin/push", new StringContent(command)).Result.EnsureSuccessStatusCode();
         }
 

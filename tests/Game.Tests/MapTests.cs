@@ -37,8 +37,13 @@ namespace Game.Tests
         public void TheWorldShowsAMarkerPerEntityAndFollowsTheRealTimeUpdates()
         {
             using var standIn = new StandIn();
+            // The poll's level is above the sign-in's 5.
+            string view = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "GetGameStateView.json"));
+            standIn.Reply("api/GetGameStateView", view.Replace("\"Level\":5", "\"Level\":11"));
             using var game = OnTheMap(standIn);
-            string screen = game.WaitFor("\n" + Markers + "g1\n");
+            string screen = game.WaitFor("RootMapScene/UserPlate/LevelText [Text \"Lv 11\"]");
+            Assert.Contains("RootMapScene/TerritoryPreview/UIMapName [Text \"Colle Oppio\"]", screen);
+            Assert.Contains("\n" + Markers + "g1\n", screen);
             Assert.Contains("\n" + Markers + "h1\n", screen);
             Assert.Contains("\n" + Markers + "p1\n", screen);
             Assert.DoesNotContain("MapWaiter", screen);
@@ -49,8 +54,7 @@ namespace Game.Tests
             standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "x1", ["stub"] = Stub("x1", "Mercato", "Market") }));
             game.WaitFor("\n" + Markers + "x1\n");
             standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "leave", ["id"] = "x1" }));
-            game.Send("wait 1");
-            Assert.DoesNotContain(Markers + "x1", game.Screen());
+            game.WaitUntilGone(Markers + "x1");
 
             string list = JsonSerializer.Serialize(new[]
             {
@@ -62,14 +66,16 @@ namespace Game.Tests
             screen = game.WaitFor("\n" + Markers + "y1\n");
             Assert.DoesNotContain(Markers + "z1", screen);
 
+            // The zone's pushes alone: the polls fail from here on.
+            standIn.Reply("api/GetGameStateView", "", 500);
             standIn.Push(Command("ZoneInformation", new Dictionary<string, string> { ["coverage"] = "false" }));
             game.WaitFor("RootMapScene/GameViewUpdater/NotCovered [Text \"Nessuna copertura in questa zona\"]");
             standIn.Push(Command("ZoneInformation", new Dictionary<string, string>
             {
-                ["coverage"] = "true", ["territory"] = "{\"Name\":\"Colle Oppio\"}", ["magic"] = "8", ["battle"] = "", ["tid"] = "tile-2"
+                ["coverage"] = "true", ["territory"] = "{\"Name\":\"Trastevere\"}", ["magic"] = "8", ["battle"] = "", ["tid"] = "tile-2"
             }));
-            game.Send("wait 1");
-            Assert.DoesNotContain("NotCovered", game.Screen());
+            game.WaitFor("RootMapScene/TerritoryPreview/UIMapName [Text \"Trastevere\"]");
+            game.WaitUntilGone("NotCovered");
         }
 
         [Fact]
@@ -96,8 +102,7 @@ namespace Game.Tests
             game.Send("click " + Markers + "w1");
             game.WaitFor("RootMapScene/MenuEntityPreview/MonsterPanel\n");
             standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "leave", ["id"] = "w1" }));
-            game.Send("wait 1");
-            Assert.DoesNotContain("MenuEntityPreview", game.Screen());
+            game.WaitUntilGone("MenuEntityPreview");
         }
 
         [Fact]
@@ -117,7 +122,7 @@ namespace Game.Tests
             Assert.Contains("RootMapScene/FlashBadges/FlashChatPrefab(Clone)/UIName [Text \"Bruno\"]", screen);
 
             standIn.Push(Command("BattleEvent", new Dictionary<string, string> { ["tag"] = "join", ["bid"] = "b1" }));
-            game.Send("wait 1");
+            game.WaitForLog("BattleEventCommand join for battle b1");
             Assert.Contains("\nRootMapScene\n", game.Screen());
             standIn.Push(Command("ZoneInformation", new Dictionary<string, string>
             {
@@ -163,9 +168,7 @@ namespace Game.Tests
             Assert.DoesNotContain("InviteItemPrefab(Clone)#1", screen);
 
             standIn.Push(Command("InviteUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "inv1" }));
-            game.Send("wait 1");
-            game.Screen();
-            Assert.Equal(2, standIn.Requests("/api/GetPendingInvites").Length);
+            Assert.Equal(2, standIn.WaitForRequests("/api/GetPendingInvites", 2).Length);
 
             game.Send("click RootMapScene/MenuPendingInvites/Container/InviteItemPrefab(Clone)");
             game.WaitFor("RootMapScene/BattleInvite/UIName [Text \"Bruno\"]");

@@ -154,8 +154,7 @@ namespace Game.Tests
             game.Send("click " + Panel + "Withdraw");
             game.WaitFor(Squad + "/UIName [Text \"Fiammino\"]");
             game.Send("click RootMapScene/MenuSquad/Close");
-            game.Send("wait 1");
-            Assert.DoesNotContain("RootMapScene/MenuSquad\n", game.Screen());
+            game.WaitUntilGone("RootMapScene/MenuSquad\n");
             Assert.Single(standIn.Requests("/api/WithdrawMonster"));
             Assert.DoesNotContain("ArgumentOutOfRangeException", game.Errors);
         }
@@ -263,9 +262,7 @@ namespace Game.Tests
             }
             game.WaitFor(Shop + "UIButtonCompra/Text [Text \"Vendi 5\"]");
             game.Send("click " + Shop + "UIButtonCompra");
-            game.Send("wait 1");
-            game.Screen();
-            Assert.Equal(3, standIn.Requests("/api/EntityRPC/Market/k1").Length);
+            Assert.Equal(3, standIn.WaitForRequests("/api/EntityRPC/Market/k1", 3).Length);
             Assert.Contains("{\"BuyRequest\":null,\"SellRequest\":{\"ItemId\":\"i1\",\"Quantity\":5}}", Body(standIn, "/api/EntityRPC/Market/k1", 2));
         }
 

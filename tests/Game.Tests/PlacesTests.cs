@@ -63,6 +63,9 @@ namespace Game.Tests
             Open(game, "h1", "HospitalPanel/UIName [Text \"Ospedale del Colle\"]");
             game.Send("call HospitalPreviewPanel.TryCure");
             game.WaitFor("TalkSystem(Clone)/Frame/TextParent/UIText [Text \"La tua squadra è di nuovo in forma!\"]");
+            game.Send("call TalkSystem.NextPage");
+            game.Send("call TalkSystem.NextPage");
+            game.WaitUntilGone("TalkSystem(Clone)");
             Assert.Equal(JsonValueKind.Null, Bodies(standIn, "/api/EntityRPC/Hospital/h1")[0].ValueKind);
 
             standIn.Reply("api/EntityRPC/Hospital", "", 500);
@@ -114,7 +117,7 @@ namespace Game.Tests
             game.Send("call MonsterPreviewPanel.TryEngageWithGroup");
             string screen = game.WaitFor("RootMapScene/MenuOnMap/Container/OnMapItemPrefab(Clone)/UIName [Text \"Bruno\"]");
             Assert.DoesNotContain("OnMapItemPrefab(Clone)#1", screen);
-            game.Send("call MenuOnMapController.Cancel");
+            game.Send("click RootMapScene/MenuOnMap/Close");
             game.WaitUntilGone("RootMapScene/MenuOnMap\n");
             Assert.Empty(standIn.Requests("/api/EntityRPC/Monster/w1"));
 
@@ -171,9 +174,9 @@ namespace Game.Tests
             Assert.Single(standIn.Requests("/api/EntityRPC/Territory/tile-1"));
 
             game.Send("click RootMapScene/OpenWorldTag");
-            screen = game.WaitFor("RootMapScene/MenuOpenWorldAttack/UIEnemyPoints [Text \"340\"]");
-            Assert.Contains("RootMapScene/MenuOpenWorldAttack/UIPlayersPoints [Text \"125\"]", screen);
-            Assert.Contains("RootMapScene/MenuOpenWorldAttack/UIEnemyName [Text \"Golemone\"]", screen);
+            screen = game.WaitFor("RootMapScene/MenuOpenWorldAttack/Content/UIEnemyPoints [Text \"340\"]");
+            Assert.Contains("RootMapScene/MenuOpenWorldAttack/Content/UIPlayersPoints [Text \"125\"]", screen);
+            Assert.Contains("RootMapScene/MenuOpenWorldAttack/Content/UIEnemyName [Text \"Golemone\"]", screen);
             Bodies(standIn, "/api/EntityRPC/OpenWorldAttack/ow1");
 
             standIn.Reply("api/EntityRPC/Territory", "", 500);

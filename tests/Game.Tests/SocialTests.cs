@@ -184,8 +184,7 @@ namespace Game.Tests
             game.Send("click " + Root + "ButtonParty");
             game.WaitForLog("La squadra non è disponibile");
             Assert.Contains("\"ListName\":\"party\"", Bodies(standIn, "/api/GetFriendsList")[1]);
-            game.Send("wait 5");
-            Assert.DoesNotContain(Root + "MenuParty", game.Screen());
+            game.WaitUntilGone(Root + "MenuParty");
         }
 
         [Fact]
@@ -266,8 +265,7 @@ namespace Game.Tests
             standIn.Push(MapTests.Command("InviteUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "inv1" }));
             string screen = game.WaitFor(Root + "BattleInvite/UIWhatToDoNext [Text \"Hai accettato, attendi gli altri.\"]");
             Assert.DoesNotContain(Root + "BattleInvite/Buttons\n", screen);
-            game.Send("wait 1");
-            Assert.DoesNotContain(Root + "BattleInvite/LoadingPanel", game.Screen());
+            game.WaitUntilGone(Root + "BattleInvite/LoadingPanel");
             game.Send("call BattleInvite1VS1Preview.SendResponseToInvite false");
             game.WaitForLog("Hai già dato una risposta a questo invito!");
             Assert.Empty(standIn.Requests("/api/SendResponseToInvite"));
@@ -291,24 +289,24 @@ namespace Game.Tests
             standIn.Reply("api/GetPendingInvites", "[{\"Id\":\"tr1\",\"Kind\":\"Trade\",\"Creator\":{\"ID\":\"t2\",\"TypeName\":\"Trainer\"},"
                 + "\"Recipients\":[{\"ID\":\"t1\",\"TypeName\":\"Trainer\",\"State\":0}],\"IsCompleted\":false}]");
             object goccino = new { MID = "m7", TradedMonster = Monster("m7", "Goccino", 7, 10) };
-            standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 0));
+            object fiammino = new { MID = "m1", TradedMonster = Monster("m1", "Fiammino", 4, 12) };
+            standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 0, fiammino));
             using var game = OnTheMap(standIn);
             game.Send("click " + Root + "ButtonInvites");
             game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button] [Text \"Proposta di scambio\"]");
             game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
             string screen = game.WaitFor(Root + "TradeInvite/UIName [Text \"Bruno\"]");
-            Assert.Contains(Root + "TradeInvite/MyElement/UIName [Text \"Seleziona\"]", screen);
+            Assert.Contains(Root + "TradeInvite/MyElement/UIName [Text \"Fiammino\"]", screen);
+            Assert.Contains(Root + "TradeInvite/FriendsElement/UIName [Text \"Seleziona\"]", screen);
             game.Send("call TradeMonsterInvitePreview.SendResponseToInvite true");
             game.WaitForLog("Prima di accettare attendi che entrambi gli slot siano riempiti!");
             Assert.Empty(standIn.Requests("/api/SendResponseToInvite"));
 
-            standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 0, new { MID = "m1", TradedMonster = Monster("m1", "Fiammino", 4, 12) }, goccino));
+            standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 0, fiammino, goccino));
             standIn.Push(MapTests.Command("InviteUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "tr1" }));
-            game.WaitForLog("InviteUpdate");
-            game.Send("wait 1");
-            screen = game.Screen();
+            screen = game.WaitFor(Root + "TradeInvite/FriendsElement/UIName [Text \"Goccino\"]");
             Assert.Contains(Root + "TradeInvite/MyElement/UIName [Text \"Fiammino\"]", screen);
-            Assert.DoesNotContain(Root + "TradeInvite/LoadingPanel", screen);
+            game.WaitUntilGone(Root + "TradeInvite/LoadingPanel");
 
             standIn.Reply("api/SendResponseToInvite", "{\"Id\":\"tr1\",\"Kind\":\"Trade\",\"IsCompleted\":false,\"Recipients\":[{\"ID\":\"t1\",\"TypeName\":\"Trainer\",\"State\":0,\"Payload\":"
                 + JsonSerializer.Serialize(new { MID = "m2", TradedMonster = Monster("m2", "Goccino", 7, 10) }) + "}]}");
@@ -326,8 +324,7 @@ namespace Game.Tests
             game.Send("call TradeMonsterInvitePreview.SendResponseToInvite true");
             game.WaitForLog("Perfetto, lo scambio è avvenuto con successo!");
             Assert.Contains("\"InviteId\":\"tr1\",\"Request\":{\"State\":1", Bodies(standIn, "/api/SendResponseToInvite")[1]);
-            game.Send("wait 4");
-            Assert.DoesNotContain(Root + "TradeInvite", game.Screen());
+            game.WaitUntilGone(Root + "TradeInvite");
             Assert.Contains("\"Id\":\"m7\"", standIn.WaitForRequests("/api/GetEvolveState")[0].GetProperty("Body").GetString());
         }
 

@@ -7,8 +7,6 @@ public class UICornersGradient : BaseMeshEffect
 {
     public Color m_topLeftColor = Color.white;
     public Color m_topRightColor = Color.white;
-    public Color m_bottomRightColor = Color.white;
-    public Color m_bottomLeftColor = Color.white;
 
     public override void ModifyMesh(VertexHelper vh)
     {

@@ -231,11 +231,6 @@ namespace UnityEngine
         {
             return new Sprite { texture = texture, rect = rect, name = texture?.name };
         }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return Create(texture, rect, pivot);
-        }
     }
 
     public class Material : Object

@@ -85,25 +85,9 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public int particleCount
         {
             get { return 0; }
-        }
-
-        public void Play()
-        {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-        }
-
-        public void Clear()
-        {
         }
     }
 
@@ -119,18 +103,11 @@ namespace UnityEngine
 
         public bool playOnAwake { get; set; } = true;
 
-        public float volume { get; set; } = 1f;
-
         public bool isPlaying { get; private set; }
 
         public void Play()
         {
             isPlaying = clip != null;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
 
         public void PlayOneShot(AudioClip clip)

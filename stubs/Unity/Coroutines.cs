@@ -136,11 +136,6 @@ namespace UnityEngine
             get { return done; }
         }
 
-        public float progress
-        {
-            get { return done ? 1f : 0f; }
-        }
-
         internal static AsyncOperation Finished()
         {
             return new AsyncOperation { done = true };

@@ -19,36 +19,6 @@ namespace UnityEngine
             get { return new Vector2(0, 0); }
         }
 
-        public static Vector2 one
-        {
-            get { return new Vector2(1, 1); }
-        }
-
-        public float magnitude
-        {
-            get { return (float)Math.Sqrt(x * x + y * y); }
-        }
-
-        public static Vector2 operator +(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x + b.x, a.y + b.y);
-        }
-
-        public static Vector2 operator -(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x - b.x, a.y - b.y);
-        }
-
-        public static Vector2 operator *(Vector2 a, float d)
-        {
-            return new Vector2(a.x * d, a.y * d);
-        }
-
-        public static Vector2 operator /(Vector2 a, float d)
-        {
-            return new Vector2(a.x / d, a.y / d);
-        }
-
         public static bool operator ==(Vector2 a, Vector2 b)
         {
             return a.x == b.x && a.y == b.y;
@@ -62,11 +32,6 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector2 v)
         {
             return new Vector3(v.x, v.y, 0);
-        }
-
-        public static implicit operator Vector2(Vector3 v)
-        {
-            return new Vector2(v.x, v.y);
         }
 
         public override bool Equals(object o)
@@ -98,10 +63,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y) : this(x, y, 0)
-        {
-        }
-
         public static Vector3 zero
         {
             get { return new Vector3(0, 0, 0); }
@@ -117,29 +78,14 @@ namespace UnityEngine
             get { return new Vector3(0, 1, 0); }
         }
 
-        public static Vector3 down
-        {
-            get { return new Vector3(0, -1, 0); }
-        }
-
         public static Vector3 forward
         {
             get { return new Vector3(0, 0, 1); }
         }
 
-        public static Vector3 back
-        {
-            get { return new Vector3(0, 0, -1); }
-        }
-
         public static Vector3 right
         {
             get { return new Vector3(1, 0, 0); }
-        }
-
-        public static Vector3 left
-        {
-            get { return new Vector3(-1, 0, 0); }
         }
 
         public float magnitude
@@ -192,11 +138,6 @@ namespace UnityEngine
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         }
 
-        public static Vector3 operator -(Vector3 a)
-        {
-            return new Vector3(-a.x, -a.y, -a.z);
-        }
-
         public static Vector3 operator *(Vector3 a, float d)
         {
             return new Vector3(a.x * d, a.y * d, a.z * d);
@@ -244,14 +185,6 @@ namespace UnityEngine
         public float y;
         public float z;
         public float w;
-
-        public Vector4(float x, float y, float z, float w)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
     }
 
     public struct Quaternion
@@ -400,11 +333,6 @@ namespace UnityEngine
             get { return gray; }
         }
 
-        public static Color clear
-        {
-            get { return new Color(0, 0, 0, 0); }
-        }
-
         public static Color Lerp(Color a, Color b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -414,11 +342,6 @@ namespace UnityEngine
         public static Color operator *(Color a, Color b)
         {
             return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-        }
-
-        public static Color operator *(Color c, float d)
-        {
-            return new Color(c.r * d, c.g * d, c.b * d, c.a * d);
         }
 
         public static bool operator ==(Color a, Color b)
@@ -501,22 +424,10 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public Vector2 size
-        {
-            get { return new Vector2(width, height); }
-        }
-
-        public Vector2 center
-        {
-            get { return new Vector2(x + width / 2, y + height / 2); }
-        }
     }
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-
         public static float Min(float a, float b)
         {
             return a < b ? a : b;
@@ -527,32 +438,12 @@ namespace UnityEngine
             return a < b ? a : b;
         }
 
-        public static float Max(float a, float b)
-        {
-            return a > b ? a : b;
-        }
-
-        public static int Max(int a, int b)
-        {
-            return a > b ? a : b;
-        }
-
         public static float Abs(float f)
         {
             return Math.Abs(f);
         }
 
-        public static int Abs(int i)
-        {
-            return Math.Abs(i);
-        }
-
         public static float Clamp(float v, float min, float max)
-        {
-            return v < min ? min : v > max ? max : v;
-        }
-
-        public static int Clamp(int v, int min, int max)
         {
             return v < min ? min : v > max ? max : v;
         }
@@ -567,21 +458,6 @@ namespace UnityEngine
             return a + (b - a) * Clamp01(t);
         }
 
-        public static float Sin(float f)
-        {
-            return (float)Math.Sin(f);
-        }
-
-        public static float Cos(float f)
-        {
-            return (float)Math.Cos(f);
-        }
-
-        public static float Sqrt(float f)
-        {
-            return (float)Math.Sqrt(f);
-        }
-
         public static int RoundToInt(float f)
         {
             return (int)Math.Round(f, MidpointRounding.ToEven);
@@ -590,21 +466,5 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static readonly System.Random random = new System.Random();
-
-        public static float value
-        {
-            get { return (float)random.NextDouble(); }
-        }
-
-        public static float Range(float min, float max)
-        {
-            return min + (float)random.NextDouble() * (max - min);
-        }
-
-        public static int Range(int min, int max)
-        {
-            return max <= min ? min : random.Next(min, max);
-        }
     }
 }

@@ -35,10 +35,6 @@ namespace UnityEngine
         public MultilineAttribute()
         {
         }
-
-        public MultilineAttribute(int lines)
-        {
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -184,11 +180,6 @@ namespace UnityEngine
             Values[key] = JsonSerializer.SerializeToElement(value);
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
         public static int GetInt(string key, int defaultValue)
         {
             return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int i) ? i : defaultValue;
@@ -284,11 +275,6 @@ namespace UnityEngine
     // Off a phone Unity has no Java VM: the Android classes throw, as they do there.
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            throw new Exception("AndroidJavaObject is only available on Android");
-        }
-
         protected AndroidJavaObject()
         {
         }

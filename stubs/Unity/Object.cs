@@ -160,24 +160,9 @@ namespace UnityEngine
             return (T)Player.Copy(original, parent, null, null);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Player.Copy(original, parent, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Player.Copy(original, null, position, rotation);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             return (T)Player.Copy(original, parent, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Player.Copy(original, null, position, rotation);
         }
     }
 
@@ -195,10 +180,6 @@ namespace UnityEngine
         // make the blank child or component they look for, since the scenes are not written.
         internal bool sceneMade;
         internal SceneData ownScene;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name, params Type[] components)
         {
@@ -232,16 +213,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
 
         public int layer { get; set; }
-
-        public bool CompareTag(string t)
-        {
-            return tag == t;
-        }
-
-        public Scene scene
-        {
-            get { return new Scene(sceneData); }
-        }
 
         internal SceneData sceneData
         {
@@ -365,19 +336,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponents<T>().FirstOrDefault();
-                if (c != null)
-                {
-                    return c;
-                }
-            }
-            return default(T);
-        }
-
         public void SendMessage(string methodName)
         {
             SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -499,16 +457,6 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return gameObject.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return gameObject.GetComponentInChildren<T>();
@@ -527,16 +475,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return gameObject.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            gameObject.SendMessage(methodName);
         }
 
         public void SendMessage(string methodName, object value)
@@ -598,11 +536,6 @@ namespace UnityEngine
             return Player.StartCoroutine(this, routine, methodName);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Player.StopCoroutines(this, c => c.Routine == routine);
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             Player.StopCoroutines(this, c => c == routine);
@@ -616,17 +549,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             Player.StopCoroutines(this, c => true);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            StartCoroutine(InvokeLater(methodName, time));
-        }
-
-        private IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Messages.Send(this, methodName, null);
         }
     }
 

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Transform and RectTransform, the object tree with plain
 // position, rotation and scale data.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,12 +60,6 @@ namespace UnityEngine
             set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 localEulerAngles
         {
             get { return localRotation.eulerAngles; }
@@ -77,16 +70,6 @@ namespace UnityEngine
         {
             get { return rotation * Vector3.forward; }
             set { rotation = Quaternion.LookRotation(value); }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
         }
 
         public void SetParent(Transform p)
@@ -131,15 +114,6 @@ namespace UnityEngine
             return parentValue == null ? 0 : parentValue.children.IndexOf(this);
         }
 
-        public void SetSiblingIndex(int index)
-        {
-            if (parentValue != null)
-            {
-                parentValue.children.Remove(this);
-                parentValue.children.Insert(Math.Max(0, Math.Min(index, parentValue.children.Count)), this);
-            }
-        }
-
         public void DetachChildren()
         {
             foreach (Transform c in children.ToArray())
@@ -178,16 +152,6 @@ namespace UnityEngine
                 }
             }
             return false;
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position += rotation * translation;
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
         }
 
         public void Rotate(Vector3 eulers)

@@ -12,8 +12,6 @@ namespace UnityEngine.UI
     {
         public Color color { get; set; } = Color.white;
 
-        public Material material { get; set; }
-
         public RectTransform rectTransform
         {
             get { return (RectTransform)transform; }
@@ -60,10 +58,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-
-        public void Select()
-        {
-        }
     }
 
     public class Button : Selectable
@@ -132,15 +126,7 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content;
-
         public float verticalNormalizedPosition { get; set; } = 1f;
-
-        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-
-        public class ScrollRectEvent : UnityEvent<Vector2>
-        {
-        }
     }
 
     public class AspectRatioFitter : UIBehaviour

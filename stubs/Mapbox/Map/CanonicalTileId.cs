@@ -10,21 +10,6 @@ namespace Mapbox.Map
         public readonly int X;
         public readonly int Y;
 
-        public CanonicalTileId(int z, int x, int y)
-        {
-            Z = z;
-            X = x;
-            Y = y;
-        }
-
-        internal CanonicalTileId(UnwrappedTileId unwrapped)
-        {
-            int size = 1 << unwrapped.Z;
-            Z = unwrapped.Z;
-            X = ((unwrapped.X % size) + size) % size;
-            Y = unwrapped.Y < 0 ? 0 : Math.Min(unwrapped.Y, size - 1);
-        }
-
         public static bool operator ==(CanonicalTileId a, CanonicalTileId b)
         {
             return a.Z == b.Z && a.X == b.X && a.Y == b.Y;

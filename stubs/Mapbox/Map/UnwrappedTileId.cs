@@ -17,11 +17,6 @@ namespace Mapbox.Map
             Y = y;
         }
 
-        public CanonicalTileId Canonical
-        {
-            get { return new CanonicalTileId(this); }
-        }
-
         public static bool operator ==(UnwrappedTileId a, UnwrappedTileId b)
         {
             return a.Z == b.Z && a.X == b.X && a.Y == b.Y;

@@ -26,11 +26,6 @@ namespace Mapbox.Utils
             return new Vector2d(a.x - b.x, a.y - b.y);
         }
 
-        public static Vector2d operator *(Vector2d a, double d)
-        {
-            return new Vector2d(a.x * d, a.y * d);
-        }
-
         public static Vector2d operator /(Vector2d a, double d)
         {
             return new Vector2d(a.x / d, a.y / d);

@@ -24,11 +24,6 @@ namespace Mapbox.Unity.Utilities
             return new Vector2d(mx, my);
         }
 
-        public static Vector2d LatLonToMeters(Vector2d latLon)
-        {
-            return LatLonToMeters(latLon.x, latLon.y);
-        }
-
         // The latitude/longitude (x = lat, y = lon) of a Mercator position in metres.
         public static Vector2d MetersToLatLon(Vector2d meters)
         {

@@ -140,7 +140,6 @@ namespace Host
             Transform root = new GameObject("RootMapScene").transform;
 
             var map = Add<AbstractMap>("Map", root);
-            map.InitializeOnStart = false;
             map.gameObject.AddComponent<LocationTileProvider>().UseTransformLocationProvider = true;
             Add<LocationProviderFactory>("LocationProviderFactory", root);
             var picker = Add<PositionPicker>("PositionPicker", root);

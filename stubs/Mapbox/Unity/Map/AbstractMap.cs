@@ -1,4 +1,4 @@
-// Stand-in for the map SDK's AbstractMap (Mapbox.Unity.Map): the map component. On Start it fixes
+// Stand-in for the map SDK's AbstractMap (Mapbox.Unity.Map): the map component. Initialize fixes
 // the world origin (CenterMercator: the Mercator centre of the tile holding the start position at
 // the start zoom) and the scale (WorldRelativeScale: world units per Mercator metre, a tile being
 // UnityTileSize units wide), then initialises its tile provider. Tiles are not drawn (renderer:
@@ -13,12 +13,6 @@ namespace Mapbox.Unity.Map
 {
     public class AbstractMap : MonoBehaviour, IMap
     {
-        // Values a scene holds: where and at which zoom the map starts (default: Rome, zoom 16).
-        public double StartLatitude = 41.9028;
-        public double StartLongitude = 12.4964;
-        public int StartZoom = 16;
-        public bool InitializeOnStart = true;
-
         // The tile provider to initialise; when unset, the one on the map's own object.
         public AbstractTileProvider TileProvider;
 
@@ -71,14 +65,6 @@ namespace Mapbox.Unity.Map
         public float UnityTileSize
         {
             get { return _unityTileSize; }
-        }
-
-        protected virtual void Start()
-        {
-            if (InitializeOnStart)
-            {
-                Initialize(new Vector2d(StartLatitude, StartLongitude), StartZoom);
-            }
         }
 
         public virtual void Initialize(Vector2d latLon, int zoom)

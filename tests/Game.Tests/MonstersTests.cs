@@ -107,10 +107,7 @@ namespace Game.Tests
             game.Send("click " + Box + "ContainerBox/m4/Up");
             game.Send("click " + Box + "ContainerSquad/m5/Up");
             game.WaitFor(Box + "ContainerBox\n" + Box + "ContainerBox/m4 [Button]");
-            standIn.WaitForRequests("/api/OrderSquad");
-            game.Send("wait 1");
-            screen = game.Screen();
-            Assert.True(screen.IndexOf(Box + "ContainerSquad/m1 [") < screen.IndexOf(Box + "ContainerSquad/m5 [") && screen.IndexOf(Box + "ContainerSquad/m5 [") < screen.IndexOf(Box + "ContainerSquad/m2 ["), screen);
+            game.WaitFor(Box + "ContainerSquad/m5/UIStatus [Text \"OK\"]\n" + Box + "ContainerSquad/m2 [Button]");
             Assert.Contains("\"MonsterId\":\"m4\",\"Slot\":0", Body(standIn, "/api/OrderBox"));
             Assert.Contains("\"MonsterId\":\"m5\",\"Slot\":1", Body(standIn, "/api/OrderSquad"));
 

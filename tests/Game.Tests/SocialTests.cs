@@ -308,13 +308,16 @@ namespace Game.Tests
             Assert.Contains(Root + "TradeInvite/MyElement/UIName [Text \"Fiammino\"]", screen);
             game.WaitUntilGone(Root + "TradeInvite/LoadingPanel");
 
+            // The server keeps the offer, so the screen's polls bring it back too.
+            object offered = new { MID = "m2", TradedMonster = Monster("m2", "Goccino", 7, 10) };
             standIn.Reply("api/SendResponseToInvite", "{\"Id\":\"tr1\",\"Kind\":\"Trade\",\"IsCompleted\":false,\"Recipients\":[{\"ID\":\"t1\",\"TypeName\":\"Trainer\",\"State\":0,\"Payload\":"
-                + JsonSerializer.Serialize(new { MID = "m2", TradedMonster = Monster("m2", "Goccino", 7, 10) }) + "}]}");
+                + JsonSerializer.Serialize(offered) + "}]}");
             game.Send("click " + Root + "TradeInvite/MyElement");
             game.WaitFor(Root + "MenuSquad/Container/SquadItemPrefab(Clone)#1/UIName [Text \"Goccino\"]");
             game.Send("click " + Root + "MenuSquad/Container/SquadItemPrefab(Clone)#1");
+            string offer = standIn.WaitForRequests("/api/SendResponseToInvite")[0].GetProperty("Body").GetString();
+            standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 0, offered, goccino));
             game.WaitFor(Root + "TradeInvite/MyElement/UIName [Text \"Goccino\"]");
-            string offer = Bodies(standIn, "/api/SendResponseToInvite")[0];
             Assert.Contains("\"State\":0", offer);
             Assert.Contains("\"MID\":\"m2\"", offer);
 

@@ -18,7 +18,7 @@ namespace Game.Tests
         // A starting reply of the stand-in (data/mc/battle/...), changed as a test needs.
         private static string Data(string file, Action<JsonNode> change = null)
         {
-            JsonNode node = JsonNode.Parse(File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "mc", "battle", file)));
+            JsonNode node = JsonNode.Parse(StandIn.Stored("mc", "battle", file));
             change?.Invoke(node);
             return node.ToJsonString();
         }

@@ -73,6 +73,12 @@ namespace Game.Tests
             process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
         }
 
+        // A starting reply of the stand-in: a file under stubs/GameServer/data.
+        internal static string Stored(params string[] path)
+        {
+            return File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", Path.Combine(path)));
+        }
+
         internal void Reply(string key, string body, int status = 200, string method = null)
         {
             string query = "?status=" + status + (method == null ? string.Empty : "&method=" + method);

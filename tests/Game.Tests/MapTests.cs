@@ -38,7 +38,7 @@ namespace Game.Tests
         {
             using var standIn = new StandIn();
             // The poll's level is above the sign-in's 5.
-            string view = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "GetGameStateView.json"));
+            string view = StandIn.Stored("api", "GetGameStateView.json");
             standIn.Reply("api/GetGameStateView", view.Replace("\"Level\":5", "\"Level\":11"));
             using var game = OnTheMap(standIn);
             string screen = game.WaitFor("RootMapScene/UserPlate/LevelText [Text \"Lv 11\"]");

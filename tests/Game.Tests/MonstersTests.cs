@@ -90,7 +90,7 @@ namespace Game.Tests
             const string Panel = "RootMapScene/MonsterBoxPanel/";
             using var standIn = new StandIn();
             // A squad of three beside a box of two.
-            string squad = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "GetSquad.json")).TrimEnd().TrimEnd(']');
+            string squad = StandIn.Stored("api", "GetSquad.json").TrimEnd().TrimEnd(']');
             standIn.Reply("api/GetSquad", squad + ",{\"Id\":\"m5\",\"Name\":\"Sassone\",\"Species\":75,\"Level\":20,\"Status\":{\"Name\":\"OK\",\"Background\":\"44AA44\"},\"Stats\":{\"Hp\":40,\"Maxhp\":40}}]");
             using var game = OnTheMap(standIn);
             game.Send("click RootMapScene/ButtonBox");

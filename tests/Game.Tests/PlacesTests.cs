@@ -132,7 +132,7 @@ namespace Game.Tests
             // The invite is asked for every 5 seconds while nobody has answered, until the friend refuses.
             game.WaitFor("MonsterPanel/LoadingPanel/Text [Text \"Attendere\\nSei ancora in attesa ...\"]");
             Assert.Contains("\"RefId\":\"b-w1\"", standIn.Requests("/api/GetInvitesFromRefId")[0].GetProperty("Body").GetString());
-            string session = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "GetInvitesFromRefId.json"));
+            string session = StandIn.Stored("api", "GetInvitesFromRefId.json");
             standIn.Reply("api/GetInvitesFromRefId", session.Replace("\"State\":0", "\"State\":5"));
             game.WaitFor("MonsterPanel/LoadingPanel/Text [Text \"Qualcuno ha accettato lo scontro ma non può entrare in battaglia");
         }
@@ -230,7 +230,7 @@ namespace Game.Tests
             Assert.Contains("RootMapScene/MenuGym/UILevel [Text \"Livello 2\"]", screen);
 
             // The gym asks a fee at level 3: an error, then a refusal, then the payment goes through.
-            string gym = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "EntityRPC", "Gym.json"));
+            string gym = StandIn.Stored("api", "EntityRPC", "Gym.json");
             standIn.Reply("api/EntityRPC/Gym", gym.Replace("\"PayoutInformationRequest\":null",
                 "\"PayoutInformationRequest\":{\"Id\":\"pay-1\",\"State\":0,\"Kind\":\"GoldPaymentRequest\",\"Text\":\"Paga l'ingresso\",\"Params\":{\"MoneyRequest\":\"500\"}}"));
             standIn.Reply("api/MakePaymentToPaymentRequest", "", 500);
@@ -331,7 +331,7 @@ namespace Game.Tests
             game.WaitUntilGone("RootMapScene/MenuDungeon\n");
             With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 4);
 
-            string dungeon = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "EntityRPC", "Dungeon.json"));
+            string dungeon = StandIn.Stored("api", "EntityRPC", "Dungeon.json");
             standIn.Reply("api/EntityRPC/Dungeon", dungeon.Replace("\"00:00:00\"", "\"00:05:00\""));
             game.Send("call DungeonPreviewPanel.Enter");
             game.WaitFor("RootMapScene/MenuDungeon/Container/DungeonItemPrefab(Clone)");
@@ -396,7 +396,7 @@ namespace Game.Tests
             using var standIn = new StandIn();
             using var game = OnTheMap(standIn);
             const string Tower = "RootMapScene/MenuBattleTower/";
-            string tower = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "EntityRPC", "BattleTower.json"));
+            string tower = StandIn.Stored("api", "EntityRPC", "BattleTower.json");
             Open(game, "bt1", "BattleTowerPanel/UIName [Text \"Torre Lotta\"]", "BattleTowerPreviewPanel");
             string screen = game.WaitFor(Tower + "Container/t1/UIPole [Text \"#2\"]");
             Assert.Contains(Tower + "Container/t3/UIName [Text \"Leone\"]", screen);
@@ -444,7 +444,7 @@ namespace Game.Tests
             using var standIn = new StandIn();
             using var game = OnTheMap(standIn);
             const string Raid = "RootMapScene/MenuRaidTower/";
-            string raid = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "EntityRPC", "RaidTower.json"));
+            string raid = StandIn.Stored("api", "EntityRPC", "RaidTower.json");
             Open(game, "rt1", "RaidTowerPanel/UIMaxPlayers [Text \"2/10\"]", "RaidTowerPreviewPanel");
             string screen = game.WaitFor(Raid + "TrainersContainer/Rowt2/UIName [Text \"Bruno\"]");
             Assert.Contains(Raid + "TeamContainer/Rowt2/UIMainButton/Text [Text \"Invita\"]", screen);

@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.Contains(Trainer + "ClassBox#1 [Button]", screen);
             Assert.Contains("\"TrainerId\":\"t1\"", Bodies(standIn, "/api/GetTrainerProfileComplete")[0]);
 
-            string bruno = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "GetTrainerProfileComplete.json"))
+            string bruno = StandIn.Stored("api", "GetTrainerProfileComplete.json")
                 .Replace("\"Id\":\"t1\"", "\"Id\":\"t2\"").Replace("\"Name\":\"Alex\"", "\"Name\":\"Bruno\"");
             standIn.Reply("api/GetTrainerProfileComplete", bruno);
             game.Send("click " + Trainer + "Close");
@@ -112,7 +112,7 @@ namespace Game.Tests
             game.Send("click " + Trainer + "UICostumesContainer/UICostumePrefab(Clone)#1");
             game.Send("click " + Trainer + "ClassBox#1");
             game.WaitFor(Root + "MenuClassSelector/Container/ListItemPrefab(Clone)#1/UIName [Text \"Esploratore Lv. 1\"]");
-            JsonNode profile = JsonNode.Parse(File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "UpdateTrainerProfileComplete.json")));
+            JsonNode profile = JsonNode.Parse(StandIn.Stored("api", "UpdateTrainerProfileComplete.json"));
             profile["Classes"] = profile["AvaiblesClass"].DeepClone();
             standIn.Reply("api/UpdateTrainerProfileComplete", profile.ToJsonString());
             game.Send("click " + Root + "MenuClassSelector/Container/ListItemPrefab(Clone)#1");
@@ -143,7 +143,7 @@ namespace Game.Tests
             using var game = OnTheMap(standIn);
             game.Send("click " + Root + "ButtonTeam");
             game.WaitFor("UIText [Text \"Alex, scegli la squadra con cui conquistare la tua città!\"]");
-            string good = File.ReadAllText(Path.Combine(Built.Root, "stubs", "GameServer", "data", "api", "SetTrainersGroupId.json"));
+            string good = StandIn.Stored("api", "SetTrainersGroupId.json");
             standIn.Reply("api/SetTrainersGroupId", "", 500);
             game.Send("call MenuSelectTeamController.SetGroup rossi");
             game.WaitForLog("Si è verificato un errore, riprova!");

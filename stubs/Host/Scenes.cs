@@ -180,6 +180,7 @@ namespace Host
             follow.EntityPreviewMenu = preview;
             follow.Target = player.transform;
 
+            Add<DayNightCycle>("DayNightCycle", root);
             var updater = Add<GameViewUpdater>("GameViewUpdater", root);
             Transform marker = Prefab("MarkerPrefab", typeof(SpriteEntityMarker), typeof(Collider));
             // A place's day and night looks, the night one shown only at night, far from the player.
@@ -283,6 +284,12 @@ namespace Host
             Menu<MenuLeagueController>("MenuLeague", root, true).ListItemPrefab = trainerRow;
 
             var dungeon = Menu<MenuDungeonController>("MenuDungeon", root, true);
+            // The menu also serves a multi-room dungeon, which has no next room.
+            var view = dungeon.gameObject.AddComponent<MultiViewUI>();
+            view.SetupForNormal = new UnityEngine.Events.UnityEvent();
+            view.SetupForNormal.AddListener(() => dungeon.ButtonNext.gameObject.SetActive(true));
+            view.SetupForMultiRoom = new UnityEngine.Events.UnityEvent();
+            view.SetupForMultiRoom.AddListener(() => dungeon.SetForView(nameof(MenuMultiRoomDungeon)));
             dungeon.ListItemPrefab = trainerRow;
             dungeon.BagItemPrefab = Prefab("DungeonItemPrefab", typeof(UIItemButton), typeof(Button));
             dungeon.BagItemPrefab.GetComponent<UIItemButton>().UIQuantity = Add<Text>("UIQuantity", dungeon.BagItemPrefab).transform;

@@ -134,6 +134,8 @@ namespace Game.Tests
             process = Built.Start(dll, "--scene " + scene + " --server " + standIn.Url + " --timescale 4", info =>
             {
                 info.Environment["UNITY_DATA_PATH"] = DataPath;
+                // Places take their night look by the local clock: the game runs at local noon.
+                info.Environment["TZ"] = ZoneAt(12);
                 foreach (var s in settings)
                 {
                     info.Environment[s.Name] = s.Value;
@@ -164,6 +166,14 @@ namespace Game.Tests
                 }
             };
             process.BeginErrorReadLine();
+        }
+
+        // A TZ value whose local hour is now the given one.
+        internal static string ZoneAt(int hour)
+        {
+            int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
+            offset = offset > 12 ? offset - 24 : offset;
+            return "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset);
         }
 
         // What the game logged as errors.

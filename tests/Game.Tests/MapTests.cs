@@ -25,9 +25,9 @@ namespace Game.Tests
             });
         }
 
-        private static GameRun OnTheMap(StandIn standIn)
+        private static GameRun OnTheMap(StandIn standIn, params (string Name, string Value)[] settings)
         {
-            var game = new GameRun(standIn, "Login");
+            var game = new GameRun(standIn, "Login", null, settings);
             game.SignIn();
             game.WaitFor("\n" + Markers + "w1\n");
             return game;
@@ -44,6 +44,8 @@ namespace Game.Tests
             string screen = game.WaitFor("RootMapScene/UserPlate/LevelText [Text \"Lv 11\"]");
             Assert.Contains("RootMapScene/TerritoryPreview/UIMapName [Text \"Colle Oppio\"]", screen);
             Assert.Contains("\n" + Markers + "g1\n", screen);
+            Assert.Contains(Markers + "g1/EnableOnDay\n", screen);
+            Assert.DoesNotContain("EnableOnNight", screen);
             Assert.Contains("\n" + Markers + "h1\n", screen);
             Assert.Contains("\n" + Markers + "p1\n", screen);
             Assert.DoesNotContain("MapWaiter", screen);
@@ -82,27 +84,42 @@ namespace Game.Tests
         public void ATouchOnAMarkerOpensItsPlaceAndItClosesWhenTheMarkerLeaves()
         {
             using var standIn = new StandIn();
-            using var game = OnTheMap(standIn);
-            game.Send("click " + Markers + "h1");
-            string screen = game.WaitFor("RootMapScene/MenuEntityPreview/HospitalPanel/UIName [Text \"Ospedale del Colle\"]");
-            Assert.Contains("HospitalPanel/UIDescriptions [Text \"Qui la tua squadra torna in forma\"]", screen);
-            Assert.Empty(standIn.Requests("/api/GetEntityDetails"));
+            using (var game = OnTheMap(standIn))
+            {
+                game.Send("click " + Markers + "h1");
+                string screen = game.WaitFor("RootMapScene/MenuEntityPreview/HospitalPanel/UIName [Text \"Ospedale del Colle\"]");
+                Assert.Contains("HospitalPanel/UIDescriptions [Text \"Qui la tua squadra torna in forma\"]", screen);
+                Assert.Empty(standIn.Requests("/api/GetEntityDetails"));
 
-            game.Send("click RootMapScene/MenuEntityPreview/Close");
-            game.Send("click " + Markers + "p1");
-            game.WaitFor("PokestopPanel/UIName [Text \"Fontana dei Quattro Venti\"]");
-            Assert.Contains("\"EntityId\":\"p1\"", standIn.Requests("/api/GetEntityDetails")[0].GetProperty("Body").GetString());
+                game.Send("click RootMapScene/MenuEntityPreview/Close");
+                game.Send("click " + Markers + "p1");
+                game.WaitFor("PokestopPanel/UIName [Text \"Fontana dei Quattro Venti\"]");
+                Assert.Contains("\"EntityId\":\"p1\"", standIn.Requests("/api/GetEntityDetails")[0].GetProperty("Body").GetString());
 
-            standIn.Reply("api/GetEntityDetails", "{\"Name\":\"\"}");
-            game.Send("click RootMapScene/MenuEntityPreview/Close");
-            game.Send("click " + Markers + "p1");
-            game.WaitForLog("Spiacente, non riesco a trovare quello che cerchi!");
+                standIn.Reply("api/GetEntityDetails", "{\"Name\":\"\"}");
+                game.Send("click RootMapScene/MenuEntityPreview/Close");
+                game.Send("click " + Markers + "p1");
+                game.WaitForLog("Spiacente, non riesco a trovare quello che cerchi!");
 
-            game.Send("click RootMapScene/MenuEntityPreview/Close");
-            game.Send("click " + Markers + "w1");
-            game.WaitFor("RootMapScene/MenuEntityPreview/MonsterPanel\n");
-            standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "leave", ["id"] = "w1" }));
-            game.WaitUntilGone("MenuEntityPreview");
+                game.Send("click RootMapScene/MenuEntityPreview/Close");
+                game.Send("click " + Markers + "w1");
+                game.WaitFor("RootMapScene/MenuEntityPreview/MonsterPanel\n");
+                standIn.Push(Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "leave", ["id"] = "w1" }));
+                game.WaitUntilGone("MenuEntityPreview");
+            }
+
+            // At night a place more than 20 units from the player shows its night look and refuses a touch;
+            // the hospital stands within that range.
+            using (var night = OnTheMap(standIn, ("TZ", GameRun.ZoneAt(2))))
+            {
+                string screen = night.WaitFor(Markers + "g1/EnableOnNight\n");
+                Assert.DoesNotContain(Markers + "g1/EnableOnDay", screen);
+                Assert.Contains(Markers + "h1/EnableOnDay\n", screen);
+                night.Send("click " + Markers + "g1");
+                Assert.DoesNotContain("MenuEntityPreview", night.Screen());
+                night.Send("click " + Markers + "h1");
+                night.WaitFor("RootMapScene/MenuEntityPreview/HospitalPanel\n");
+            }
         }
 
         [Fact]

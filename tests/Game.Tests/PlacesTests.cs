@@ -360,6 +360,7 @@ namespace Game.Tests
             Assert.Contains(Doors + "#1/Text [Text \"Cancello di ferro\"]", screen);
             Assert.Contains(Doors + "#2/Text [Text \"Uscita\"]", screen);
             Assert.Contains("RootMapScene/MenuDungeon/UITitle [Text \"Catacombe: sala delle ossa\"]", screen);
+            Assert.DoesNotContain("RootMapScene/MenuDungeon/ButtonNext", screen);
 
             // The room's own requests go to the dungeon as actions.
             game.Send("click RootMapScene/MenuDungeon/Container/DungeonItemPrefab(Clone)");

@@ -256,20 +256,20 @@ public class BattleInvite1VS1Preview : BasicController
     }
 
     /// <summary>
-    /// Id of the last invite acted on, so repeated polls of a completed invite do not re-show
-    /// messages or start the battle twice. Cleared on disable so the screen can react again when
-    /// reopened.
+    /// Id and completion of the last invite acted on, so repeated polls of an invite do not re-show
+    /// messages or start the battle twice, while its completion is still acted on once. Cleared on
+    /// disable so the screen can react again when reopened.
     /// </summary>
     string lastHandled;
     private IEnumerator HandleResponse(InviteGroup invite)
     {
         // Guard against reentry: UpdateUI calls this after every poll, so a completed invite would
         // otherwise start the battle on every tick.
-        if (invite.Id == this.lastHandled)
+        if (invite.Id + invite.IsCompleted == this.lastHandled)
         {
             yield break;
         }
-        this.lastHandled = invite.Id;
+        this.lastHandled = invite.Id + invite.IsCompleted;
         LoadingPanel.SetVisible(true);
         SetMessage(string.Empty);
         switch (invite.Kind)

@@ -283,6 +283,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnAnsweredBattleInviteStartsWhenAPollFindsItCompleted()
+        {
+            using var standIn = new StandIn();
+            standIn.Reply("api/SendResponseToInvite", StandIn.Stored("api", "SendResponseToInvite.json").Replace("\"State\":4", "\"State\":1").Replace("\"IsCompleted\":true", "\"IsCompleted\":false"));
+            using var game = OnTheMap(standIn);
+            game.Send("click " + Root + "ButtonInvites");
+            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button]");
+            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
+            game.WaitFor(Root + "BattleInvite/Buttons\n");
+            standIn.Reply("api/GetInvitesFromRefId", Session("inv1", "Battle", 1));
+            game.Send("call BattleInvite1VS1Preview.SendResponseToInvite true");
+            game.WaitFor(Root + "BattleInvite/UIWhatToDoNext [Text \"Hai accettato, attendi gli altri.\"]");
+
+            standIn.Reply("api/GetInvitesFromRefId", Session("inv1", "Battle", 4, new { NewBattleId = "b-7" }).Replace("\"IsCompleted\":false", "\"IsCompleted\":true"));
+            game.WaitForLog("Perfetto, lo scontro sta per cominciare!");
+            standIn.WaitForRequests("/mc/battle/b-7");
+        }
+
+        [Fact]
         public void ATradeNeedsBothMonstersBeforeItIsAccepted()
         {
             using var standIn = new StandIn();

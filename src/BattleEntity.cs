@@ -94,12 +94,14 @@ public class BattleEntity : MonoBehaviour {
 		Unswitchable = remote.Unswitchable;
 		IsShiny = remote.IsShiny;
 		IsFemale = remote.Sex == 2;
-		// Index 0 keeps the current sprite so a fainted fighter keeps its last image; the Hidden
-		// flag below hides it instead.
+		// Index 0 is stored without a reload, so a fainted fighter keeps its last image and the
+		// Hidden flag below hides it.
 		if (remote.SpriteIndex != 0) {
 			// The setter reloads the sprite only when the index changes, so a change of shininess
 			// or sex alone does not refresh it.
 			SpriteIndex = remote.SpriteIndex;
+		} else {
+			spriteIndex = 0;
 		}
 		GetComponentInChildren<BattleSprite> ().SpriteAnimator.SetBool ("Hidden", SpriteIndex == 0);
 

@@ -92,13 +92,17 @@ public class BattleEntity : MonoBehaviour {
 		MaxHp = remote.MaxHp;
 		Hp = remote.Hp;
 		Unswitchable = remote.Unswitchable;
+		bool variantChanged = IsShiny != remote.IsShiny || IsFemale != (remote.Sex == 2);
 		IsShiny = remote.IsShiny;
 		IsFemale = remote.Sex == 2;
 		// Index 0 is stored without a reload, so a fainted fighter keeps its last image and the
 		// Hidden flag below hides it.
 		if (remote.SpriteIndex != 0) {
 			// The setter reloads the sprite only when the index changes, so a change of shininess
-			// or sex alone does not refresh it.
+			// or sex alone on the same index is reloaded here.
+			if (variantChanged && SpriteIndex == remote.SpriteIndex) {
+				OnChangeSprite (SpriteIndex, IsShiny, IsFemale);
+			}
 			SpriteIndex = remote.SpriteIndex;
 		} else {
 			spriteIndex = 0;

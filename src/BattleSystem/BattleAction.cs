@@ -139,6 +139,7 @@ namespace BattleSystem
        
         public BattleActionSyncStateWithServer(bool CheckLast)
         {            
+            this.CheckLast = CheckLast;
         }
         public override IEnumerator Activated()
         {

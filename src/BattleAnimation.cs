@@ -28,6 +28,8 @@ public class BattleAnimation : MonoBehaviour {
 
 	private bool Playing;
 
+	private Coroutine followAnim;
+
 
 	// Use this for initialization
 	void Start () {
@@ -190,7 +192,7 @@ public class BattleAnimation : MonoBehaviour {
 				// run several at once on the same renderer.
 				if (state.OwnerID == battle.OwnerID) { // this auto-update the animation if it's needed
 					gameObject.SetActive (true);
-					StartCoroutine (CoroutineFollowAnim (SpriteRenderer, state.SpriteIndex, state.IsShiny, state.Sex == 2));
+					followAnim = StartCoroutine (CoroutineFollowAnim (SpriteRenderer, state.SpriteIndex, state.IsShiny, state.Sex == 2));
 					found = true;
 				}
 			}
@@ -202,7 +204,7 @@ public class BattleAnimation : MonoBehaviour {
 			BattleEntity battle = EntitySource.GetComponent<BattleEntity> ();
 			SpriteRenderer.sprite = sourceRenderer.sprite;
 			gameObject.SetActive (true);
-			StartCoroutine (CoroutineFollowAnim (SpriteRenderer, battle.SpriteIndex, battle.IsShiny, battle.IsFemale));
+			followAnim = StartCoroutine (CoroutineFollowAnim (SpriteRenderer, battle.SpriteIndex, battle.IsShiny, battle.IsFemale));
 		}
 
 		// The fighter's Animator is switched off so it cannot change the hidden sprite while the
@@ -226,9 +228,7 @@ public class BattleAnimation : MonoBehaviour {
 			yield return new WaitUntil (() => Time.time >= startTimer + Duration - 0.1f);
 		}
 		Playing = false;
-		// Stopping by name only affects coroutines started by name; the ones started above were
-		// passed an IEnumerator.
-		StopCoroutine ("CoroutineFollowAnim");
+		StopCoroutine (followAnim);
 		if (ResetAnimator) {
 			Animator SpriteAnimator = sourceRenderer.transform.parent.Find ("Sprite").GetComponent<Animator> ();
 			SpriteAnimator.SetInteger ("Elevation", ReachLayer);
@@ -245,7 +245,7 @@ public class BattleAnimation : MonoBehaviour {
 			yield return new WaitUntil (() => Time.time >= startTimer + Duration - 0.1f);
 		}
 		Playing = false;
-		StopCoroutine ("CoroutineFollowAnim");
+		StopCoroutine (followAnim);
 		if (ResetAnimator) {
 			Animator SpriteAnimator = sourceRenderer.transform.parent.Find ("Sprite").GetComponent<Animator> ();
 			SpriteAnimator.SetInteger ("Elevation", ReachLayer);

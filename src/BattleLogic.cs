@@ -954,7 +954,7 @@ public class BattleLogic : MonoBehaviour
             // by 3. Once Authenticated, it is taken only after syncTick reaches UpdateInterval.
             if (syncTick >= UpdateInterval || (RTE.CurrentState < ConnectionEventEnum.Authenticated && syncTick > 0 && syncTick % 3 == 0))
             {
-                syncTick++;
+                syncTick = (syncTick + 1) % UpdateInterval;
                 if (RTE.CurrentState == ConnectionEventEnum.Disconnected)
                 {
                     RTE.Reconnect();

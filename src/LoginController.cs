@@ -54,11 +54,14 @@ public class LoginController : MonoBehaviour
             }
             else
             {
-                // This can run at the same time as the token login started above. That coroutine
-                // returns early if the loading panel is already visible.
+                // The token login started above has already shown the loading panel, which works
+                // as a lock: the silent Google login continues only while the panel is hidden.
                 LCGoogleLoginBridge.LoginUserSilent((bool loggedIn) =>
                 {
-                    StartCoroutine(ContinueLoginWithGoogle(loggedIn));
+                    if (!LoadingPanel.IsActive())
+                    {
+                        StartCoroutine(ContinueLoginWithGoogle(loggedIn));
+                    }
                 });             
             }
 
@@ -262,24 +265,36 @@ public class LoginController : MonoBehaviour
         if (string.IsNullOrEmpty(username))
         {
             SetMessage("Il campo username deve essere compilato!");
+            LoadingPanel.SetVisible(true);
+            yield return new WaitForSeconds(4);
+            LoadingPanel.SetVisible(false);
             yield break;
         }
 
         if (username.ToString().Length < 6)
         {
             SetMessage("Il campo username è troppo corto!");
+            LoadingPanel.SetVisible(true);
+            yield return new WaitForSeconds(4);
+            LoadingPanel.SetVisible(false);
             yield break;
         }
 
         if (string.IsNullOrEmpty(password))
         {
             SetMessage("Il campo password deve essere compilato!");
+            LoadingPanel.SetVisible(true);
+            yield return new WaitForSeconds(4);
+            LoadingPanel.SetVisible(false);
             yield break;
         }
 
         if (password.ToString().Length < 6)
         {
             SetMessage("Il campo password è troppo corto!");
+            LoadingPanel.SetVisible(true);
+            yield return new WaitForSeconds(4);
+            LoadingPanel.SetVisible(false);
             yield break;
         }
 

@@ -123,11 +123,14 @@ namespace Game.Tests
             using var game = new GameRun(standIn, "Login");
             game.SignIn("", "segreto1");
             game.WaitForLog("Il campo username deve essere compilato!");
+            game.WaitFor("Login/LoadingPanel/Text [Text \"Il campo username deve essere compilato!\"]");
+            game.WaitUntilGone("Login/LoadingPanel");
             game.SignIn("alex", "segreto1");
             game.WaitForLog("Il campo username è troppo corto!");
+            game.WaitUntilGone("Login/LoadingPanel");
             game.SignIn("alexrossi", "pika");
             game.WaitForLog("Il campo password è troppo corto!");
-            game.Screen();
+            game.WaitUntilGone("Login/LoadingPanel");
             Assert.Empty(standIn.Requests("/api/Login"));
 
             (string Reply, int Status, string Message)[] refusals =

@@ -38,7 +38,7 @@ public class WebCamPhotoCamera : MonoBehaviour
         NativeGallery.GetImageFromGallery((selection) =>
         {
             // A cancelled pick leaves the camera running and the panel unchanged. So does a file
-            // that fails to decode.
+            // that fails to decode, whose texture is destroyed.
             if (string.IsNullOrEmpty(selection))
                 return;
 
@@ -57,6 +57,10 @@ public class WebCamPhotoCamera : MonoBehaviour
                 TakePhotoPanel.SetActive(false);
                 ConfirmPhotoPanel.SetActive(true);
             }
+            else
+            {
+                Destroy(tex);
+            }
         }, RequestText.text, "image/*", -1);
     }
 
@@ -65,9 +69,9 @@ public class WebCamPhotoCamera : MonoBehaviour
        var device = WebCamTexture.devices;
         foreach (var item in device)
             Debug.Log(item.name);
-        // This uses the first device listed. The requested 480x800 is only a hint, and the
-        // delivered size may differ.
-        webCamTexture = new WebCamTexture(device[0].name);
+        // This uses the first device listed, or the default one when none is listed. The
+        // requested 480x800 is only a hint, and the delivered size may differ.
+        webCamTexture = new WebCamTexture(device.Length > 0 ? device[0].name : string.Empty);
         webCamTexture.requestedWidth = 480;
         webCamTexture.requestedHeight = 800;
     }
@@ -132,6 +136,7 @@ public class WebCamPhotoCamera : MonoBehaviour
             photo.SetPixels(webCamTexture.GetPixels());
             photo.Apply();
             lastPhotoBytes = photo.EncodeToPNG();
+            Destroy(photo);
             StopCamera();
             TakePhotoPanel.SetActive(false);
             ConfirmPhotoPanel.SetActive(true);

@@ -170,6 +170,7 @@ public class UIRemoteImage : MonoBehaviour
 
                     if (tex.width <= 8 || tex.height <= 8)
                     {
+                        Destroy(tex);
                         ShowPlaceholder();
                     }
                     else
@@ -200,7 +201,10 @@ public class UIRemoteImage : MonoBehaviour
             if (tex == null)
             {
                 Destination.texture = PlaceholderImage;
-                Destination.texture.name = "placeholder";
+                if (PlaceholderImage != null)
+                {
+                    Destination.texture.name = "placeholder";
+                }
             }
             else
             {
@@ -231,7 +235,7 @@ public class UIRemoteImage : MonoBehaviour
         StopCoroutine("SetImageCoroutine");
         // Only downloaded textures, whose names start with "http", are destroyed; the placeholder
         // and local resources are kept.
-        if (!String.IsNullOrEmpty(_lastUrl) && !string.IsNullOrEmpty(Destination.texture.name) && Destination.texture.name.StartsWith("http"))
+        if (!String.IsNullOrEmpty(_lastUrl) && Destination.texture != null && !string.IsNullOrEmpty(Destination.texture.name) && Destination.texture.name.StartsWith("http"))
         {
             Destroy(Destination.texture);
         }

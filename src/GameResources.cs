@@ -211,16 +211,15 @@ internal class GameResources : MonoBehaviour
 	private static T[] _loadAllAssetFromBundle<T>(AssetBundle bundle, string realfilename) where T : UnityEngine.Object
 	{
 		T[] array = bundle.LoadAssetWithSubAssets<T>(realfilename);
-		// Probes extensions against the Resources bundle rather than the one passed in, and
-		// LoadAssetWithSubAssets returns an empty array rather than null on a miss, so the Sprite
-		// branch rarely runs.
-		if (array == null && typeof(T) == typeof(Sprite) || (typeof(T) == typeof(Texture) || typeof(T) == typeof(Image)))
+		// LoadAssetWithSubAssets returns an empty array on a miss. As in _loadAssetFromBundle, a
+		// Texture or Image request always runs the extension probe; Sprite probes only on a miss.
+		if (array.Length == 0 && typeof(T) == typeof(Sprite) || (typeof(T) == typeof(Texture) || typeof(T) == typeof(Image)))
 		{
-			if (GameResources.Instance.Resources.Contains(realfilename + ".png"))
+			if (bundle.Contains(realfilename + ".png"))
 			{
 				array = bundle.LoadAssetWithSubAssets<T>(realfilename + ".png");
 			}
-			else if (GameResources.Instance.Resources.Contains(realfilename + ".jpg"))
+			else if (bundle.Contains(realfilename + ".jpg"))
 			{
 				array = bundle.LoadAssetWithSubAssets<T>(realfilename + ".jpg");
 			}

@@ -12,12 +12,13 @@ public class TutorialDialogue : TalkDialogue
 
 
 	/// <summary>
-	/// Opens on enable only while the tutorial has not been confirmed for this ID.
+	/// Opens on enable, when OpenOnEnable is set, only while the tutorial has not been confirmed
+	/// for this ID.
 	/// </summary>
 	public void OnEnable()
 	{
 
-		if (CanBeOpened())
+		if (OpenOnEnable && CanBeOpened())
 		{
 			TalkSystem.Open(this);
 		}

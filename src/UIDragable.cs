@@ -21,7 +21,7 @@ public class UIDragable : MonoBehaviour
 		{
 			return;
 		}
-		if (SlotNumber == 0)
+		if (SlotNumber == newSlot)
 		{
 			return;
 		}

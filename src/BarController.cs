@@ -114,7 +114,7 @@ public class BarController : MonoBehaviour {
         if (UILabel != null) {
             // The displayed number follows the remaining gap and equals Value once the bar reaches
             // its target.
-            float delta = (Value - Max) * Mathf.Abs(stepWidth - destinationWidth);
+            float delta = Max * (destinationWidth - stepWidth);
             int currentValue = (int)(Value - delta);
             UILabel.text = string.Format(LabelFormat, currentValue, Max);
         }

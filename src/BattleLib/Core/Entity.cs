@@ -31,8 +31,8 @@ namespace BattleLib.Core
 
         public bool HasValidID()
         {
-            // Null Id passes as valid; only the empty string fails.
-            return Id != string.Empty;
+            // A null or empty Id fails.
+            return !string.IsNullOrEmpty(Id);
         }
 
 
@@ -66,9 +66,8 @@ namespace BattleLib.Core
                 return false;
             }
 
-            // Same concrete type and same Id hash count as equal; different Ids with the same hash
-            // would also match.
-            if ((obj.GetType() == this.GetType() && obj.GetHashCode() == this.GetHashCode()))
+            // Same concrete type and same Id count as equal.
+            if ((obj.GetType() == this.GetType() && ((Entity)obj).Id == this.Id))
                 return true;
             else
                 return false;

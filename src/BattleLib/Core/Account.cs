@@ -21,8 +21,8 @@ namespace BattleLib.Core
 
         public bool HasValidID()
         {
-            // Only the empty string counts as invalid; a null Id passes this check.
-            return Id != string.Empty;
+            // A null or empty Id fails.
+            return !string.IsNullOrEmpty(Id);
         }
 
         public bool HasTrainer()

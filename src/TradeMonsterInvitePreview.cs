@@ -46,9 +46,8 @@ public class TradeMonsterInvitePreview : BasicController
 
     public override void SetDataForUI(String data)
     {
-        // Writes into the existing holder's Data. The holder object has to exist already, which
-        // only happens after UpdateData or a poll has run.
-        LastServerResponse.Data = Newtonsoft.Json.JsonConvert.DeserializeObject<InviteSession>(data);
+        // A fresh holder, so pushed data is shown even before UpdateData or a poll has run.
+        LastServerResponse = new ServerResponseHolder<InviteSession>() { Data = Newtonsoft.Json.JsonConvert.DeserializeObject<InviteSession>(data) };
         StartCoroutine(UpdateUI());
     }
 
@@ -389,13 +388,13 @@ public class TradeMonsterInvitePreview : BasicController
                     continue;
                 }
 
-                // lastState is read from the response before it is applied to the screen. UpdateUI
-                // does not change response, so this is the same State that newState reads below.
+                // lastState is read from the response shown so far, before the new one replaces it,
+                // so newState below tells whether this poll changed it.
                 Recipient.InviteState lastState = Recipient.InviteState.Pending;
 
-                if (response != null)
+                if (LastServerResponse != null && !LastServerResponse.IsError())
                 {
-                    lastState = response.Data.Invite.Recipients.Where(x => x.ID == ServerScript.Identity.Id).FirstOrDefault().State;
+                    lastState = LastServerResponse.Data.Invite.Recipients.Where(x => x.ID == ServerScript.Identity.Id).FirstOrDefault().State;
                 }
 
                 LastServerResponse = response;
@@ -495,8 +494,7 @@ public class TradeMonsterInvitePreview : BasicController
             yield break;
         }
 
-        // isUpdating tells the polling loop to skip its request. The early exits below do not
-        // reset it.
+        // isUpdating tells the polling loop to skip its request while UpdateUI runs.
         isUpdating = true;
 
         InviteSession Room = LastServerResponse.Data;
@@ -506,6 +504,7 @@ public class TradeMonsterInvitePreview : BasicController
             SetMessage("Non puoi accedere a queste informazioni!");
             yield return new WaitForSeconds(3);
             LoadingPanel.SetVisible(false);
+            isUpdating = false;
             yield break;
         }
 

@@ -329,6 +329,15 @@ namespace Game.Tests
             Assert.Contains("\"InviteId\":\"tr1\",\"Request\":{\"State\":1", Bodies(standIn, "/api/SendResponseToInvite")[1]);
             game.WaitUntilGone(Root + "TradeInvite");
             Assert.Contains("\"Id\":\"m7\"", standIn.WaitForRequests("/api/GetEvolveState")[0].GetProperty("Body").GetString());
+
+            // Accepted and waiting: the other side completes the trade and a poll brings it in.
+            standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 1, offered, goccino));
+            game.Send("click " + Root + "ButtonInvites");
+            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button]");
+            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
+            game.WaitFor(Root + "TradeInvite/UIWhatToDoNext [Text \"Hai accettato, attendi gli altri.\"]");
+            standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 4, offered, goccino));
+            game.WaitUntilGone(Root + "TradeInvite");
         }
 
         [Fact]

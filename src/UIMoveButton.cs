@@ -64,7 +64,7 @@ public class UIMoveButton : MonoBehaviour
                     if (!string.IsNullOrEmpty(moveDescriptor.Types[i].Color))
                     {
                         Color color;
-                        ColorUtility.TryParseHtmlString(moveDescriptor.Types[i].Color, out color);
+                        ColorUtility.TryParseHtmlString(moveDescriptor.Types[i].Color.StartsWith("#") ? moveDescriptor.Types[i].Color : "#" + moveDescriptor.Types[i].Color, out color);
                         transform.GetComponent<Image>().color = color;
                     }
                     else

@@ -538,6 +538,7 @@ namespace Host
 
             var monster = Menu<MenuMonsterController>("MenuMonster", root, true);
             monster.MoveItemPrefab = Prefab("MoveItemPrefab", typeof(UIMoveButton), typeof(UIRemoteDragableMove));
+            monster.MoveItemPrefab.GetComponent<UIMoveButton>().UITypes = new[] { Add<Text>("UIType", monster.MoveItemPrefab).transform };
             var dragMove = monster.MoveItemPrefab.GetComponent<UIRemoteDragableMove>();
             Button("Up", monster.MoveItemPrefab, dragMove.StartRequestMoveUp);
             Button("Down", monster.MoveItemPrefab, dragMove.StartRequestMoveDown);

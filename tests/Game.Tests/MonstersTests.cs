@@ -61,11 +61,15 @@ namespace Game.Tests
         public void AMonsterShowsItsProfileAndItsMovesMoveUpUnlessRefused()
         {
             using var standIn = new StandIn();
+            // One element's colour comes without its '#'.
+            standIn.Reply("api/GetMonsterProfile", StandIn.Stored("api", "GetMonsterProfile.json").Replace("\"#F08030\"", "\"F08030\""));
             using var game = OnTheMap(standIn);
             game.Send("click RootMapScene/ButtonSquad");
             game.WaitFor(Squad + "/UIName [Text \"Fiammino\"]");
             game.Send("click " + Squad);
             string screen = game.WaitFor("RootMapScene/MenuMonster/MovesContainer/MoveItemPrefab(Clone)#1/UIName [Text \"Braciere\"]");
+            Assert.Contains("MoveItemPrefab(Clone)#1/UIType [Text \"Fuoco\"] [Image #F08030]", screen);
+            Assert.Contains("MoveItemPrefab(Clone)/UIType [Text \"Normale\"] [Image #A8A878]", screen);
             Assert.Contains("RootMapScene/MenuMonster/UILevel [Text \"Livello 12\"]", screen);
             Assert.Contains("RootMapScene/MenuMonster/UIStats [Text \"PS 30/34\\nAttacco 20\\nDifesa 18\\nAttacco Sp. 24\\nDifesa Sp. 19\\nVelocità 26\"]", screen);
             Assert.Contains("RootMapScene/MenuMonster/UIStatus [Text \"OK\"]", screen);

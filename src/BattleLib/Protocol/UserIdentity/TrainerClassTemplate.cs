@@ -67,12 +67,11 @@ namespace BattleLib.Protocol.UserIdentity
         public bool Increment(int e,int Exp)
         {
             var oldLevel = GetLevel(e);
-            // The experience is stored at the index given by the old level rather than at e, and
-            // it is capped at the value of the last element.
-            Elements[oldLevel] += Exp;
+            // The experience goes to element e and is capped at the last level's threshold.
+            Elements[e] += Exp;
 
-            if (Elements[oldLevel] >= Elements.Last())
-                Elements[oldLevel] = Elements.Last();
+            if (Elements[e] >= ExpForLevel.Last())
+                Elements[e] = ExpForLevel.Last();
 
             return this.GetLevel(e) != oldLevel;
         }

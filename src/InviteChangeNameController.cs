@@ -49,7 +49,7 @@ public class InviteChangeNameController : BasicController
 
     public override void SetDataForUI(string data)
     {
-        LastServerResponse.Data = JsonConvert.DeserializeObject<InviteSession>(data);
+        LastServerResponse = new ServerResponseHolder<InviteSession>() { Data = JsonConvert.DeserializeObject<InviteSession>(data) };
         StartCoroutine(UpdateUI());
     }
 

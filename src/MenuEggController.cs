@@ -32,7 +32,7 @@ public class MenuEggController : BasicController {
     EggProtocolResponse ProfileToShow {get;set;}
 
     public override void SetDataForUI(string data) {
-        LastServerResponse.Data = JsonConvert.DeserializeObject<EggProtocolResponse>(data);
+        LastServerResponse = new ServerResponseHolder<EggProtocolResponse>() { Data = JsonConvert.DeserializeObject<EggProtocolResponse>(data) };
         StartCoroutine(UpdateUI());
     }
 
@@ -47,12 +47,11 @@ public class MenuEggController : BasicController {
     }
 
     /// <summary>
-    /// Shows an already loaded egg without a request. EggId is cleared, so hatching from this view
-    /// sends a null ID.
+    /// Shows an already loaded egg without a request; hatching from this view sends its id.
     /// </summary>
     public void SetEggToShow(EggProtocolResponse Egg)
     {
-        this.EggId = null;
+        this.EggId = Egg.Egg.Id;
         this.ProfileToShow = Egg;
         this.LastServerResponse = null;
     }

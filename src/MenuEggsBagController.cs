@@ -22,7 +22,7 @@ public class MenuEggsBagController : BasicController {
     public MenuEggController MenuEgg;
 
     public override void SetDataForUI(string data) {
-        LastServerResponse.Data = JsonConvert.DeserializeObject<List<Egg>>(data);
+        LastServerResponse = new ServerResponseHolder<List<Egg>>() { Data = JsonConvert.DeserializeObject<List<Egg>>(data) };
         StartCoroutine(UpdateUI());
     }
 

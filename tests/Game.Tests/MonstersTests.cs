@@ -297,6 +297,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EggsPushedWhileTheFirstListLoadsAreShown()
+        {
+            using var standIn = new StandIn();
+            using var game = OnTheMap(standIn);
+            game.Send("click RootMapScene/ButtonEggs");
+            game.Send("call MenuEggsBagController.SetDataForUI [{\"Id\":\"e3\",\"RequiredDistance\":2,\"Incubated\":false}]");
+            game.WaitFor("RootMapScene/MenuEggs/Container/EggItemPrefab(Clone)/UIDescription [Text \"--\"]");
+        }
+
+        [Fact]
         public void AnEvolutionShowsItsNextFormAndARefusalIsShown()
         {
             const string Evolve = "RootMapScene/MenuEvolve/";

@@ -193,6 +193,7 @@ public class InviteChangeNameController : BasicController
             {
                 SetMessage("Si è verificato un errore.");
                 yield return new WaitForSeconds(4f);
+                LoadingPanel.SetVisible(false);
                 MenuToggler.SetVisible(false);
                 yield break;
             }
@@ -219,6 +220,7 @@ public class InviteChangeNameController : BasicController
         {
             SetMessage("Non puoi accedere a queste informazioni!");
             yield return new WaitForSeconds(4f);
+            LoadingPanel.SetVisible(false);
             MenuToggler.SetVisible(false);
             yield break;
         }

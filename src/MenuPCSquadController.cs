@@ -176,8 +176,8 @@ public class MenuPCSquadController : BasicController
                     obj.GetComponent<Button>().onClick.AddListener(delegate
                     {
                         // Reads IsBox at click time, so a later change to the drag component's
-                        // flag is reflected.
-                        OnSelectItem(m, dragable.IsBox);
+                        // flag is reflected; a row without one is a squad row.
+                        OnSelectItem(m, dragable != null && dragable.IsBox);
                     });
                 }
                 else
@@ -241,7 +241,7 @@ public class MenuPCSquadController : BasicController
                 }
                 obj.GetComponent<Button>().onClick.AddListener(delegate
                 {
-                    OnSelectItem(m, dragable.IsBox);
+                    OnSelectItem(m, dragable == null || dragable.IsBox);
                 });
             }
             else

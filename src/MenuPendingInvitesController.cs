@@ -89,8 +89,7 @@ public class MenuPendingInvitesController : BasicController
         foreach (BattleLib.Core.InviteGroup Item in this.LastServerResponse.Data)
         {
             String text = GameViewUpdater.DescribeInvite(Item);
-            // Invites the updater cannot describe are skipped, yet they still count toward the
-            // empty check below.
+            // Invites the updater cannot describe are skipped, and do not count as rows below.
             if (text == String.Empty) continue;
 
             var obj = Instantiate(ListItemPrefab, this.Container.position, Quaternion.identity, this.Container);
@@ -101,9 +100,8 @@ public class MenuPendingInvitesController : BasicController
                 MenuToggler.Hide();
             });
         }
-        // Based on the raw array length, so a list of only skipped invites shows neither rows nor
-        // the empty notice.
-        this.NoInvites.gameObject.SetActive( LastServerResponse.Data.Length == 0);
+        // Based on the rows made, so a list of only skipped invites shows the empty notice.
+        this.NoInvites.gameObject.SetActive(this.Container.childCount == 0);
         LoadingPanel.SetVisible(false);
     }
 

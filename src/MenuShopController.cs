@@ -65,8 +65,8 @@ public class MenuShopController : BasicController {
 			if (result.OperationResult == MarketOperationResponse.OperationResultEnum.BuyOK) {
 				// Updates the shown money locally from price times quantity, e.g. BasePrice 50
 				// with q 3 takes off 150, without a new fetch.
-				LastServerResponse.Data.Bag.Money -= (uint)(Item.BasePrice * q);
-				UIGold.text = LastServerResponse.Data.Bag.Money + " Monete";
+				LastServerResponse.Data.YourBag.Money -= (uint)(Item.BasePrice * q);
+				UIGold.text = LastServerResponse.Data.YourBag.Money + " Monete";
 				LastServerResponse.Data.YourBag = result.YourBag;
 				// Both lists are rebuilt, because UpdateUI only adds rows and does not clear them.
 				ClearUI();

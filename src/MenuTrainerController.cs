@@ -176,6 +176,7 @@ public class MenuTrainerController : BasicController
                 StartCoroutine(TryUpdateProfile(new TrainerProfileEditRequest() { ProfilePicture = Convert.ToBase64String(fileData) }));
 
             }
+            Destroy(tex);
         }, "Foto del profilo", "image/*");
     }
     /// <summary>

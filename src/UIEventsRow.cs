@@ -96,11 +96,12 @@ public class UIEventsRow : MonoBehaviour
             }
             else
             {
-                // Over several days, a start that is not at midnight shows only its hour, for
-                // example "Dal 09:30 al 18:00"; a midnight start or finish shows the date instead.
+                // Over several days, a start that is not at midnight shows its date and hour, for
+                // example "Dal 05/03/2025 alle 09:30 al 07/03/2025 alle 18:00"; a midnight start or
+                // finish shows the date alone.
                 if (this.LinkedEvent.StartTime.TimeOfDay.Hours > 0 || this.LinkedEvent.StartTime.TimeOfDay.Minutes > 0)
                 {
-                    text = text + "Dal " + string.Format("{0:00}", startTimelocal.Hour) + ":" + string.Format("{0:00}", startTimelocal.Minute);
+                    text = text + "Dal " + UIEventsRow.GetDatetime(startTimelocal) + " alle " + string.Format("{0:00}", startTimelocal.Hour) + ":" + string.Format("{0:00}", startTimelocal.Minute);
                 }
                 else
                 {
@@ -108,7 +109,7 @@ public class UIEventsRow : MonoBehaviour
                 }
                 if (this.LinkedEvent.FinishTime.TimeOfDay.Hours > 0 || this.LinkedEvent.FinishTime.TimeOfDay.Minutes > 0)
                 {
-                    text = text + " al " + string.Format("{0:00}", finishTimelocal.Hour) + ":" + string.Format("{0:00}", finishTimelocal.Minute);
+                    text = text + " al " + UIEventsRow.GetDatetime(finishTimelocal) + " alle " + string.Format("{0:00}", finishTimelocal.Hour) + ":" + string.Format("{0:00}", finishTimelocal.Minute);
                 }
                 else
                 {

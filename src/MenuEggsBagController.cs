@@ -22,6 +22,7 @@ public class MenuEggsBagController : BasicController {
     public MenuEggController MenuEgg;
 
     public override void SetDataForUI(string data) {
+        ClearUI();
         LastServerResponse = new ServerResponseHolder<List<Egg>>() { Data = JsonConvert.DeserializeObject<List<Egg>>(data) };
         StartCoroutine(UpdateUI());
     }

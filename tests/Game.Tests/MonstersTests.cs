@@ -303,7 +303,12 @@ namespace Game.Tests
             using var game = OnTheMap(standIn);
             game.Send("click RootMapScene/ButtonEggs");
             game.Send("call MenuEggsBagController.SetDataForUI [{\"Id\":\"e3\",\"RequiredDistance\":2,\"Incubated\":false}]");
-            game.WaitFor("RootMapScene/MenuEggs/Container/EggItemPrefab(Clone)/UIDescription [Text \"--\"]");
+            game.WaitFor("RootMapScene/MenuEggs/Container/EggItemPrefab(Clone)#2/UIDescription [Text \"OK!\"]");
+            Assert.Contains("RootMapScene/MenuEggs/Container/EggItemPrefab(Clone)/UIDescription [Text \"--\"]", game.Screen());
+
+            // A later push replaces the list.
+            game.Send("call MenuEggsBagController.SetDataForUI [{\"Id\":\"e3\",\"RequiredDistance\":2,\"Incubated\":false}]");
+            game.WaitUntilGone("EggItemPrefab(Clone)#1");
         }
 
         [Fact]

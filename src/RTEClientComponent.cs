@@ -83,8 +83,7 @@ public class RTEClientComponent : MonoBehaviour
             RTE.OnConnectionEvent += RTE_OnConnectionEvent;
         }
 
-        // Reconnect is also called from inside the coroutine; the isResuming guard stops a second
-        // loop from starting.
+        // The isResuming guard stops a second loop from starting while one runs.
         if (!RTE.IsConnected)
         {
             // Started by name so OnDisable and OnDestroy can stop it with StopCoroutine by the
@@ -170,7 +169,7 @@ public class RTEClientComponent : MonoBehaviour
                     if (!IsConnected())
                     {
                         Debug.Log("[RTE] requesting rte connection .. ");
-                        Reconnect();
+                        RTE.Connect();
                     }
                     else
                     {
@@ -200,9 +199,9 @@ public class RTEClientComponent : MonoBehaviour
                     if (this.CurrentState != RTEClient.ConnectionEventEnum.Authenticated)
                     {
                         Debug.Log("[RTE] rte login ... FAIL! Retry ...");
-                        // Close sets the state to Disconnected and clears isResuming, so this loop
-                        // stops here instead of retrying.
-                        Close();
+                        // Only the channel is closed, so the loop connects and signs in again.
+                        RTE.Close();
+                        CurrentState = RTEClient.ConnectionEventEnum.Disconnected;
                     }
                     else
                     {

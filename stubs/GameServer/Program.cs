@@ -178,7 +178,7 @@ namespace GameServer
         }
 
         // For the key, then each shorter prefix: the reply for the request's method, then for any method.
-        private static Reply FindReply(string key, string method)
+        internal static Reply FindReply(string key, string method)
         {
             while (key.Length > 0)
             {

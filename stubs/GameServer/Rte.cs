@@ -74,7 +74,12 @@ namespace GameServer
                     Program.Record(new RecordedRequest { Method = "RTE", Route = command, Query = "", Body = text });
                     if (command == "Auth")
                     {
-                        Write(stream, AuthAnswer);
+                        // A reply stored for "Auth" takes the answer's place; an empty one leaves it unanswered.
+                        string answer = Program.FindReply("Auth", "RTE")?.Body ?? AuthAnswer;
+                        if (answer.Length > 0)
+                        {
+                            Write(stream, answer);
+                        }
                     }
                 }
             }

@@ -151,6 +151,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnUnansweredOrFailedRealTimeSignInIsTriedAgain()
+        {
+            // The first stand-in leaves the sign-in unanswered, then goes away; the second answers.
+            using var first = new StandIn();
+            first.Reply("Auth", "");
+            using var game = OnTheMap(first);
+            first.WaitForRequests("Auth", 2);
+            first.Dispose();
+            game.WaitForLog("Connection refused");
+            using var second = new StandIn();
+            second.WaitForRequests("Auth");
+        }
+
+        [Fact]
         public void ARunningGameEventOpensItsPlace()
         {
             using var standIn = new StandIn();

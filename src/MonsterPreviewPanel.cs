@@ -266,6 +266,7 @@ public class MonsterPreviewPanel : GenericEntityPreviewPanel
                 SetMessage("Sessione non valida. Riprova!");
                 yield return new WaitForSeconds(5f);
                 LoadingPanel.Hide();
+                UICloser.SetActive(true);
                 yield break;
             }
 
@@ -277,6 +278,7 @@ public class MonsterPreviewPanel : GenericEntityPreviewPanel
                 SetMessage("Non sei coninvolto in questa battaglia!");
                 yield return new WaitForSeconds(5f);
                 LoadingPanel.Hide();
+                UICloser.SetActive(true);
                 yield break;
             }
 
@@ -290,6 +292,7 @@ public class MonsterPreviewPanel : GenericEntityPreviewPanel
                 MenuToggler.Hide();
                 // The new battle id is read from the accepted invite's payload.
                 Globals.StartBattle(MyInvite.GetPayload<BattleLib.Protocol.Invite.InviteToBattlePayload>().NewBattleId);
+                yield break;
             }
             else if (MyInvite.State == BattleLib.Core.InviteGroup.Recipient.InviteState.CompletedRefused) {
                 yield return new WaitForEndOfFrame();
@@ -298,6 +301,7 @@ public class MonsterPreviewPanel : GenericEntityPreviewPanel
                 yield return new WaitForSeconds(3f);
                 LoadingPanel.SetVisible(false);
                 MenuToggler.Hide();
+                yield break;
             }
             else
             {
@@ -324,6 +328,8 @@ public class MonsterPreviewPanel : GenericEntityPreviewPanel
         UIImage.color = UnityEngine.Color.white;
         UIName.color = GetColorFromHex(LastResponse.Data.HexName);
         UIDescriptions.color = GetColorFromHex(LastResponse.Data.HexDescription);
+        // Shown for every monster unless its control level below hides it.
+        this.UIEngageButton.gameObject.SetActive(true);
         
         if (!string.IsNullOrEmpty(LastResponse.Data.JSONPayload)) {
             var data = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(LastResponse.Data.JSONPayload);

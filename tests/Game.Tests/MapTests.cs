@@ -16,7 +16,7 @@ namespace Game.Tests
             return JsonSerializer.Serialize(new { Number = 0, Command = name, Params = parameters });
         }
 
-        private static string Stub(string id, string name, string type)
+        internal static string Stub(string id, string name, string type)
         {
             return JsonSerializer.Serialize(new
             {

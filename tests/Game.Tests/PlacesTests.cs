@@ -97,6 +97,19 @@ namespace Game.Tests
             using var standIn = new StandIn();
             standIn.Reply("api/EntityRPC/Monster", "{\"OperationResult\":2,\"StateDescription\":\"cantfight\"}");
             using var game = OnTheMap(standIn);
+            // A species not open to the player hides the engage button; the next monster shows it again.
+            string Details(string payload) => JsonSerializer.Serialize(new { Name = "Goccino", Description = "", Picture = "7", HexName = "#FFFFFF", HexDescription = "#FFFFFF", JSONPayload = payload });
+            standIn.Push(MapTests.Command("ZoneUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "w2", ["stub"] = MapTests.Stub("w2", "Goccino", "Monster") }));
+            game.WaitFor(Markers + "w2\n");
+            standIn.Reply("api/GetEntityDetails", Details("{\"control\":\"2\"}"));
+            Open(game, "w2", "MonsterPanel/UICanBeControllerText [Text \"Questa specie non è ancora disponibile per te.\"]");
+            Assert.DoesNotContain("UIEngageButton", game.Screen());
+            standIn.Reply("api/GetEntityDetails", Details("{}"));
+            game.Send("click " + Preview + "Close");
+            Open(game, "w2", "MonsterPanel/UIName [Text \"Goccino\"]");
+            Assert.Contains(Preview + "MonsterPanel/UIEngageButton\n", game.Screen());
+            game.Send("click " + Preview + "Close");
+
             Open(game, "w1", "MonsterPanel/UIName [Text \"Fiammino\"]");
             game.Send("call MonsterPreviewPanel.TryEngage");
             string screen = game.WaitFor("MonsterPanel/LoadingPanel/Text [Text \"Non puoi ingaggiare questo");
@@ -135,6 +148,17 @@ namespace Game.Tests
             string session = StandIn.Stored("api", "GetInvitesFromRefId.json");
             standIn.Reply("api/GetInvitesFromRefId", session.Replace("\"State\":0", "\"State\":5"));
             game.WaitFor("MonsterPanel/LoadingPanel/Text [Text \"Qualcuno ha accettato lo scontro ma non può entrare in battaglia");
+
+            // A session no longer valid ends the wait and gives the close control back.
+            game.WaitUntilGone(Preview + "MonsterPanel\n");
+            standIn.Reply("api/GetInvitesFromRefId", "{\"IsValid\":false}");
+            game.Send("click " + Preview + "Close");
+            Open(game, "w1", "MonsterPanel/UIEngageWithGroupButton\n");
+            game.Send("call MonsterPreviewPanel.TryEngageWithGroup");
+            game.WaitFor("RootMapScene/MenuOnMap/Container/OnMapItemPrefab(Clone) [Button]");
+            game.Send("click RootMapScene/MenuOnMap/Container/OnMapItemPrefab(Clone)");
+            game.WaitFor("MonsterPanel/LoadingPanel/Text [Text \"Sessione non valida. Riprova!\"]");
+            Assert.Contains(Preview + "MonsterPanel/UICloser\n", game.WaitUntilGone("MonsterPanel/LoadingPanel\n"));
         }
 
         [Fact]

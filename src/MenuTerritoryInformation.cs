@@ -21,6 +21,7 @@ public class MenuTerritoryInformation : BasicController {
 
 	public override void SetDataForUI(string data) {
 		LastServerResponse.Data = JsonConvert.DeserializeObject<TerritoryInformationResponse>(data);
+		ClearUI();
 		StartCoroutine(UpdateUI());
 	}
 

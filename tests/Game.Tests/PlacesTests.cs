@@ -196,6 +196,8 @@ namespace Game.Tests
             string screen = game.WaitFor("RootMapScene/MenuTerritoryInformation/Container/TerritoryItemPrefab(Clone)/UIPoints [Text \"120\"]");
             Assert.Contains("TerritoryItemPrefab(Clone)#1/UIGroupName [Text \"Squadra Blu\"]", screen);
             Assert.Single(standIn.Requests("/api/EntityRPC/Territory/tile-1"));
+            game.Send("call MenuTerritoryInformation.SetDataForUI " + StandIn.Stored("api", "EntityRPC", "Territory.json"));
+            Assert.DoesNotContain("TerritoryItemPrefab(Clone)#2", game.Screen());
 
             game.Send("click RootMapScene/OpenWorldTag");
             screen = game.WaitFor("RootMapScene/MenuOpenWorldAttack/Content/UIEnemyPoints [Text \"340\"]");

@@ -41,11 +41,16 @@ public class MenuEntityPreview : BasicController {
     }
 
     /// <summary>
-    /// Opens from a map marker. Only stub entities set TypeToOpen and IdToOpen; any other entity
-    /// keeps the values from the previous open.
+    /// Opens from a map marker: a stub entity gives its base type and id, any other entity its
+    /// class name and id.
     /// </summary>
     public void OpenForEntity(EntityMarker Marker, bool shouldShowAd)
     {
+        // The marker opened before no longer closes this menu.
+        if (this.Marker != null)
+        {
+            this.Marker.OnLeaveMap -= Marker_OnLeaveMap;
+        }
         this.Marker = Marker;
 
         if (this.Marker.Entity is BattleLib.Core.StubEntity)
@@ -60,7 +65,8 @@ public class MenuEntityPreview : BasicController {
         }
         else
         {
-            // IdToOpen here is still the value from an earlier open, not the id of this marker.
+            this.TypeToOpen = this.Marker.Entity.GetType().Name;
+            this.IdToOpen = this.Marker.Entity.Id;
             Debug.Log("Opening " + this.IdToOpen);
         }
 

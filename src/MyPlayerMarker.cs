@@ -39,8 +39,11 @@ public class MyPlayerMarker : MonoBehaviour
         if (ServerScript.Identity != null)
         {
             Marker.SetEntity(ServerScript.Identity, null, System.DateTime.MaxValue);
-            UserPlate.gameObject.SetActive(true);
-            UserPlate.SetProfile(ServerScript.Identity.Level, ServerScript.Identity.ProfilePic);
+            if (UserPlate != null)
+            {
+                UserPlate.gameObject.SetActive(true);
+                UserPlate.SetProfile(ServerScript.Identity.Level, ServerScript.Identity.ProfilePic);
+            }
         }
 
         if (PlayerLight != null && SunLight != null)

@@ -265,6 +265,8 @@ public class TrainerPreviewPanel : GenericEntityPreviewPanel
         // Reset to true, so a panel that never receives a payload still treats the trainer as
         // real.
         IsRealTrainer = true;
+        // A download cut off when the panel closed no longer holds back the next picture.
+        IsDownloading = false;
         UIName.text = string.Empty;
         UIDescriptions.text = string.Empty;
         UIImage.color = new Color(0, 0, 0, 0);
@@ -307,6 +309,7 @@ public class TrainerPreviewPanel : GenericEntityPreviewPanel
         {
             UIImage.sprite = cached;
             UIImage.color = Color.white;
+            _lastUrl = URL;
             yield break;
         }
 
@@ -320,6 +323,12 @@ public class TrainerPreviewPanel : GenericEntityPreviewPanel
         yield return www;
 
         IsDownloading = false;
+
+        // A trainer opened while the picture downloaded keeps their own picture.
+        if (LastResponse.Data == null || LastResponse.Data.Picture != URL)
+        {
+            yield break;
+        }
 
         if (!String.IsNullOrEmpty(www.error))
         {
@@ -379,6 +388,7 @@ public class TrainerPreviewPanel : GenericEntityPreviewPanel
                 }
 
                 UIImage.color = Color.white;
+                _lastUrl = null;
             }
         }
 

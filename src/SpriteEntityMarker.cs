@@ -33,11 +33,12 @@ public class SpriteEntityMarker : EntityMarker
                 Vibrate();
 
                 var end = string.Empty;
-                // Index above 3 keeps short names from matching; the suffix picks the "s" variant
-                // of the sprite.
-                if (name.LastIndexOf("s.") > 3)
+                // Index above 3 keeps short names from matching; the suffix before the extension
+                // picks the "s" variant of the sprite, e.g. "Monsters/7s.png" gives "007s".
+                if (Entity.OverworldSprite.LastIndexOf("s.") > 3)
                 {
                     end = "s";
+                    name = name.Substring(0, name.Length - 1);
                 }
                 // Skips the "Monsters/" prefix and pads to three digits, e.g. "Monsters/7" becomes
                 // "007".

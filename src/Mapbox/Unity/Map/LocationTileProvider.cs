@@ -102,8 +102,17 @@ namespace Mapbox.Unity.Map
 			_lastCenterTile = currentCenterTile;
 
 			// The getter reassigns the provider without going through the setter, so this
-			// subscribes directly each time it runs.
+			// subscribes directly, after dropping the subscription of an earlier run.
+			if (_locationProvider != null) {
+				_locationProvider.OnLocationUpdated -= LocationProvider_OnLocationUpdated;
+			}
 			LocationProvider.OnLocationUpdated += LocationProvider_OnLocationUpdated;
+		}
+
+		private void OnDestroy() {
+			if (_locationProvider != null) {
+				_locationProvider.OnLocationUpdated -= LocationProvider_OnLocationUpdated;
+			}
 		}
 	}
 }

@@ -30,14 +30,10 @@ namespace BattleLib.Core.Geo
                 strings.Add(Country);
             if (!String.IsNullOrEmpty(State))
                 strings.Add(State);
-            // Country is added a second time here, so it appears twice in the output, and City
-            // comes before County.
-            if (!String.IsNullOrEmpty(Country))
-                strings.Add(Country);
-            if (!String.IsNullOrEmpty(City))
-                strings.Add(City);
             if (!String.IsNullOrEmpty(County))
                 strings.Add(County);
+            if (!String.IsNullOrEmpty(City))
+                strings.Add(City);
 
             return String.Join(" ", strings);
         }

@@ -6,13 +6,13 @@ namespace Mapbox.MapMatching
 	public enum Annotations
 	{
 		[Description("duration")]
-		Duration,
+		Duration = 1,
 		[Description("distance")]
-		Distance,
+		Distance = 2,
 		[Description("speed")]
-		Speed,
+		Speed = 4,
 		[Description("congestion")]
-		Congestion
+		Congestion = 8
 	}
 
 	/// <summary>

@@ -104,9 +104,9 @@ public class MenuSearchAtController : BasicController
 
     public void OnSelectItem(Transform obj, ZoneInformation.ZoneStubEntity Item)
     {
-        // Shows flights left after this one: with 3 available it reads "2 voli"; with 1 it reads
-        // "0 volo".
-        QuestionController.Set($"Vuoi volare verso {Item.Stub.Name}? Avrai a disposizione ancora {this.LastServerResponse.Data.AvaibleFlights-1} vol{(this.LastServerResponse.Data.AvaibleFlights > 1 ? "i" : "o")}", "Sicuro", new[] { "Sì", "No" }, delegate (string c)
+        // Shows flights left after this one: with 3 available it reads "2 voli"; with 2 it reads
+        // "1 volo".
+        QuestionController.Set($"Vuoi volare verso {Item.Stub.Name}? Avrai a disposizione ancora {this.LastServerResponse.Data.AvaibleFlights-1} vol{(this.LastServerResponse.Data.AvaibleFlights - 1 != 1 ? "i" : "o")}", "Sicuro", new[] { "Sì", "No" }, delegate (string c)
         {
             // Any answer other than "No" proceeds with the flight.
             if (c != "No")

@@ -112,8 +112,8 @@ public class ShadowEntity : MonoBehaviour
     {
         if (EnableOnNight.gameObject.activeInHierarchy)
         {
-            // MyPlayer is not checked for null here, unlike in OnNight.
-            var Distance = Vector3.Distance(MyPlayer.transform.position, this.transform.position);
+            // Without a player, as in OnNight, the place counts as out of the light's range.
+            var Distance = MyPlayer == null ? float.MaxValue : Vector3.Distance(MyPlayer.transform.position, this.transform.position);
             if (Distance >= GetLightView())
             {
                 return false;

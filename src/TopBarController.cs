@@ -105,9 +105,13 @@ public class TopBarController : MonoBehaviour
         {
             return Color.black;
         }
-        // Both values are times of day, so across midnight the difference goes negative and counts
-        // as active.
-        if (System.DateTime.Now.TimeOfDay - time <= System.TimeSpan.FromSeconds(1))
+        // Both values are times of day, so across midnight a day is added to the difference.
+        var elapsed = System.DateTime.Now.TimeOfDay - time;
+        if (elapsed < System.TimeSpan.Zero)
+        {
+            elapsed += System.TimeSpan.FromDays(1);
+        }
+        if (elapsed <= System.TimeSpan.FromSeconds(1))
         {
             return activeColor;
         }

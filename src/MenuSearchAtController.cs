@@ -35,6 +35,7 @@ public class MenuSearchAtController : BasicController
     {
         // LastServerResponse is null until UpdateData has run once, so this assumes a prior fetch.
         LastServerResponse.Data = JsonConvert.DeserializeObject<FlyPlacesResponse>(data);
+        ClearUI();
         StartCoroutine(UpdateUI());
     }
 

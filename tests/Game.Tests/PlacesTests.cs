@@ -172,6 +172,8 @@ namespace Game.Tests
             JsonElement search = Bodies(standIn, "/api/SearchAt")[0];
             Assert.Equal(41.9028, search.GetProperty("Position").GetProperty("Lat").GetDouble());
             Assert.Equal(3000, search.GetProperty("Distance").GetDouble());
+            game.Send("call MenuSearchAtController.SetDataForUI " + StandIn.Stored("api", "SearchAt.json").Replace("\n", ""));
+            Assert.DoesNotContain("FlyItemPrefab(Clone)#2", game.Screen());
 
             game.Send("click RootMapScene/MenuSearchAt/Container/FlyItemPrefab(Clone)");
             game.WaitFor("RootMapScene/MenuSearchAt/QuestionController/UIText [Text \"Vuoi volare verso Palestra di Trastevere? Avrai a disposizione ancora 2 voli\"]");

@@ -16,7 +16,7 @@ namespace Game.Tests
             return JsonSerializer.Serialize(new { Number = 0, Command = name, Params = parameters });
         }
 
-        private static string Stub(string id, string name, string type)
+        internal static string Stub(string id, string name, string type)
         {
             return JsonSerializer.Serialize(new
             {
@@ -148,6 +148,20 @@ namespace Game.Tests
             Assert.DoesNotContain("\nRootMapScene\n", game.WaitFor("\nBattle\n"));
             game.Quit();
             Assert.Contains("\"BattleId\":\"b1\"", File.ReadAllText(Path.Combine(game.DataPath, "playerprefs.json")));
+        }
+
+        [Fact]
+        public void AnUnansweredOrFailedRealTimeSignInIsTriedAgain()
+        {
+            // The first stand-in leaves the sign-in unanswered, then goes away; the second answers.
+            using var first = new StandIn();
+            first.Reply("Auth", "");
+            using var game = OnTheMap(first);
+            first.WaitForRequests("Auth", 2);
+            first.Dispose();
+            game.WaitForLog("Connection refused");
+            using var second = new StandIn();
+            second.WaitForRequests("Auth");
         }
 
         [Fact]

@@ -263,8 +263,9 @@ public class MenuLeagueController : BasicController
         }
 
         // Built before the result checks, so the room stays visible behind any exit or alert
-        // message.
-        UpdateRoomUI();
+        // message; a reply with no enemy for this room (such as a refusal) has no room to build.
+        if (LastServerResponse.Data.Enemies != null && LastServerResponse.Data.Enemies.Length >= CurrentRoom)
+            UpdateRoomUI();
         
 
         if (LastServerResponse != null && !LastServerResponse.IsError())

@@ -309,6 +309,12 @@ namespace Game.Tests
             game.Send("call MenuLeagueController.TryExit");
             game.WaitUntilGone("RootMapScene/MenuLeague\n");
             Assert.Equal(3, Bodies(standIn, "/api/EntityRPC/League/l1", 3)[2].GetProperty("Request").GetInt32());
+
+            // Without the medals the reply names no room: the reason shows and the league closes.
+            standIn.Reply("api/EntityRPC/League", "{\"Result\":2}");
+            game.Send("call MenuHallOfFameController.Challenge");
+            game.WaitFor("RootMapScene/MenuLeague/LoadingPanel/Text [Text \"Non possiedi ancora le medaglie necessarie");
+            game.WaitUntilGone("RootMapScene/MenuLeague\n");
         }
 
         [Fact]

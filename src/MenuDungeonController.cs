@@ -246,9 +246,9 @@ public class MenuDungeonController : BasicController, IEntityRPCController
     {
         if(LastServerResponse == null || LastServerResponse.IsError()) {
 			UIBackground.color = Color.black;
-		} else {
-            // The background uses the battlefield of the last enemy in the list. This assumes a
-            // successful reply always has at least one enemy.
+		} else if (LastServerResponse.Data.Enemies.Length > 0) {
+            // The background uses the battlefield of the last enemy in the list; a room with no
+            // enemy keeps the background it has.
             UIBackground.sprite = GameResources.Load<Sprite>("Battlebacks/" + LastServerResponse.Data.Enemies[LastServerResponse.Data.Enemies.Length - 1].Battlefield + ".png");
             UIBackground.color = Color.white;
         }

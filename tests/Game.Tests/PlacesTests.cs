@@ -337,6 +337,13 @@ namespace Game.Tests
             game.WaitUntilGone("RootMapScene/MenuDungeon\n");
             With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 4);
 
+            // A room with no trainers is drawn all the same.
+            standIn.Reply("api/EntityRPC/Dungeon", "{\"Result\":4,\"Name\":\"Grotta vuota\",\"Level\":1,\"TotalRooms\":2,\"Enemies\":[],\"Items\":[]}");
+            game.Send("call DungeonPreviewPanel.Enter");
+            game.WaitFor("RootMapScene/MenuDungeon/UITitle [Text \"Grotta vuota\"]");
+            game.Send("call MenuDungeonController.TryExit");
+            game.WaitUntilGone("RootMapScene/MenuDungeon\n");
+
             string dungeon = StandIn.Stored("api", "EntityRPC", "Dungeon.json");
             standIn.Reply("api/EntityRPC/Dungeon", dungeon.Replace("\"00:00:00\"", "\"00:05:00\""));
             game.Send("call DungeonPreviewPanel.Enter");
@@ -344,7 +351,7 @@ namespace Game.Tests
             standIn.Reply("api/EntityRPC/Dungeon", dungeon.Replace("\"Level\":1", "\"Level\":2").Replace("Montanaro Rino", "Guardiano Ezio"));
             game.Send("call MenuDungeonController.GotoNextRoom");
             game.WaitFor("RootMapScene/MenuDungeon/UILevel [Text \"Stanza 2/2\"]");
-            Assert.Equal(2, With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 0, 3)[2].GetProperty("Room").GetInt32());
+            Assert.Equal(2, With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 0, 4)[3].GetProperty("Room").GetInt32());
 
             game.Send("click RootMapScene/MenuDungeon/Container/TrainerItemPrefab(Clone)#1");
             game.WaitFor("RootMapScene/DungeonTrainerPanel/UIName [Text \"Scienziato Pio\"]");

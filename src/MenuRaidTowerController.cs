@@ -332,6 +332,8 @@ public class MenuRaidTowerController : BasicController
 			if (this.lastQuestionId != newQuestId)
             {
 				this.lastQuestionId = newQuestId;
+				// The code is kept now: a poll may replace the response while the question is open.
+				var requestCode = LastServerResponse.Data.PendingRequest.Code + string.Empty;
 				// Now, toggle yesno
 				QuestionController.Set(LastServerResponse.Data.PendingRequest.FromName + " vuole aggiungerti al suo team. Accetti?", "Richiesta Team", new string[] { "Sì", "No" }, (string selection) => {
 					if (selection == "Sì")
@@ -339,7 +341,7 @@ public class MenuRaidTowerController : BasicController
 						// Accepting sends the invitation code back; refusing sends "refuse".
 						// lastQuestionId is reset only after the server answers, so the prompt can
 						// appear again for a new request.
-						StartCoroutine(MakeRequestCoroutine(RaidTowerRequest.ActionEnum.SetSecretCode, this.LastServerResponse.Data.PendingRequest.Code + string.Empty, true, () => {
+						StartCoroutine(MakeRequestCoroutine(RaidTowerRequest.ActionEnum.SetSecretCode, requestCode, true, () => {
 							this.lastQuestionId = string.Empty;
 						}));
 					}

@@ -479,6 +479,10 @@ namespace Game.Tests
             game.Send("click " + Raid + "QuestionController/ButtonsContainer/No");
             Assert.Equal("refuse", With(standIn, Route, "Action", 3).Single().GetProperty("Data").GetString());
             game.WaitFor(Raid + "QuestionController/ButtonsContainer/Sì [Button]");
+            // A poll that finds the request withdrawn leaves the open question with the code it asked about.
+            standIn.Reply("api/EntityRPC/RaidTower", raid.Replace("Torre Raid", "Torre Raid piena"));
+            standIn.Push(JsonSerializer.Serialize(new { Number = 0, Command = "RoomUpdate", Params = new Dictionary<string, string> { ["id"] = "rt1" } }));
+            game.WaitFor(Raid + "UIName [Text \"Torre Raid piena\"]");
             game.Send("click " + Raid + "QuestionController/ButtonsContainer/Sì");
             Assert.Equal("4242", With(standIn, Route, "Action", 3, 2)[1].GetProperty("Data").GetString());
 

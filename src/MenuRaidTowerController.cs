@@ -223,8 +223,8 @@ public class MenuRaidTowerController : BasicController
 		UIMainEnemyImage.sprite = GameResources.Load<Sprite>("Sprites/Big/" + this.LastServerResponse.Data.MainEnemy.Species);
 		UIMainEnemyImage.color = Color.white;
 
-		// Trainers (who has joined)
-		if (this.LastServerResponse.Data.Trainers.Count > 0)
+		// Trainers (who has joined); an empty list removes every row
+		if (this.LastServerResponse.Data.Trainers != null)
 		{
 			// Rows are keyed by "Row" + trainer id so existing rows are reused and only missing
 			// ones instantiated.
@@ -420,15 +420,15 @@ public class MenuRaidTowerController : BasicController
             else
             {
                 // Countdown drops zero parts, e.g. 1h 0m 5s reads "1 ora 5 secondi"; Italian
-                // singular/plural endings follow each count.
+                // singular/plural endings follow each count. Whole days count as hours.
                 var diff = this.LastServerResponse.Data.StartsAt - DateTime.UtcNow;
                 if (DateTime.UtcNow < this.LastServerResponse.Data.StartsAt)
                 {
                     var buffer = string.Empty;
                     
-                    if (diff.Hours > 0)
+                    if ((int)diff.TotalHours > 0)
                     {
-                        buffer += diff.Hours + " or" + (diff.Hours > 1 ? "e" : "a") + " ";
+                        buffer += (int)diff.TotalHours + " or" + ((int)diff.TotalHours > 1 ? "e" : "a") + " ";
                     }
                     if (diff.Minutes > 0)
                     {

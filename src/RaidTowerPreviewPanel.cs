@@ -150,9 +150,8 @@ public class RaidTowerPreviewPanel : GenericEntityPreviewPanel
             else
             {
                 var diff = (StartsAt - DateTime.UtcNow);
-                // Only Hours, Minutes and Seconds are formatted, so a start 1 day 2 hours away
-                // shows as 02:00:00.
-                UIStartsAt.text = string.Format("{0:00}:{1:00}:{2:00}", diff.Hours, diff.Minutes, diff.Seconds);
+                // Whole days count as hours, so a start 1 day 2 hours away shows as 26:00:00.
+                UIStartsAt.text = string.Format("{0:00}:{1:00}:{2:00}", (int)diff.TotalHours, diff.Minutes, diff.Seconds);
             }
         }
     }

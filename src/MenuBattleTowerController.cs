@@ -193,10 +193,10 @@ public class MenuBattleTowerController : BasicController
                 for (int i = 0; i < Container.childCount; i++)
                 {
                     var child = Container.GetChild(i);
-                    // Any child whose name matches no trainer in the response is removed; i is
-                    // stepped back because SetParent(null) shifts the remaining children down by
-                    // one.
-                    if (!hof.Trainers.Where(x => x.TrainerId == child.name).Any())
+                    // Any child whose name matches no trainer shown above (the top 10 and the
+                    // local player) is removed; i is stepped back because SetParent(null) shifts
+                    // the remaining children down by one.
+                    if (!hof.Trainers.OrderByDescending(x => x.Points).Where((x, rank) => rank < 10 || x.TrainerId == Identity.Id).Where(x => x.TrainerId == child.name).Any())
                     {
                         child.SetParent(null);
                         Destroy(child.gameObject);

@@ -416,6 +416,13 @@ namespace Game.Tests
             Assert.Contains(Tower + "Container/t3/UIName [Text \"Leone\"]", screen);
             Assert.Contains("<color=red>Non sottoscritto</color>", screen);
 
+            // Ten trainers with more points push Leone out of the top ten; the player keeps the real rank.
+            string ten = string.Concat(Enumerable.Range(0, 10).Select(i => "{\"TrainerId\":\"x" + i + "\",\"Name\":\"Nuovo\",\"Level\":9,\"Points\":" + (1000 + i) + ",\"ProfilePic\":\"\",\"Squad\":[]},"));
+            standIn.Reply("api/EntityRPC/BattleTower", tower.Replace("\"Trainers\":[", "\"Trainers\":[" + ten));
+            game.Send("call MenuBattleTowerController.ToggleSubscription");
+            screen = game.WaitFor(Tower + "Container/t1/UIPole [Text \"#12\"]");
+            Assert.DoesNotContain(Tower + "Container/t3", screen);
+
             // Nobody answers: after four polls 5 seconds apart (20 s of game time, 5 s here) the search stops by itself.
             standIn.Reply("api/EntityRPC/BattleTower", tower.Replace("\"IsMatchmaking\":0", "\"IsMatchmaking\":1"));
             var clock = Stopwatch.StartNew();

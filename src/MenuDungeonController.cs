@@ -14,7 +14,7 @@ using UnityEngine.UI;
 /// </summary>
 public class MenuDungeonController : BasicController, IEntityRPCController
 {
-	private ServerResponseHolder<DungeonStateResponse> LastServerResponse;
+	private ServerResponseHolder<DungeonStateResponse> LastServerResponse = new ServerResponseHolder<DungeonStateResponse>();
 	private int CurrentRoom = 1;
 
 	public DungeonTrainerPreviewPanel DungeonTrainerPanel;

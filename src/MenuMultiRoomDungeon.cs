@@ -133,7 +133,7 @@ public class MenuMultiRoomDungeon : BasicController
 
                 // Only locked-door actions are parsed, and only when Action is a JSON object. The
                 // key "a" names the animation.
-                if (checkAnimation && Action.StartsWith("{"))
+                if (checkAnimation && !string.IsNullOrEmpty(Action) && Action.StartsWith("{"))
                 {
                     Dictionary<string, string> jsonAction = JsonConvert.DeserializeObject<Dictionary<string, string>>(Action);
                     String actionName;
@@ -337,6 +337,7 @@ public class MenuMultiRoomDungeon : BasicController
                 default:
                     break;
             }
+            LastActiveRoomType = LastServerResponse.Data.RoomsType;
         }
 
         if (LastServerResponse != null && !LastServerResponse.IsError())

@@ -367,7 +367,15 @@ namespace Game.Tests
             using var game = OnTheMap(standIn);
             const string Doors = "RootMapScene/MenuMultiRoomDungeon/DoorContainer/DoorItemPrefab(Clone)";
             const string Question = "RootMapScene/MenuMultiRoomDungeon/QuestionController/";
+            // A first room of another kind shows only its doors; the room's screen opens past the first door.
+            string stored = StandIn.Stored("api", "EntityRPC", "MultiRoomDungeon.json");
+            standIn.Reply("api/EntityRPC/MultiRoomDungeon", stored.Replace("\"RoomsType\": \"Dungeon\"", "\"RoomsType\": \"Sala\""));
             Open(game, "md1", "MultiRoomDungeonPanel/UIName [Text \"Catacombe\"]", "MultiRoomDungeonPreviewPanel");
+            game.WaitFor(Doors + "#2/Text [Text \"Uscita\"]");
+            standIn.Reply("api/EntityRPC/MultiRoomDungeon", stored);
+            game.Send("click " + Doors);
+            game.WaitFor(Question + "ButtonsContainer/Entra [Button]");
+            game.Send("click " + Question + "ButtonsContainer/Entra");
             string screen = game.WaitFor("RootMapScene/MenuDungeon/Container/DungeonItemPrefab(Clone)/UIName [Text \"Torcia\"]");
             Assert.Contains(Doors + "/Text [Text \"Porta di legno\"]", screen);
             Assert.Contains(Doors + "#1/Text [Text \"Cancello di ferro\"]", screen);
@@ -387,12 +395,21 @@ namespace Game.Tests
             game.WaitFor(Question + "UIText [Text \"Il cancello è chiuso da rovi.\"]");
             game.Send("click " + Question + "ButtonsContainer/Annulla");
             game.WaitUntilGone(Question);
-            Assert.Empty(Bodies(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", 0).Where(b => b.GetProperty("Request").GetInt32() == 1));
+            Assert.Single(Bodies(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", 0).Where(b => b.GetProperty("Request").GetInt32() == 1));
+            game.Send("click " + Doors + "#1");
+            game.WaitFor(Question + "ButtonsContainer/Taglia [Button]");
+            // The move brings back the locked door with no action, which moves on and redraws all the same.
+            string rooms = stored.Replace("\"Action\": \"{", "\"Action\": null, \"Was\": \"{");
+            standIn.Reply("api/EntityRPC/MultiRoomDungeon", rooms.Replace("Porta di legno", "Porta di pietra"));
+            game.Send("click " + Question + "ButtonsContainer/Taglia");
+            game.WaitFor("RootMapScene/MenuMultiRoomDungeon/AlertController/UIText [Text \"Fiammino usa taglio e libera il passaggio\"]");
+            Assert.Equal("door2", With(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", "Request", 1, 2)[1].GetProperty("DoorId").GetString());
+            game.WaitFor(Doors + "/Text [Text \"Porta di pietra\"]");
+            standIn.Reply("api/EntityRPC/MultiRoomDungeon", rooms.Replace("Porta di legno", "Porta di ferro"));
             game.Send("click " + Doors + "#1");
             game.WaitFor(Question + "ButtonsContainer/Taglia [Button]");
             game.Send("click " + Question + "ButtonsContainer/Taglia");
-            game.WaitFor("RootMapScene/MenuMultiRoomDungeon/AlertController/UIText [Text \"Fiammino usa taglio e libera il passaggio\"]");
-            Assert.Equal("door2", With(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", "Request", 1).Single().GetProperty("DoorId").GetString());
+            game.WaitFor(Doors + "/Text [Text \"Porta di ferro\"]");
 
             game.Send("click " + Doors + "#2");
             game.WaitFor(Question + "ButtonsContainer/Entra [Button]");

@@ -16,7 +16,7 @@ using System.Collections.Generic;
 /// </summary>
 public class MenuGymController : BasicController
 {
-	private ServerResponseHolder<GymStateResponse> LastServerResponse;
+	private ServerResponseHolder<GymStateResponse> LastServerResponse = new ServerResponseHolder<GymStateResponse>();
 
 	public GymTrainerPreviewPanel GymTrainerPanel;
 	

@@ -49,7 +49,9 @@ public class DungeonTrainerPreviewPanel : BasicController, IEntityRPCController
     }
 
     /// <summary>
-    /// The picture is made fully transparent until a sprite is set.
+    /// The picture is made fully transparent until a sprite is set. The last downloaded address
+    /// and a download stopped by closing the panel are forgotten, so the trainer shown next always
+    /// gets their picture set.
     /// </summary>
     protected override void ClearUI()
     {
@@ -57,6 +59,8 @@ public class DungeonTrainerPreviewPanel : BasicController, IEntityRPCController
         UIName.color = GetColorFromHex("#FFF");
         UILevel.text = string.Empty;
         UIImage.color = new Color(0, 0, 0, 0);
+        _lastUrl = string.Empty;
+        IsDownloading = false;
     }
 
     public void TryEngage()
@@ -230,6 +234,8 @@ public class DungeonTrainerPreviewPanel : BasicController, IEntityRPCController
 
             _lastUrl = URL;
         }
+
+        www.Dispose();
 
         // Unlike the cache-hit path, this is reached on both success and failure, so the image
         // shows even after an error.

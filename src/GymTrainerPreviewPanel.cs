@@ -21,10 +21,16 @@ public class GymTrainerPreviewPanel : BasicController
         internal set;
     }
 
+    /// <summary>
+    /// The last downloaded address and a download stopped by closing the panel are forgotten, so
+    /// the trainer shown next always gets their picture set.
+    /// </summary>
     protected override void ClearUI()
     {
         UIName.text = string.Empty;
 		UIImage.color = new UnityEngine.Color(0, 0, 0, 0);
+        _lastUrl = string.Empty;
+        IsDownloading = false;
     }
 
     public void TryEngage()
@@ -170,6 +176,7 @@ public class GymTrainerPreviewPanel : BasicController
             _lastUrl = URL;
             LocalCache.Set(URL, www.bytes);
         }
+        www.Dispose();
 
         UIImage.color = UnityEngine.Color.white;
     }

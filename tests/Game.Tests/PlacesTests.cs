@@ -348,12 +348,23 @@ namespace Game.Tests
             standIn.Reply("api/EntityRPC/Dungeon", dungeon.Replace("\"00:00:00\"", "\"00:05:00\""));
             game.Send("call DungeonPreviewPanel.Enter");
             game.WaitFor("RootMapScene/MenuDungeon/Container/DungeonItemPrefab(Clone)");
-            standIn.Reply("api/EntityRPC/Dungeon", dungeon.Replace("\"Level\":1", "\"Level\":2").Replace("Montanaro Rino", "Guardiano Ezio"));
+            string picture = standIn.Url + "/pics/9.png";
+            standIn.Reply("pics/9.png", "png");
+            standIn.Reply("api/EntityRPC/Dungeon", dungeon.Replace("\"Level\":1", "\"Level\":2").Replace("Montanaro Rino", "Guardiano Ezio").Replace("Trainers/9.png", picture));
             game.Send("call MenuDungeonController.GotoNextRoom");
             game.WaitFor("RootMapScene/MenuDungeon/UILevel [Text \"Stanza 2/2\"]");
             Assert.Equal(2, With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 0, 4)[3].GetProperty("Room").GetInt32());
 
+            // The panel downloads a picture the list has not kept yet (its copy is cleared) and shows it again when opened anew.
+            game.WaitForLog("SetImage " + picture);
+            game.Screen();
+            Directory.Delete(Path.Combine(game.DataPath, "images"), true);
             game.Send("click RootMapScene/MenuDungeon/Container/TrainerItemPrefab(Clone)#1");
+            game.WaitFor("RootMapScene/DungeonTrainerPanel/UIImage\n");
+            game.Send("click RootMapScene/DungeonTrainerPanel/Close");
+            game.WaitUntilGone("RootMapScene/DungeonTrainerPanel\n");
+            game.Send("click RootMapScene/MenuDungeon/Container/TrainerItemPrefab(Clone)#1");
+            game.WaitFor("RootMapScene/DungeonTrainerPanel/UIImage\n");
             game.WaitFor("RootMapScene/DungeonTrainerPanel/UIName [Text \"Scienziato Pio\"]");
             game.Send("call DungeonTrainerPreviewPanel.TryEngage");
             standIn.WaitForRequests("/mc/battle/b-d1");

@@ -337,6 +337,12 @@ namespace Game.Tests
             game.Send("call MenuLeagueController.TryExit");
             game.WaitUntilGone("RootMapScene/MenuLeague\n");
             Assert.Equal(3, Bodies(standIn, "/api/EntityRPC/League/l1", 3)[2].GetProperty("Request").GetInt32());
+
+            // Without the medals the reply names no room: the reason shows and the league closes.
+            standIn.Reply("api/EntityRPC/League", "{\"Result\":2}");
+            game.Send("call MenuHallOfFameController.Challenge");
+            game.WaitFor("RootMapScene/MenuLeague/LoadingPanel/Text [Text \"Non possiedi ancora le medaglie necessarie");
+            game.WaitUntilGone("RootMapScene/MenuLeague\n");
         }
 
         [Fact]
@@ -359,16 +365,34 @@ namespace Game.Tests
             game.WaitUntilGone("RootMapScene/MenuDungeon\n");
             With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 4);
 
+            // A room with no trainers is drawn all the same.
+            standIn.Reply("api/EntityRPC/Dungeon", "{\"Result\":4,\"Name\":\"Grotta vuota\",\"Level\":1,\"TotalRooms\":2,\"Enemies\":[],\"Items\":[]}");
+            game.Send("call DungeonPreviewPanel.Enter");
+            game.WaitFor("RootMapScene/MenuDungeon/UITitle [Text \"Grotta vuota\"]");
+            game.Send("call MenuDungeonController.TryExit");
+            game.WaitUntilGone("RootMapScene/MenuDungeon\n");
+
             string dungeon = StandIn.Stored("api", "EntityRPC", "Dungeon.json");
             standIn.Reply("api/EntityRPC/Dungeon", dungeon.Replace("\"00:00:00\"", "\"00:05:00\""));
             game.Send("call DungeonPreviewPanel.Enter");
             game.WaitFor("RootMapScene/MenuDungeon/Container/DungeonItemPrefab(Clone)");
-            standIn.Reply("api/EntityRPC/Dungeon", dungeon.Replace("\"Level\":1", "\"Level\":2").Replace("Montanaro Rino", "Guardiano Ezio"));
+            string picture = standIn.Url + "/pics/9.png";
+            standIn.Reply("pics/9.png", "png");
+            standIn.Reply("api/EntityRPC/Dungeon", dungeon.Replace("\"Level\":1", "\"Level\":2").Replace("Montanaro Rino", "Guardiano Ezio").Replace("Trainers/9.png", picture));
             game.Send("call MenuDungeonController.GotoNextRoom");
             game.WaitFor("RootMapScene/MenuDungeon/UILevel [Text \"Stanza 2/2\"]");
-            Assert.Equal(2, With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 0, 3)[2].GetProperty("Room").GetInt32());
+            Assert.Equal(2, With(standIn, "/api/EntityRPC/Dungeon/d1", "Request", 0, 4)[3].GetProperty("Room").GetInt32());
 
+            // The panel downloads a picture the list has not kept yet (its copy is cleared) and shows it again when opened anew.
+            game.WaitForLog("SetImage " + picture);
+            game.Screen();
+            Directory.Delete(Path.Combine(game.DataPath, "images"), true);
             game.Send("click RootMapScene/MenuDungeon/Container/TrainerItemPrefab(Clone)#1");
+            game.WaitFor("RootMapScene/DungeonTrainerPanel/UIImage\n");
+            game.Send("click RootMapScene/DungeonTrainerPanel/Close");
+            game.WaitUntilGone("RootMapScene/DungeonTrainerPanel\n");
+            game.Send("click RootMapScene/MenuDungeon/Container/TrainerItemPrefab(Clone)#1");
+            game.WaitFor("RootMapScene/DungeonTrainerPanel/UIImage\n");
             game.WaitFor("RootMapScene/DungeonTrainerPanel/UIName [Text \"Scienziato Pio\"]");
             game.Send("call DungeonTrainerPreviewPanel.TryEngage");
             standIn.WaitForRequests("/mc/battle/b-d1");
@@ -382,7 +406,15 @@ namespace Game.Tests
             using var game = OnTheMap(standIn);
             const string Doors = "RootMapScene/MenuMultiRoomDungeon/DoorContainer/DoorItemPrefab(Clone)";
             const string Question = "RootMapScene/MenuMultiRoomDungeon/QuestionController/";
+            // A first room of another kind shows only its doors; the room's screen opens past the first door.
+            string stored = StandIn.Stored("api", "EntityRPC", "MultiRoomDungeon.json");
+            standIn.Reply("api/EntityRPC/MultiRoomDungeon", stored.Replace("\"RoomsType\": \"Dungeon\"", "\"RoomsType\": \"Sala\""));
             Open(game, "md1", "MultiRoomDungeonPanel/UIName [Text \"Catacombe\"]", "MultiRoomDungeonPreviewPanel");
+            game.WaitFor(Doors + "#2/Text [Text \"Uscita\"]");
+            standIn.Reply("api/EntityRPC/MultiRoomDungeon", stored);
+            game.Send("click " + Doors);
+            game.WaitFor(Question + "ButtonsContainer/Entra [Button]");
+            game.Send("click " + Question + "ButtonsContainer/Entra");
             string screen = game.WaitFor("RootMapScene/MenuDungeon/Container/DungeonItemPrefab(Clone)/UIName [Text \"Torcia\"]");
             Assert.Contains(Doors + "/Text [Text \"Porta di legno\"]", screen);
             Assert.Contains(Doors + "#1/Text [Text \"Cancello di ferro\"]", screen);
@@ -402,12 +434,21 @@ namespace Game.Tests
             game.WaitFor(Question + "UIText [Text \"Il cancello è chiuso da rovi.\"]");
             game.Send("click " + Question + "ButtonsContainer/Annulla");
             game.WaitUntilGone(Question);
-            Assert.Empty(Bodies(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", 0).Where(b => b.GetProperty("Request").GetInt32() == 1));
+            Assert.Single(Bodies(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", 0).Where(b => b.GetProperty("Request").GetInt32() == 1));
+            game.Send("click " + Doors + "#1");
+            game.WaitFor(Question + "ButtonsContainer/Taglia [Button]");
+            // The move brings back the locked door with no action, which moves on and redraws all the same.
+            string rooms = stored.Replace("\"Action\": \"{", "\"Action\": null, \"Was\": \"{");
+            standIn.Reply("api/EntityRPC/MultiRoomDungeon", rooms.Replace("Porta di legno", "Porta di pietra"));
+            game.Send("click " + Question + "ButtonsContainer/Taglia");
+            game.WaitFor("RootMapScene/MenuMultiRoomDungeon/AlertController/UIText [Text \"Fiammino usa taglio e libera il passaggio\"]");
+            Assert.Equal("door2", With(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", "Request", 1, 2)[1].GetProperty("DoorId").GetString());
+            game.WaitFor(Doors + "/Text [Text \"Porta di pietra\"]");
+            standIn.Reply("api/EntityRPC/MultiRoomDungeon", rooms.Replace("Porta di legno", "Porta di ferro"));
             game.Send("click " + Doors + "#1");
             game.WaitFor(Question + "ButtonsContainer/Taglia [Button]");
             game.Send("click " + Question + "ButtonsContainer/Taglia");
-            game.WaitFor("RootMapScene/MenuMultiRoomDungeon/AlertController/UIText [Text \"Fiammino usa taglio e libera il passaggio\"]");
-            Assert.Equal("door2", With(standIn, "/api/EntityRPC/MultiRoomDungeon/md1", "Request", 1).Single().GetProperty("DoorId").GetString());
+            game.WaitFor(Doors + "/Text [Text \"Porta di ferro\"]");
 
             game.Send("click " + Doors + "#2");
             game.WaitFor(Question + "ButtonsContainer/Entra [Button]");
@@ -430,6 +471,13 @@ namespace Game.Tests
             string screen = game.WaitFor(Tower + "Container/t1/UIPole [Text \"#2\"]");
             Assert.Contains(Tower + "Container/t3/UIName [Text \"Leone\"]", screen);
             Assert.Contains("<color=red>Non sottoscritto</color>", screen);
+
+            // Ten trainers with more points push Leone out of the top ten; the player keeps the real rank.
+            string ten = string.Concat(Enumerable.Range(0, 10).Select(i => "{\"TrainerId\":\"x" + i + "\",\"Name\":\"Nuovo\",\"Level\":9,\"Points\":" + (1000 + i) + ",\"ProfilePic\":\"\",\"Squad\":[]},"));
+            standIn.Reply("api/EntityRPC/BattleTower", tower.Replace("\"Trainers\":[", "\"Trainers\":[" + ten));
+            game.Send("call MenuBattleTowerController.ToggleSubscription");
+            screen = game.WaitFor(Tower + "Container/t1/UIPole [Text \"#12\"]");
+            Assert.DoesNotContain(Tower + "Container/t3", screen);
 
             // Nobody answers: after four polls 5 seconds apart (20 s of game time, 5 s here) the search stops by itself.
             standIn.Reply("api/EntityRPC/BattleTower", tower.Replace("\"IsMatchmaking\":0", "\"IsMatchmaking\":1"));
@@ -494,6 +542,10 @@ namespace Game.Tests
             game.Send("click " + Raid + "QuestionController/ButtonsContainer/No");
             Assert.Equal("refuse", With(standIn, Route, "Action", 3).Single().GetProperty("Data").GetString());
             game.WaitFor(Raid + "QuestionController/ButtonsContainer/Sì [Button]");
+            // A poll that finds the request withdrawn leaves the open question with the code it asked about.
+            standIn.Reply("api/EntityRPC/RaidTower", raid.Replace("Torre Raid", "Torre Raid piena"));
+            standIn.Push(JsonSerializer.Serialize(new { Number = 0, Command = "RoomUpdate", Params = new Dictionary<string, string> { ["id"] = "rt1" } }));
+            game.WaitFor(Raid + "UIName [Text \"Torre Raid piena\"]");
             game.Send("click " + Raid + "QuestionController/ButtonsContainer/Sì");
             Assert.Equal("4242", With(standIn, Route, "Action", 3, 2)[1].GetProperty("Data").GetString());
 

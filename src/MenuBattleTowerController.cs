@@ -187,6 +187,8 @@ public class MenuBattleTowerController : BasicController
                     }
 
                     move.GetComponent<UIButtonHallOfFameEntry>().Set(item.Name, "" + item.Level, "" + item.Points, item.ProfilePic, "#" + cnt);
+                    // Rows follow the ranking, reused ones too.
+                    move.SetAsLastSibling();
                 }
 
                 // Delete unused gameobject

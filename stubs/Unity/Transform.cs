@@ -114,6 +114,12 @@ namespace UnityEngine
             return parentValue == null ? 0 : parentValue.children.IndexOf(this);
         }
 
+        public void SetAsLastSibling()
+        {
+            parentValue?.children.Remove(this);
+            parentValue?.children.Add(this);
+        }
+
         public void DetachChildren()
         {
             foreach (Transform c in children.ToArray())

@@ -162,6 +162,7 @@ public class MenuBattleTowerController : BasicController
             if (hof.Trainers.Length > 0)
             {
                 int cnt = 0;
+                var shown = new List<string>();
                 // Only the top 10 by points get a row, plus the local player's row wherever they
                 // rank; cnt still counts skipped trainers so the player's "#" shows their real
                 // position.
@@ -173,6 +174,7 @@ public class MenuBattleTowerController : BasicController
                         if (item.TrainerId != Identity.Id)
                             continue;
                     }
+                    shown.Add(item.TrainerId);
 
                     var move = Container.Find(item.TrainerId);
 
@@ -198,7 +200,7 @@ public class MenuBattleTowerController : BasicController
                     // Any child whose name matches no trainer shown above (the top 10 and the
                     // local player) is removed; i is stepped back because SetParent(null) shifts
                     // the remaining children down by one.
-                    if (!hof.Trainers.OrderByDescending(x => x.Points).Where((x, rank) => rank < 10 || x.TrainerId == Identity.Id).Where(x => x.TrainerId == child.name).Any())
+                    if (!shown.Contains(child.name))
                     {
                         child.SetParent(null);
                         Destroy(child.gameObject);

@@ -21,6 +21,16 @@ namespace Game.Tests
             return game;
         }
 
+        // Opens the first pending invite from the map, once its row shows (with the given text),
+        // and waits for the invite's screen to show the text given.
+        private static string OpenInvite(GameRun game, string shown, string row = "")
+        {
+            game.Send("click " + Root + "ButtonInvites");
+            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button]" + row);
+            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
+            return game.WaitFor(shown);
+        }
+
         // What the game sent on one route, in order.
         private static string[] Bodies(StandIn standIn, string route)
         {
@@ -256,10 +266,7 @@ namespace Game.Tests
         {
             using var standIn = new StandIn();
             using var game = OnTheMap(standIn);
-            game.Send("click " + Root + "ButtonInvites");
-            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button]");
-            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
-            game.WaitFor(Root + "BattleInvite/Buttons\n");
+            OpenInvite(game, Root + "BattleInvite/Buttons\n");
 
             standIn.Reply("api/GetInvitesFromRefId", Session("inv1", "Battle", 1));
             standIn.Push(MapTests.Command("InviteUpdate", new Dictionary<string, string> { ["state"] = "upd", ["id"] = "inv1" }));
@@ -272,10 +279,7 @@ namespace Game.Tests
 
             standIn.Reply("api/GetInvitesFromRefId", Session("inv1", "Battle", 0));
             game.Send("click " + Root + "BattleInvite/Close");
-            game.Send("click " + Root + "ButtonInvites");
-            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button]");
-            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
-            game.WaitFor(Root + "BattleInvite/Buttons\n");
+            OpenInvite(game, Root + "BattleInvite/Buttons\n");
             game.Send("call BattleInvite1VS1Preview.SendResponseToInvite true");
             game.WaitForLog("Perfetto, lo scontro sta per cominciare!");
             Assert.Contains("\"InviteId\":\"inv1\",\"Request\":{\"State\":1", Bodies(standIn, "/api/SendResponseToInvite")[0]);
@@ -288,10 +292,7 @@ namespace Game.Tests
             using var standIn = new StandIn();
             standIn.Reply("api/SendResponseToInvite", StandIn.Stored("api", "SendResponseToInvite.json").Replace("\"State\":4", "\"State\":1").Replace("\"IsCompleted\":true", "\"IsCompleted\":false"));
             using var game = OnTheMap(standIn);
-            game.Send("click " + Root + "ButtonInvites");
-            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button]");
-            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
-            game.WaitFor(Root + "BattleInvite/Buttons\n");
+            OpenInvite(game, Root + "BattleInvite/Buttons\n");
             standIn.Reply("api/GetInvitesFromRefId", Session("inv1", "Battle", 1));
             game.Send("call BattleInvite1VS1Preview.SendResponseToInvite true");
             game.WaitFor(Root + "BattleInvite/UIWhatToDoNext [Text \"Hai accettato, attendi gli altri.\"]");
@@ -311,10 +312,7 @@ namespace Game.Tests
             object fiammino = new { MID = "m1", TradedMonster = Monster("m1", "Fiammino", 4, 12) };
             standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 0, fiammino));
             using var game = OnTheMap(standIn);
-            game.Send("click " + Root + "ButtonInvites");
-            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button] [Text \"Proposta di scambio\"]");
-            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
-            string screen = game.WaitFor(Root + "TradeInvite/UIName [Text \"Bruno\"]");
+            string screen = OpenInvite(game, Root + "TradeInvite/UIName [Text \"Bruno\"]", " [Text \"Proposta di scambio\"]");
             Assert.Contains(Root + "TradeInvite/MyElement/UIName [Text \"Fiammino\"]", screen);
             Assert.Contains(Root + "TradeInvite/FriendsElement/UIName [Text \"Seleziona\"]", screen);
             game.Send("call TradeMonsterInvitePreview.SendResponseToInvite true");
@@ -351,10 +349,7 @@ namespace Game.Tests
 
             // Accepted and waiting: the other side completes the trade and a poll brings it in.
             standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 1, offered, goccino));
-            game.Send("click " + Root + "ButtonInvites");
-            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button]");
-            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
-            game.WaitFor(Root + "TradeInvite/UIWhatToDoNext [Text \"Hai accettato, attendi gli altri.\"]");
+            OpenInvite(game, Root + "TradeInvite/UIWhatToDoNext [Text \"Hai accettato, attendi gli altri.\"]");
             standIn.Reply("api/GetInvitesFromRefId", Session("tr1", "Trade", 4, offered, goccino));
             game.WaitUntilGone(Root + "TradeInvite");
         }
@@ -369,10 +364,7 @@ namespace Game.Tests
             standIn.Reply("api/SendResponseToInvite", "{\"Id\":\"cn1\",\"Kind\":\"ChangeName\",\"IsCompleted\":true,"
                 + "\"Recipients\":[{\"ID\":\"t1\",\"TypeName\":\"Trainer\",\"State\":4}]}");
             using var game = OnTheMap(standIn);
-            game.Send("click " + Root + "ButtonInvites");
-            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button] [Text \"Dai un nome al tuo nuovo mostro\"]");
-            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
-            game.WaitFor(Root + "ChangeNameInvite/UIMessage [Text \"Hai ricevuto Goccino! Vuoi dargli un nome?\"]");
+            OpenInvite(game, Root + "ChangeNameInvite/UIMessage [Text \"Hai ricevuto Goccino! Vuoi dargli un nome?\"]", " [Text \"Dai un nome al tuo nuovo mostro\"]");
             game.Send("call InviteChangeNameController.SendResponseToInvite true");
             game.WaitForLog("Devi inserire un nome valido!");
             Assert.Empty(standIn.Requests("/api/SendResponseToInvite"));
@@ -385,10 +377,7 @@ namespace Game.Tests
             standIn.Reply("api/GetInvitesFromRefId", Session("cn2", "ChangeName", 0,
                 new { MonstersId = "m8", SpriteIndex = "4", Message = "Hai ricevuto Fiammino! Vuoi dargli un nome?" }));
             game.Send("wait 4");
-            game.Send("click " + Root + "ButtonInvites");
-            game.WaitFor(Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone) [Button]");
-            game.Send("click " + Root + "MenuPendingInvites/Container/InviteItemPrefab(Clone)");
-            game.WaitFor(Root + "ChangeNameInvite/UIMessage [Text \"Hai ricevuto Goccino! Vuoi dargli un nome?\"]");
+            OpenInvite(game, Root + "ChangeNameInvite/UIMessage [Text \"Hai ricevuto Goccino! Vuoi dargli un nome?\"]");
             game.Send("call InviteChangeNameController.Set ref-cn2");
             game.Send("call InviteChangeNameController.RequestFullUpdate");
             game.WaitFor(Root + "ChangeNameInvite/UIMessage [Text \"Hai ricevuto Fiammino! Vuoi dargli un nome?\"]");

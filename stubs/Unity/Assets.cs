@@ -257,8 +257,7 @@ namespace UnityEngine
         {
             if (typeof(T) == typeof(GameObject) || typeof(T) == typeof(Object))
             {
-                Transform t = Player.MakeChild(null, name, false);
-                return (T)(Object)t.gameObject;
+                return (T)(Object)Player.MakeChild(null, name, false).gameObject;
             }
             if (typeof(T).IsAbstract)
             {

@@ -184,8 +184,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            var t = new RectTransform();
-            Attach(t);
+            Attach(new RectTransform());
             ownScene = Player.SceneForNewObjects();
             Player.Objects.Add(this);
             foreach (Type c in components)

@@ -301,10 +301,7 @@ namespace UnityEngine
             throw new Exception("AndroidJavaClass is only available on Android");
         }
     }
-}
 
-namespace UnityEngine
-{
     public enum LocationServiceStatus
     {
         Stopped,

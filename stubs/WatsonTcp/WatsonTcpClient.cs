@@ -1,4 +1,4 @@
-// Stands in for the WatsonTcp library's TCP client: only what BattleLib/Remote/Program.cs calls.
+// Stands in for the WatsonTcp library's TCP client: only what BattleLib/Remote/RTEClient.cs calls.
 // Frames: see Framing.cs.
 using System;
 using System.Net.Sockets;

@@ -92,9 +92,9 @@ namespace BattleLib.Core
         {
             lock (Items)
             {
-                ItemInBag _tmp;
-                if (Items.TryGetValue(itemId, out _tmp))
-                    return _tmp.Quantity;
+                ItemInBag current;
+                if (Items.TryGetValue(itemId, out current))
+                    return current.Quantity;
                 return 0;
             }
         }

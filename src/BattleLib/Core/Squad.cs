@@ -14,15 +14,15 @@ namespace BattleLib.Core
             if (!Contains(MonstersId))
                 return false;
 
-            int tmp_index = FindIndex(m => m == MonstersId);
+            int currentSlot = FindIndex(m => m == MonstersId);
 
-            if (tmp_index == -1)
+            if (currentSlot == -1)
                 return false;
             // Swaps with the monster in the destination slot; a negative slot throws, and a slot
             // past the end returns false.
             if (DestinationSlot < Count)
             {
-                this[tmp_index] = this[DestinationSlot];
+                this[currentSlot] = this[DestinationSlot];
                 this[DestinationSlot] = MonstersId;
                 return true;
             }

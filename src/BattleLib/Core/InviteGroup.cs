@@ -68,9 +68,9 @@ namespace BattleLib.Core
 
             public static Recipient From(IEntity createdBy)
             {
-                var rr = new Recipient();
-                rr.SetTo(createdBy);
-                return rr;
+                var recipient = new Recipient();
+                recipient.SetTo(createdBy);
+                return recipient;
             }
 
 
@@ -105,11 +105,11 @@ namespace BattleLib.Core
                 {
                     return false;
                 }
-                Recipient tmp_r = obj as Recipient;
-                if ((Object)tmp_r == null)
+                Recipient other = obj as Recipient;
+                if ((Object)other == null)
                     return false;
 
-                return tmp_r.ID == ID;
+                return other.ID == ID;
             }
 
             public override int GetHashCode()

@@ -235,13 +235,13 @@ namespace BattleSystem
                     }
 
                     // Both teams load at once, and both must finish before control is worked out.
-                    Coroutine[] ac = new Coroutine[]
+                    Coroutine[] teamLoads = new Coroutine[]
                     {
                         StartCoroutine( SyncRemoteTeamToLocal(BattleLogic.Singleton.PlayerEntities, teamOnTheLeft) ),
                         StartCoroutine( SyncRemoteTeamToLocal(BattleLogic.Singleton.EnemyEntities, teamOnTheRight ) )
                     };
 
-                    foreach (Coroutine a in ac) yield return a;
+                    foreach (Coroutine teamLoad in teamLoads) yield return teamLoad;
 
                     BattleLogic.Singleton.ControlledPlayer = null;
 

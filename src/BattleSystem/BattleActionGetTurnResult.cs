@@ -75,9 +75,9 @@ namespace BattleSystem
 				
 			}
 			
-			foreach (Coroutine testc in coroutines) {
+			foreach (Coroutine coroutine in coroutines) {
 
-				yield return testc;
+				yield return coroutine;
 
 			}
 			
@@ -343,9 +343,9 @@ namespace BattleSystem
 
 												}
 												
-												foreach (Coroutine testc in coroutines) {
+												foreach (Coroutine coroutine in coroutines) {
 
-													yield return testc;
+													yield return coroutine;
 													
 												}
 

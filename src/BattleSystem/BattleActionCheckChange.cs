@@ -57,9 +57,9 @@ namespace BattleSystem
 			// asking.
 			int avaibles = 0;
 			
-			foreach (PartyElementDescriptor test in BattleLogic.Singleton.ControlledPlayer.GetComponent<BattleEntity> ().Party) {
+			foreach (PartyElementDescriptor partyElement in BattleLogic.Singleton.ControlledPlayer.GetComponent<BattleEntity> ().Party) {
 				
-				if (test.Hp > 0) {
+				if (partyElement.Hp > 0) {
 					
 					avaibles++;
 					

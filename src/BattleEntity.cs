@@ -240,13 +240,13 @@ public class BattleEntity : MonoBehaviour {
 					if (remote.ProfilePic.StartsWith ("http")) {
 						SetProfilePic (remote.ProfilePic);
 					} else {
-						string a = remote.ProfilePic.Substring (0, remote.ProfilePic.Length - Path.GetExtension (remote.ProfilePic).Length);
+						string path = remote.ProfilePic.Substring (0, remote.ProfilePic.Length - Path.GetExtension (remote.ProfilePic).Length);
 					
 						if (remote.ProfilePic.StartsWith ("Trainer")) { // it's trainer
-							a = "Faces/" + a;
+							path = "Faces/" + path;
 						}
 
-						SetProfilePic (a);
+						SetProfilePic (path);
 					}
 				}
 			}

@@ -34,9 +34,9 @@ public class BattleSprite : AnimatedSpriteFromTxt
     public Sprite LoadSprite(int SpriteIndex)
     {
         // Pads the index to three digits, so 7 loads "Sprites/Animated/007" and 25 loads "025".
-        var newS = (string.Empty + SpriteIndex).PadLeft(3, '0');
+        var paddedIndex = (string.Empty + SpriteIndex).PadLeft(3, '0');
         // Takes the first sprite in that folder; an empty folder throws on the index.
-        return GameResources.LoadAll<Sprite>("Sprites/Animated/" + newS)[0];
+        return GameResources.LoadAll<Sprite>("Sprites/Animated/" + paddedIndex)[0];
     }
 
 }

@@ -184,13 +184,13 @@ public class BattleAnimation : MonoBehaviour {
 		bool found = false;
 		if (States != null && CanUpdateState) {
 			foreach (var state in States) {
-				BattleEntity battle = EntitySource.GetComponent<BattleEntity> ();
-				if (battle == null) {
+				BattleEntity entity = EntitySource.GetComponent<BattleEntity> ();
+				if (entity == null) {
 					continue;
 				}
 				// Every matching state starts its own frame coroutine; duplicate OwnerIDs would
 				// run several at once on the same renderer.
-				if (state.OwnerID == battle.OwnerID) { // this auto-update the animation if it's needed
+				if (state.OwnerID == entity.OwnerID) { // this auto-update the animation if it's needed
 					gameObject.SetActive (true);
 					followAnim = StartCoroutine (CoroutineFollowAnim (SpriteRenderer, state.SpriteIndex, state.IsShiny, state.Sex == 2));
 					found = true;
@@ -201,10 +201,10 @@ public class BattleAnimation : MonoBehaviour {
 		if (!found) {
 			// Fallback when no state matched, or when states were not given or may not be used;
 			// this assumes the fighter has a BattleEntity.
-			BattleEntity battle = EntitySource.GetComponent<BattleEntity> ();
+			BattleEntity entity = EntitySource.GetComponent<BattleEntity> ();
 			SpriteRenderer.sprite = sourceRenderer.sprite;
 			gameObject.SetActive (true);
-			followAnim = StartCoroutine (CoroutineFollowAnim (SpriteRenderer, battle.SpriteIndex, battle.IsShiny, battle.IsFemale));
+			followAnim = StartCoroutine (CoroutineFollowAnim (SpriteRenderer, entity.SpriteIndex, entity.IsShiny, entity.IsFemale));
 		}
 
 		// The fighter's Animator is switched off so it cannot change the hidden sprite while the

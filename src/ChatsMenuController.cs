@@ -69,12 +69,12 @@ public class ChatsMenuController : BasicController
 
         foreach (var m in toOutput)
         {
-            Transform createdItem1 = Instantiate<Transform>(this.ListItemPrefab, this.Container.position, Quaternion.identity, this.Container);
-            var controller = createdItem1.GetComponent<UIChatRoomRow>();
+            Transform row = Instantiate<Transform>(this.ListItemPrefab, this.Container.position, Quaternion.identity, this.Container);
+            var controller = row.GetComponent<UIChatRoomRow>();
             controller.Set(m);
             // The listener captures this loop's room; each foreach iteration has its own variable,
             // so each row opens its own room.
-            createdItem1.GetComponent<Button>().onClick.AddListener(() => { OnSelectedItem(m); });
+            row.GetComponent<Button>().onClick.AddListener(() => { OnSelectedItem(m); });
             createdRows.Add(controller);
         }
     }

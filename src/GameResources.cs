@@ -124,7 +124,7 @@ internal class GameResources : MonoBehaviour
 	{
 		if (string.IsNullOrEmpty(filename))
 		{
-			return (T)((object)null);
+			return null;
 		}
 		T result;
 		try
@@ -184,7 +184,7 @@ internal class GameResources : MonoBehaviour
 				" with realname = ",
 				GameResources.GetFilename(filename)
 			}));
-			result = (T)((object)null);
+			result = null;
 		}
 		return result;
 	}

@@ -134,35 +134,35 @@ internal class GameResources : MonoBehaviour
 			if (GameResources.Instance != null && !string.IsNullOrEmpty(GameResources.Instance.AssetsBundleToUse))
 			{
 				string realfilename = GameResources.GetFilename(filename);
-				T result2 = GameResources._loadAssetFromBundle<T>(GameResources.Instance.Resources, realfilename);
-				if (result2 != null)
+				T fromBundle = GameResources._loadAssetFromBundle<T>(GameResources.Instance.Resources, realfilename);
+				if (fromBundle != null)
 				{
-					result = result2;
+					result = fromBundle;
 				}
 				else
 				{
-					result2 = GameResources._loadAssetFromBundle<T>(GameResources.Instance.BattleSprites, realfilename);
-					if (result2 != null)
+					fromBundle = GameResources._loadAssetFromBundle<T>(GameResources.Instance.BattleSprites, realfilename);
+					if (fromBundle != null)
 					{
-						result = result2;
+						result = fromBundle;
 					}
 					else
 					{
-						result2 = GameResources._loadAssetFromBundle<T>(GameResources.Instance.GameEvents, realfilename);
-						if (result2 != null)
+						fromBundle = GameResources._loadAssetFromBundle<T>(GameResources.Instance.GameEvents, realfilename);
+						if (fromBundle != null)
 						{
-							result = result2;
+							result = fromBundle;
 						}
 						else
 						{
-							result2 = GameResources._loadAssetFromBundle<T>(GameResources.Instance.Scenes, realfilename);
-							if (result2 != null)
+							fromBundle = GameResources._loadAssetFromBundle<T>(GameResources.Instance.Scenes, realfilename);
+							if (fromBundle != null)
 							{
-								result = result2;
+								result = fromBundle;
 							}
 							else
 							{
-								result = result2;
+								result = fromBundle;
 							}
 						}
 					}
@@ -350,35 +350,35 @@ internal class GameResources : MonoBehaviour
 		{
 			// Parsed after the try block, so a missing "files_" key here throws out of the
 			// coroutine instead of showing the error message.
-			GameResources.BundleDownloaderHandle h1 = new GameResources.BundleDownloaderHandle(this.AssetsBundleToUse + "_scenes", "Scene di gioco", "Aggiornamento delle scene di gioco", resolvedGameAssetsDir, int.Parse(darray["files_scenes"]));
-			GameResources.BundleDownloaderHandle h2 = new GameResources.BundleDownloaderHandle(this.AssetsBundleToUse + "_resources", "Risorse grafiche #1", "Aggiornamento delle risorse grafiche #1", resolvedGameAssetsDir, int.Parse(darray["files_resources"]));
-			GameResources.BundleDownloaderHandle h3 = new GameResources.BundleDownloaderHandle(this.AssetsBundleToUse + "_battle_sprite", "Risorse grafiche #2", "Aggiornamento delle risorse grafiche #2", resolvedGameAssetsDir, int.Parse(darray["files_battle_sprite"]));
-			GameResources.BundleDownloaderHandle h4 = new GameResources.BundleDownloaderHandle(this.AssetsBundleToUse + "_game_events", "Eventi di gioco", "Aggiornamento degli eventi di gioco", resolvedGameAssetsDir, int.Parse(darray["files_game_events"]));
-			yield return this.GetAssetBundle(h1);
-			yield return this.GetAssetBundle(h2);
-			yield return this.GetAssetBundle(h3);
-			yield return this.GetAssetBundle(h4);
+			GameResources.BundleDownloaderHandle scenesHandle = new GameResources.BundleDownloaderHandle(this.AssetsBundleToUse + "_scenes", "Scene di gioco", "Aggiornamento delle scene di gioco", resolvedGameAssetsDir, int.Parse(darray["files_scenes"]));
+			GameResources.BundleDownloaderHandle resourcesHandle = new GameResources.BundleDownloaderHandle(this.AssetsBundleToUse + "_resources", "Risorse grafiche #1", "Aggiornamento delle risorse grafiche #1", resolvedGameAssetsDir, int.Parse(darray["files_resources"]));
+			GameResources.BundleDownloaderHandle battleSpritesHandle = new GameResources.BundleDownloaderHandle(this.AssetsBundleToUse + "_battle_sprite", "Risorse grafiche #2", "Aggiornamento delle risorse grafiche #2", resolvedGameAssetsDir, int.Parse(darray["files_battle_sprite"]));
+			GameResources.BundleDownloaderHandle gameEventsHandle = new GameResources.BundleDownloaderHandle(this.AssetsBundleToUse + "_game_events", "Eventi di gioco", "Aggiornamento degli eventi di gioco", resolvedGameAssetsDir, int.Parse(darray["files_game_events"]));
+			yield return this.GetAssetBundle(scenesHandle);
+			yield return this.GetAssetBundle(resourcesHandle);
+			yield return this.GetAssetBundle(battleSpritesHandle);
+			yield return this.GetAssetBundle(gameEventsHandle);
 			// Bundles are assigned only after all four downloads finish; any null quits the
 			// application, and assets loaded earlier would find these fields unset.
-			this.Scenes = h1.AssetBundle;
+			this.Scenes = scenesHandle.AssetBundle;
 			if (this.Scenes == null)
 			{
 				Application.Quit();
 				yield break;
 			}
-			this.Resources = h2.AssetBundle;
+			this.Resources = resourcesHandle.AssetBundle;
 			if (this.Resources == null)
 			{
 				Application.Quit();
 				yield break;
 			}
-			this.BattleSprites = h3.AssetBundle;
+			this.BattleSprites = battleSpritesHandle.AssetBundle;
 			if (this.BattleSprites == null)
 			{
 				Application.Quit();
 				yield break;
 			}
-			this.GameEvents = h4.AssetBundle;
+			this.GameEvents = gameEventsHandle.AssetBundle;
 			if (this.GameEvents == null)
 			{
 				Application.Quit();

@@ -56,7 +56,7 @@ public class LeaguePreviewPanel : GenericEntityPreviewPanel
         long CurrentRoom = 1;
         try
         {
-            if (((string)state.State.ToString()).Contains("["))
+            if (state.State.ToString().Contains("["))
             {
                 var array = JsonConvert.DeserializeObject<long[]>(state.State.ToString());
                 // For a state like "[5,3]" the room is 3; a shorter array throws and is caught,
@@ -82,7 +82,7 @@ public class LeaguePreviewPanel : GenericEntityPreviewPanel
         // applied after this call.
         Enter();
 
-        var Room = (((string)CurrentRoom.ToString()) != string.Empty) ? long.Parse(CurrentRoom.ToString()) : 1;
+        var Room = (CurrentRoom.ToString() != string.Empty) ? long.Parse(CurrentRoom.ToString()) : 1;
 
         this.InstanceCode = state.IC;
 

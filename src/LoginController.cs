@@ -271,7 +271,7 @@ public class LoginController : MonoBehaviour
             yield break;
         }
 
-        if (username.ToString().Length < 6)
+        if (username.Length < 6)
         {
             SetMessage("Il campo username è troppo corto!");
             LoadingPanel.SetVisible(true);
@@ -289,7 +289,7 @@ public class LoginController : MonoBehaviour
             yield break;
         }
 
-        if (password.ToString().Length < 6)
+        if (password.Length < 6)
         {
             SetMessage("Il campo password è troppo corto!");
             LoadingPanel.SetVisible(true);

@@ -482,8 +482,7 @@ public class BattleLogic : MonoBehaviour
             {
                 // A phase leaves the queue while it runs and only returns once it completes, so at
                 // most one phase is active at a time.
-                var action = actions.Dequeue();
-                waitingAction = action;
+                waitingAction = actions.Dequeue();
                 // Reset is called before each activation, because the same phase objects are
                 // reused on every pass of the loop.
                 waitingAction.Reset();

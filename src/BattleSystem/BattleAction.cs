@@ -296,7 +296,7 @@ namespace BattleSystem
                         {                            
                             yield return WaitForTouch("Lo scontro è finito in parità.");
                             // Result codes passed on: 0 for a tie, 1 for a win, 2 for a loss.
-                            BattleLogic.Singleton.ResultView.GetComponent<BattleResultView>().SetBattleResult(0, rewards);
+                            BattleLogic.Singleton.ResultView.GetComponent<BattleResultView>().SetBattleResult((int)BattleLib.BattleState.BattleGiven, rewards);
                             BattleLogic.Singleton.ResultView.gameObject.SetActive(true);
                         }
                         else
@@ -318,7 +318,7 @@ namespace BattleSystem
                                 yield return SetMessage("Battaglia terminata, hai perso lo scontro!");
                             }
 
-                            BattleLogic.Singleton.ResultView.GetComponent<BattleResultView>().SetBattleResult(amIaWinner ? 1 : 2, rewards);
+                            BattleLogic.Singleton.ResultView.GetComponent<BattleResultView>().SetBattleResult(amIaWinner ? (int)BattleLib.BattleState.Victory : (int)BattleLib.BattleState.Death, rewards);
                             BattleLogic.Singleton.ResultView.gameObject.SetActive(true);
                         }
                     }

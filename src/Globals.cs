@@ -51,7 +51,6 @@ public class Globals
         Resources.UnloadUnusedAssets().completed += OnUnloadUnusedAssetsAfterBattle;
     }
 
-    private static System.Action<AsyncOperation> yy;
     private static GameObject rootMap = null;
 
     static void OnUnloadUnusedAssetsAfterBattle(AsyncOperation obj)

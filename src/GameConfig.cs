@@ -34,11 +34,11 @@ public class GameConfig : MonoBehaviour
             var intent = activity.Call<AndroidJavaObject>("getIntent");
             // On non-Android builds or with no extras, a call here throws and the catch leaves
             // stored values and stays on this scene.
-            var b = intent.Call<AndroidJavaObject>("getExtras");
-            tokenId = b.Call<string>("getString", "token");
-            battleId = b.Call<string>("getString", "battleid");
-            trainerId = b.Call<string>("getString", "trainerid");
-            serverip = b.Call<string>("getString", "serverip");
+            var extras = intent.Call<AndroidJavaObject>("getExtras");
+            tokenId = extras.Call<string>("getString", "token");
+            battleId = extras.Call<string>("getString", "battleid");
+            trainerId = extras.Call<string>("getString", "trainerid");
+            serverip = extras.Call<string>("getString", "serverip");
         
             // Missing extras come back null and are stored as such, still going to battle.
             PlayerPrefs.SetString("TokenId", tokenId);

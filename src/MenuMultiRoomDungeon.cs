@@ -10,7 +10,6 @@ using static ServerScript;
 using BattleLib.Protocol.RPC;
 using BattleLib.Protocol.Game;
 using System;
-using UnityEngine.UI;
 using UnityEngine.Events;
 
 /// <summary>

@@ -184,7 +184,7 @@ public class MenuHallOfFameController : BasicController
 
             foreach (HallOfFameResponse.Element Dex in LastServerResponse.Data[Level].Trainers)
             {
-                Transform ButtonClone = Instantiate(ListItemPrefab, Container.position, Quaternion.identity, Container) as Transform;
+                Transform ButtonClone = Instantiate(ListItemPrefab, Container.position, Quaternion.identity, Container);
                 ButtonClone.GetComponent<UIButtonHallOfFameEntry>().Set(Dex.Name, "" + Dex.Level, "" + Dex.Points, Dex.ProfilePic, null);
                 ButtonClone.GetComponentInChildren<Button>().onClick.AddListener(() =>
                 {
@@ -196,7 +196,7 @@ public class MenuHallOfFameController : BasicController
         {
             // A placeholder row is shown when the tier has no trainers, so the list is never
             // blank.
-            Transform ButtonClone = Instantiate(NoItemsPrefab, Container.position, Quaternion.identity, Container) as Transform;
+            Transform ButtonClone = Instantiate(NoItemsPrefab, Container.position, Quaternion.identity, Container);
         }
         LoadingPanel.SetVisible(false);
     }

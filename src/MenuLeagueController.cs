@@ -217,7 +217,7 @@ public class MenuLeagueController : BasicController
         if (SelectedTrainer.WinnedAgaints && SelectedTrainer.WaitFor != TimeSpan.Zero)
             AtLeastOneWinned++;
 
-        Transform ButtonClone = Instantiate(ListItemPrefab, Container.position, Quaternion.identity, Container) as Transform;
+        Transform ButtonClone = Instantiate(ListItemPrefab, Container.position, Quaternion.identity, Container);
         ButtonClone.GetComponent<TrainerButton>().Set(SelectedTrainer);
         ButtonClone.GetComponentInChildren<Button>().onClick.AddListener(() =>
         {

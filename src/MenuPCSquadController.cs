@@ -144,7 +144,7 @@ public class MenuPCSquadController : BasicController
                 Transform obj = this.ContainerSquad.Find(m.Id);
                 if (obj == null)
                 {
-                    obj = Instantiate(ListItemPrefab, this.ContainerSquad.position, Quaternion.identity, this.ContainerSquad) as Transform;
+                    obj = Instantiate(ListItemPrefab, this.ContainerSquad.position, Quaternion.identity, this.ContainerSquad);
                     obj.name = m.Id;
 
                     RectTransform position = obj.GetComponent<RectTransform>();
@@ -211,7 +211,7 @@ public class MenuPCSquadController : BasicController
             if (obj == null)
             {
 
-                obj = Instantiate(ListItemPrefab, this.ContainerBox.position, Quaternion.identity, this.ContainerBox) as Transform;
+                obj = Instantiate(ListItemPrefab, this.ContainerBox.position, Quaternion.identity, this.ContainerBox);
                 obj.name = m.Id;
 
                 RectTransform position = obj.GetComponent<RectTransform>();

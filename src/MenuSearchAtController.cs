@@ -92,7 +92,7 @@ public class MenuSearchAtController : BasicController
             // The flight counter is also pushed to the game view so it matches the menu.
             GameViewUpdater.PushAction((p) => p.SetFlight(LastServerResponse.Data.AvaibleFlights));
             MenuToggler.Hide();
-            (EntityPreviewer).OpenForEntity(Item.Stub.BaseType, Item.Stub.Id, false);
+            EntityPreviewer.OpenForEntity(Item.Stub.BaseType, Item.Stub.Id, false);
         }
         else
         {

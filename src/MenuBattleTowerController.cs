@@ -212,7 +212,7 @@ public class MenuBattleTowerController : BasicController
             {
                 ClearList();
 
-                var move_noteams = Instantiate(NoItemsPrefab, Container.position, Quaternion.identity, Container);
+                Instantiate(NoItemsPrefab, Container.position, Quaternion.identity, Container);
             }
         }
 

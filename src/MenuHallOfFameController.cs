@@ -196,7 +196,7 @@ public class MenuHallOfFameController : BasicController
         {
             // A placeholder row is shown when the tier has no trainers, so the list is never
             // blank.
-            Transform ButtonClone = Instantiate(NoItemsPrefab, Container.position, Quaternion.identity, Container);
+            Instantiate(NoItemsPrefab, Container.position, Quaternion.identity, Container);
         }
         LoadingPanel.SetVisible(false);
     }

@@ -176,21 +176,21 @@ public class MenuBattleTowerController : BasicController
                     }
                     shown.Add(item.TrainerId);
 
-                    var move = Container.Find(item.TrainerId);
+                    var row = Container.Find(item.TrainerId);
 
-                    if (move == null)
+                    if (row == null)
                     {
-                        move = Instantiate(ListItemPrefab, Container.position, Quaternion.identity, Container);
-                        move.name = item.TrainerId;
+                        row = Instantiate(ListItemPrefab, Container.position, Quaternion.identity, Container);
+                        row.name = item.TrainerId;
                     
                         // The listener is added only when the row is created, so the captured item
                         // is the one from the first refresh that built this row.
-                        move.GetComponentInChildren<Button>().onClick.AddListener(() => OnSelectItem(item));
+                        row.GetComponentInChildren<Button>().onClick.AddListener(() => OnSelectItem(item));
                     }
 
-                    move.GetComponent<UIButtonHallOfFameEntry>().Set(item.Name, "" + item.Level, "" + item.Points, item.ProfilePic, "#" + cnt);
+                    row.GetComponent<UIButtonHallOfFameEntry>().Set(item.Name, "" + item.Level, "" + item.Points, item.ProfilePic, "#" + cnt);
                     // Rows follow the ranking, reused ones too.
-                    move.SetAsLastSibling();
+                    row.SetAsLastSibling();
                 }
 
                 // Delete unused gameobject

@@ -52,7 +52,7 @@ public class MenuDexController : BasicController
         }
 
         {
-            var move_rect = Container.GetComponent<RectTransform>();
+            var containerRect = Container.GetComponent<RectTransform>();
         }
 
         {
@@ -79,15 +79,15 @@ public class MenuDexController : BasicController
                         Owned = DexRequestResponse.DexEntry.OwnedEnum.No,
                     };
                 
-                var move = Instantiate(ListItemPrefab, Container.position, Quaternion.identity, Container);
-                move.GetComponent<UIDexEntry>().Set("" + dexEntry.Sprite, dexEntry.Name, dexEntry.Sprite + "", dexEntry.Seen, dexEntry.Elements, dexEntry.Owned != DexRequestResponse.DexEntry.OwnedEnum.No);
+                var row = Instantiate(ListItemPrefab, Container.position, Quaternion.identity, Container);
+                row.GetComponent<UIDexEntry>().Set("" + dexEntry.Sprite, dexEntry.Name, dexEntry.Sprite + "", dexEntry.Seen, dexEntry.Elements, dexEntry.Owned != DexRequestResponse.DexEntry.OwnedEnum.No);
 
                 if (dexEntry.Owned != DexRequestResponse.DexEntry.OwnedEnum.No)
                     owned++;
 
                 // Each pass declares a new dexEntry, so every button captures its own entry;
                 // clicks on entries that are not owned do nothing.
-                move.GetComponentInChildren<Button>().onClick.AddListener(() =>
+                row.GetComponentInChildren<Button>().onClick.AddListener(() =>
                 {
                     if (dexEntry.Owned != DexRequestResponse.DexEntry.OwnedEnum.No)
                         OnSelectItem(dexEntry);

@@ -182,10 +182,10 @@ public class MenuHallOfFameController : BasicController
         if (LastServerResponse.Data[Level].Trainers.Length > 0)
         {
 
-            foreach (HallOfFameResponse.Element Dex in LastServerResponse.Data[Level].Trainers)
+            foreach (HallOfFameResponse.Element trainer in LastServerResponse.Data[Level].Trainers)
             {
                 Transform ButtonClone = Instantiate(ListItemPrefab, Container.position, Quaternion.identity, Container);
-                ButtonClone.GetComponent<UIButtonHallOfFameEntry>().Set(Dex.Name, "" + Dex.Level, "" + Dex.Points, Dex.ProfilePic, null);
+                ButtonClone.GetComponent<UIButtonHallOfFameEntry>().Set(trainer.Name, "" + trainer.Level, "" + trainer.Points, trainer.ProfilePic, null);
                 ButtonClone.GetComponentInChildren<Button>().onClick.AddListener(() =>
                 {
 

@@ -73,10 +73,10 @@ public class MenuClassSelectorController : BasicController {
         // The callback is cleared before it is invoked so a second tap cannot fire it twice. It
         // also means a reentrant OpenForSelection inside the callback is not overwritten.
         if (OpenForSelectionCallback != null) {
-            Action<TrainerClassDefinition> tmp = OpenForSelectionCallback;
+            Action<TrainerClassDefinition> callback = OpenForSelectionCallback;
             OpenForSelectionCallback = null;
             MenuToggler.SetVisible(false);
-            tmp(m);
+            callback(m);
         }
     }
 

@@ -105,9 +105,9 @@ public class MenuFriendsListController : BasicController {
         // frame. Without the detach, childCount would never drop and the loop would not end.
         while (Container.childCount > 0)
         {
-            var i = Container.GetChild(0);
-            i.SetParent(null);
-            Destroy(i.gameObject);
+            var child = Container.GetChild(0);
+            child.SetParent(null);
+            Destroy(child.gameObject);
         }
     }
 

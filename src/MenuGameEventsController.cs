@@ -153,9 +153,9 @@ public class MenuGameEventsController:BasicController
     {
         while (Container.childCount > 0)
         {
-            var i = Container.GetChild(0);
-            i.SetParent(null);
-            Destroy(i.gameObject);
+            var child = Container.GetChild(0);
+            child.SetParent(null);
+            Destroy(child.gameObject);
         }
     }
 }

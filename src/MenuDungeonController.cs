@@ -126,7 +126,7 @@ public class MenuDungeonController : BasicController, IEntityRPCController
 		LastServerResponse = response;
 	}
 
-	private void OnMonsterSelected(DungeonStateResponse.TrainersInDungeon SelectedTrainer)
+	private void OnTrainerSelected(DungeonStateResponse.TrainersInDungeon SelectedTrainer)
 	{
 		DungeonTrainerPanel.Set(this.RPCHandler, this.EntityType, this.EntityId, SelectedTrainer, "" + InstanceCode);
 		DungeonTrainerPanel.MenuToggler.SetVisible(true);
@@ -292,7 +292,7 @@ public class MenuDungeonController : BasicController, IEntityRPCController
 			DungeonStateResponse.TrainersInDungeon currentTrainer = trainer;
 			
 			instanziedPrefab.GetComponentInChildren<Button>().onClick.AddListener (()=> {
-				this.OnMonsterSelected(currentTrainer);
+				this.OnTrainerSelected(currentTrainer);
 			});
 		}
 

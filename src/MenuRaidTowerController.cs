@@ -66,9 +66,9 @@ public class MenuRaidTowerController : BasicController
 	/// <summary>
 	/// Only room updates for this entity trigger an early refresh; others are ignored.
 	/// </summary>
-	private void RoomUpdateCommand_OnRoomUpdateRequest(string obj)
+	private void RoomUpdateCommand_OnRoomUpdateRequest(string entityId)
 	{
-		if (this.EntityId == obj)
+		if (this.EntityId == entityId)
 		{
             RequestImmediateUpdate();
         }
@@ -328,10 +328,10 @@ public class MenuRaidTowerController : BasicController
 		if (handleRequest && LastServerResponse.Data.PendingRequest != null && LastServerResponse.Data.PendingRequest.Code != 0) // Partecipation Request
         {
 			// Code and sender id joined as a string, e.g. code 42 from "abc" gives "42abc".
-			var newQuestId = LastServerResponse.Data.PendingRequest.Code + string.Empty + LastServerResponse.Data.PendingRequest.FromId;
-			if (this.lastQuestionId != newQuestId)
+			var newQuestionId = LastServerResponse.Data.PendingRequest.Code + string.Empty + LastServerResponse.Data.PendingRequest.FromId;
+			if (this.lastQuestionId != newQuestionId)
             {
-				this.lastQuestionId = newQuestId;
+				this.lastQuestionId = newQuestionId;
 				// The code is kept now: a poll may replace the response while the question is open.
 				var requestCode = LastServerResponse.Data.PendingRequest.Code + string.Empty;
 				// Now, toggle yesno

@@ -153,7 +153,7 @@ public class MenuRaidTowerController : BasicController
 			if (this.LastServerResponse != null && !this.LastServerResponse.IsError() && DateTime.UtcNow >= this.LastServerResponse.Data.StartsAt)
 			{
 				// Fast update ...
-				maxTick = (int)(1D * 3D);
+				maxTick = 3;
 			}
 
 			Debug.Log("[RAID] polling ... ticks " + this.pollingTick + "/" + maxTick);

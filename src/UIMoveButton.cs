@@ -22,8 +22,7 @@ public class UIMoveButton : MonoBehaviour
             moveDescriptor.Types = new MoveDescriptor.TypeDescriptor[0];
             this.UIName.text = moveDescriptor.DisplayName;
             moveDescriptor.Category = Move.CategoryEnum.Physical;
-            Text uipp = this.UIPP;
-            uipp.text = "--";
+            this.UIPP.text = "--";
         }
         else
         {
@@ -42,9 +41,8 @@ public class UIMoveButton : MonoBehaviour
             this.UIName.text = moveDescriptor.DisplayName;
             moveDescriptor.Category = move.Category;
             moveDescriptor.Power = move.Power;
-            Text uipp2 = this.UIPP;
             // Shows "PP 12/15" for 12 remaining out of 15.
-            uipp2.text = string.Concat(new object[]
+            this.UIPP.text = string.Concat(new object[]
             {
                 "PP ",
                 moveDescriptor.PP,

@@ -53,27 +53,27 @@ public class UIMoveButton : MonoBehaviour
         // Type panels past the type count are hidden, and null panel slots are skipped.
         for (int i = 0; i < this.UITypes.Length; i++)
         {
-            Transform transform = this.UITypes[i];
-            if (!(transform == null))
+            Transform typePanel = this.UITypes[i];
+            if (!(typePanel == null))
             {
                 if (i < moveDescriptor.Types.Length)
                 {
-                    transform.GetComponentInChildren<Text>().text = moveDescriptor.Types[i].Name;
+                    typePanel.GetComponentInChildren<Text>().text = moveDescriptor.Types[i].Name;
                     if (!string.IsNullOrEmpty(moveDescriptor.Types[i].Color))
                     {
                         Color color;
                         ColorUtility.TryParseHtmlString(moveDescriptor.Types[i].Color.StartsWith("#") ? moveDescriptor.Types[i].Color : "#" + moveDescriptor.Types[i].Color, out color);
-                        transform.GetComponent<Image>().color = color;
+                        typePanel.GetComponent<Image>().color = color;
                     }
                     else
                     {
-                        transform.GetComponent<Image>().color = Color.white;
+                        typePanel.GetComponent<Image>().color = Color.white;
                     }
-                    transform.gameObject.SetActive(true);
+                    typePanel.gameObject.SetActive(true);
                 }
                 else
                 {
-                    transform.gameObject.SetActive(false);
+                    typePanel.gameObject.SetActive(false);
                 }
             }
         }

@@ -37,8 +37,8 @@ public class UIDexMenu : MonoBehaviour
 		{
 			text = "#" + No;
 		}
-		Color color = Color.white;
-		Color color2 = Color.white;
+		Color leftColor = Color.white;
+		Color rightColor = Color.white;
 		this.UINumber.text = text;
 		this.UIName.text = Name;
 		this.UIImage.sprite = GameResources.Load<Sprite>("Sprites/Big/" + Sprite);
@@ -50,11 +50,11 @@ public class UIDexMenu : MonoBehaviour
 			if (i < elements.Length)
 			{
 				this.UITypesPanels[i].gameObject.SetActive(true);
-				Color color3;
+				Color typeColor;
 				// A colour that fails to parse falls back to white.
-				if (ColorUtility.TryParseHtmlString(elements[i].ColorHex, out color3))
+				if (ColorUtility.TryParseHtmlString(elements[i].ColorHex, out typeColor))
 				{
-					this.UITypesPanels[i].GetComponent<Image>().color = color3;
+					this.UITypesPanels[i].GetComponent<Image>().color = typeColor;
 				}
 				else
 				{
@@ -64,12 +64,12 @@ public class UIDexMenu : MonoBehaviour
 				// colour; a second type replaces the right corner.
 				if (i == 0)
 				{
-					color = this.UITypesPanels[i].GetComponent<Image>().color;
-					color2 = color;
+					leftColor = this.UITypesPanels[i].GetComponent<Image>().color;
+					rightColor = leftColor;
 				}
 				else if (i == 1)
 				{
-					color2 = this.UITypesPanels[i].GetComponent<Image>().color;
+					rightColor = this.UITypesPanels[i].GetComponent<Image>().color;
 				}
 				this.UITypesPanels[i].GetComponentInChildren<Text>().text = elements[i].Name;
 			}
@@ -78,8 +78,8 @@ public class UIDexMenu : MonoBehaviour
 				this.UITypesPanels[i].gameObject.SetActive(false);
 			}
 		}
-		this.GradientPanel.m_topLeftColor = color;
-		this.GradientPanel.m_topRightColor = color2;
+		this.GradientPanel.m_topLeftColor = leftColor;
+		this.GradientPanel.m_topRightColor = rightColor;
 		this.UIToggler.Show();
 	}
 }

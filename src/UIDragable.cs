@@ -34,12 +34,12 @@ public class UIDragable : MonoBehaviour
 		// Every child is detached and re-parented in list order, because SetParent appends at the
 		// end; this is what applies the new sibling order.
 		parent.DetachChildren();
-		Transform item = list[newSlot];
+		Transform displaced = list[newSlot];
 		list[newSlot] = base.transform;
-		list[SlotNumber] = item;
-		foreach (Transform item2 in list)
+		list[SlotNumber] = displaced;
+		foreach (Transform child in list)
 		{
-			item2.SetParent(parent);
+			child.SetParent(parent);
 		}
 	}
 
@@ -62,12 +62,12 @@ public class UIDragable : MonoBehaviour
 			list.Add(parent.GetChild(i));
 		}
 		parent.DetachChildren();
-		Transform item = list[SlotNumber - 1];
+		Transform displaced = list[SlotNumber - 1];
 		list[SlotNumber - 1] = base.transform;
-		list[SlotNumber] = item;
-		foreach (Transform item2 in list)
+		list[SlotNumber] = displaced;
+		foreach (Transform child in list)
 		{
-			item2.SetParent(parent);
+			child.SetParent(parent);
 		}
 	}
 
@@ -90,12 +90,12 @@ public class UIDragable : MonoBehaviour
 			list.Add(parent.GetChild(i));
 		}
 		parent.DetachChildren();
-		Transform item = list[SlotNumber + 1];
+		Transform displaced = list[SlotNumber + 1];
 		list[SlotNumber + 1] = base.transform;
-		list[SlotNumber] = item;
-		foreach (Transform item2 in list)
+		list[SlotNumber] = displaced;
+		foreach (Transform child in list)
 		{
-			item2.SetParent(parent);
+			child.SetParent(parent);
 		}
 	}
 

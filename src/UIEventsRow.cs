@@ -55,10 +55,10 @@ public class UIEventsRow : MonoBehaviour
         this.LinkedEvent = e;
         if (e != null)
         {
-            Color white;
-            if (!ColorUtility.TryParseHtmlString(e.Background, out white))
+            Color background;
+            if (!ColorUtility.TryParseHtmlString(e.Background, out background))
             {
-                white = Color.white;
+                background = Color.white;
             }
             // Values starting with "http" are loaded as remote URLs, other values from the
             // GameEvents folder, and an empty value loads the default plate.

@@ -14,11 +14,11 @@ public class UIFlyMenuRow : MonoBehaviour
 		// is used. The sprite is null when nothing loads.
 		if (Image.Contains("Monsters"))
 		{
-			string tex = "Sprites/Animated/" + Image.Substring("Monsters/".Length).Replace(".png", string.Empty).PadLeft(3, '0') + ".png";
-			Sprite[] array = GameResources.LoadAll<Sprite>(tex);
-			if (array != null && array.Length > 0)
+			string spriteName = "Sprites/Animated/" + Image.Substring("Monsters/".Length).Replace(".png", string.Empty).PadLeft(3, '0') + ".png";
+			Sprite[] sprites = GameResources.LoadAll<Sprite>(spriteName);
+			if (sprites != null && sprites.Length > 0)
 			{
-				this.UIImage.sprite = array[0];
+				this.UIImage.sprite = sprites[0];
 			}
 			else
 			{

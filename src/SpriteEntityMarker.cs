@@ -43,11 +43,11 @@ public class SpriteEntityMarker : EntityMarker
                 // Skips the "Monsters/" prefix and pads to three digits, e.g. "Monsters/7" becomes
                 // "007".
                 spriteName = "Sprites/Animated/" + name.Substring("Monsters/".Length).PadLeft(3, '0') + end + ".png";
-                var loadAll = GameResources.LoadAll<Sprite>(spriteName);
+                var sprites = GameResources.LoadAll<Sprite>(spriteName);
                 // Uses the first sprite of the sheet, or clears the sprite if none load.
-                if (loadAll != null && loadAll.Length > 0)
+                if (sprites != null && sprites.Length > 0)
                 {
-                    SpriteRenderer.sprite = loadAll[0];
+                    SpriteRenderer.sprite = sprites[0];
                 } else
                 {
                     SpriteRenderer.sprite = null;

@@ -24,18 +24,18 @@ public class UITextGradient : BaseMeshEffect
 		}
 
 		var rect = this.graphic.rectTransform.rect;
-		Vector2 vector = UIGradientUtils.RotationDir(this.m_angle);
+		Vector2 direction = UIGradientUtils.RotationDir(this.m_angle);
 		// The unit rect and i % 4 place every vertex on a corner of its own quad, so the gradient
 		// repeats per glyph instead of spanning the whole text.
-		UIGradientUtils.Matrix2x3 matrix2x = UIGradientUtils.LocalPositionMatrix(new Rect(0f, 0f, 1f, 1f), vector);
+		UIGradientUtils.Matrix2x3 localPositionMatrix = UIGradientUtils.LocalPositionMatrix(new Rect(0f, 0f, 1f, 1f), direction);
 		UIVertex vertex = default(UIVertex);
 		for (int i = 0; i < vh.currentVertCount; i++)
 		{
 			vh.PopulateUIVertex(ref vertex, i);
-			Vector2 vector2 = UIGradientUtils.VerticePositions[i % 4];
-			Vector2 vector3 = matrix2x * vector2;
+			Vector2 corner = UIGradientUtils.VerticePositions[i % 4];
+			Vector2 localPosition = localPositionMatrix * corner;
 			// A projected y of 0 gives m_color2 and 1 gives m_color1.
-			vertex.color = vertex.color * Color.Lerp(this.m_color2, this.m_color1, vector3.y);
+			vertex.color = vertex.color * Color.Lerp(this.m_color2, this.m_color1, localPosition.y);
 			vh.SetUIVertex(vertex, i);
 		}
 	}

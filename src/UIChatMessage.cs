@@ -37,9 +37,9 @@ public class UIChatMessage : MonoBehaviour
         UIWhen.text = chatMessage.When.ToLocalTime() + "";
     }
 
-    internal void SetError(bool v)
+    internal void SetError(bool failed)
     {
-        if( v )
+        if( failed )
             UIWhen.text = "<color=red>Non inviato</color>";
         else SetIsPending(IsPending);
     }

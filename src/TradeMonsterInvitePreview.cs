@@ -470,7 +470,7 @@ public class TradeMonsterInvitePreview : BasicController
         BattleServer.Core.RTE.Commands.InviteUpdateCommand.OnInviteUpdate -= InviteUpdateCommand_OnInviteUpdate;
     }
 
-    private void InviteUpdateCommand_OnInviteUpdate(string arg1, string arg2)
+    private void InviteUpdateCommand_OnInviteUpdate(string id, string state)
     {
         try
         {

@@ -224,9 +224,9 @@ public class RTEClientComponent : MonoBehaviour
         }
     }
 
-    public async Task<bool> SendCommand(string v, Dictionary<string, string> dictionary)
+    public async Task<bool> SendCommand(string command, Dictionary<string, string> parameters)
     {
         // Throws if RTE is null, that is before the first Reconnect has passed its checks.
-        return await RTE.SendCommand(v, dictionary);
+        return await RTE.SendCommand(command, parameters);
     }
 }

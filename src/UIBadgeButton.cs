@@ -13,7 +13,7 @@ public class UIBadgeButton : MonoBehaviour
 		this.Badge = badge;
 		// Only the bare file name is kept, so "x/gold.png" loads
 		// "Sprites/Icons/Items/Badges/gold".
-		string tex = Path.GetFileNameWithoutExtension(this.Badge.PictureUrl);
-		this.Image.sprite = GameResources.Load<Sprite>("Sprites/Icons/Items/Badges/" + tex);
+		string spriteName = Path.GetFileNameWithoutExtension(this.Badge.PictureUrl);
+		this.Image.sprite = GameResources.Load<Sprite>("Sprites/Icons/Items/Badges/" + spriteName);
 	}
 }

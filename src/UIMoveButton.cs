@@ -22,8 +22,7 @@ public class UIMoveButton : MonoBehaviour
             moveDescriptor.Types = new MoveDescriptor.TypeDescriptor[0];
             this.UIName.text = moveDescriptor.DisplayName;
             moveDescriptor.Category = Move.CategoryEnum.Physical;
-            Text uipp = this.UIPP;
-            uipp.text = "--";
+            this.UIPP.text = "--";
         }
         else
         {
@@ -42,9 +41,8 @@ public class UIMoveButton : MonoBehaviour
             this.UIName.text = moveDescriptor.DisplayName;
             moveDescriptor.Category = move.Category;
             moveDescriptor.Power = move.Power;
-            Text uipp2 = this.UIPP;
             // Shows "PP 12/15" for 12 remaining out of 15.
-            uipp2.text = string.Concat(new object[]
+            this.UIPP.text = string.Concat(new object[]
             {
                 "PP ",
                 moveDescriptor.PP,
@@ -55,27 +53,27 @@ public class UIMoveButton : MonoBehaviour
         // Type panels past the type count are hidden, and null panel slots are skipped.
         for (int i = 0; i < this.UITypes.Length; i++)
         {
-            Transform transform = this.UITypes[i];
-            if (!(transform == null))
+            Transform typePanel = this.UITypes[i];
+            if (!(typePanel == null))
             {
                 if (i < moveDescriptor.Types.Length)
                 {
-                    transform.GetComponentInChildren<Text>().text = moveDescriptor.Types[i].Name;
+                    typePanel.GetComponentInChildren<Text>().text = moveDescriptor.Types[i].Name;
                     if (!string.IsNullOrEmpty(moveDescriptor.Types[i].Color))
                     {
                         Color color;
                         ColorUtility.TryParseHtmlString(moveDescriptor.Types[i].Color.StartsWith("#") ? moveDescriptor.Types[i].Color : "#" + moveDescriptor.Types[i].Color, out color);
-                        transform.GetComponent<Image>().color = color;
+                        typePanel.GetComponent<Image>().color = color;
                     }
                     else
                     {
-                        transform.GetComponent<Image>().color = Color.white;
+                        typePanel.GetComponent<Image>().color = Color.white;
                     }
-                    transform.gameObject.SetActive(true);
+                    typePanel.gameObject.SetActive(true);
                 }
                 else
                 {
-                    transform.gameObject.SetActive(false);
+                    typePanel.gameObject.SetActive(false);
                 }
             }
         }
